@@ -1,0 +1,273 @@
+using UnityEngine;
+
+[RequireComponent(typeof(Collider))]
+[RequireComponent(typeof(UnityInputDetectorBehaviour))]
+public class BuildingPainter : MonoBehaviour
+{
+	/// <summary>
+	/// Holds the most recent instance to run Awake; GetInstance returns null before that.
+	/// </summary>
+	static BuildingPainter instance;
+
+	bool initialized;
+	MapData mapLogic;
+
+	BuildingRaycaster buildingCaster;
+
+	void Awake()
+	{
+		instance = this;
+
+		// Colour waiting to be applied, keyed by cell index. An entry lasts from the tap until
+		// ApplyColorAtIndex runs, which may be after a particle effect.
+		paintedPositions = new System.Collections.Generic.Dictionary<int, PaintingColor>();
+    }
+
+	public static BuildingPainter GetInstance()
+	{
+		return instance;
+	}
+
+	UnityInputDetectorBehaviour inputDetector;
+
+	System.Collections.Generic.Dictionary<int, PaintingColor> paintedPositions;
+	public void Initialize()
+	{
+		mapLogic = MapData.GetInstance();
+
+		buildingCaster = new BuildingRaycaster();
+
+		inputDetector = GetComponent<UnityInputDetectorBehaviour>();
+		inputDetector.OnTouch += OnTouch;
+		// This event is static, so it is unsubscribed in OnGameQuit.
+		UnityInputDetectorBehaviour.OnTouchReleaseAnywhere += OnTouchReleaseAnywhere;
+
+		CityBuilderGame.GetInstance().onGameQuit += OnGameQuit;
+
+		cameraRig = GameCameraRig.GetInstance();
+		cameraRig.OnAngleChange += OnCameraAngleChange;
+		cameraRig.OnBrake += OnCameraBrake;
+		lastCameraAngle = GameCameraRig.GetInstance().GetZAngle();
+
+		initialized = true;
+	}
+
+	bool cameraBrake;
+	float lastCameraAngle;
+	GameCameraRig cameraRig;
+
+	void OnCameraAngleChange(float newAngle)
+	{
+		// A camera rotation drops the tracked finger, so its release will not paint.
+		fingerID = -1;
+		lastCameraAngle = newAngle;
+	}
+
+	public float minCamSpeedToBlock = 10f;
+
+	void OnCameraBrake(float speedBeforeBrake)
+	{
+		// Only a brake from above minCamSpeedToBlock blocks touches. The flag is cleared in
+		// LateUpdate, so it lasts one frame.
+		if(Mathf.Abs(speedBeforeBrake) > minCamSpeedToBlock)
+		{
+			cameraBrake = true;
+			fingerID = -1;
+		}
+	}
+
+	int fingerID = -1;
+	Vector2 prevPosition;
+
+	bool on = true;
+	public void Toggle(bool _on)
+	{
+		on = _on;
+	}
+
+	PaintingColor color;
+	bool delete;
+
+	public PaintingColor GetColor()
+	{
+		return color;
+	}
+
+	public bool IsSetToDelete()
+	{
+		return delete;
+	}
+
+	public void SetToColor(PaintingColor _color)
+	{
+		delete = false;
+		color = _color;
+	}
+
+	public void SetToDelete()
+	{
+		delete = true;
+		color = PaintingColor.None;
+	}
+
+	bool ScreenToMapPosition(Vector2 screenPosition, out Vector2 mapPosition)
+	{
+		return buildingCaster.GetMapPositionUnderScreenPosition(screenPosition, out mapPosition);
+	}
+
+	void OnTouch(UnityInputDetectorTouch touch)
+	{
+		if (IAPCityConnector.GetInstance().IsScreenCovered())
+			return;
+		
+		if (CombinationPanel.GetInstance().IsOpen())
+			return;
+		
+		Vector2 tempPosition;
+		// Only one finger is tracked at a time, and only if the touch lands on a map column.
+		if (fingerID == -1 && !cameraBrake && ScreenToMapPosition(touch.position, out tempPosition))
+		{
+			prevPosition = tempPosition;
+			fingerID = touch.fingerId;
+		}
+	}
+
+	void OnTouchReleaseAnywhere(UnityInputDetectorTouch touch)
+	{
+		if (touch.fingerId == fingerID)
+		{
+			Vector2 tempPosition;
+			if (ScreenToMapPosition(touch.position, out tempPosition))
+			{
+				prevPosition = tempPosition;
+				TryPaint();
+			}
+			// The finger is released even when the release point misses the map.
+			fingerID = -1;
+		}
+	}
+
+	Vector2 GetInputPosition(int index)
+	{
+		if(Application.isEditor || Input.mousePresent)
+			return Input.mousePosition;
+		
+		return Input.touches[index].position;
+	}
+
+	void Update()
+	{
+
+	}
+
+	void LateUpdate()
+	{
+		// Clears the brake flag that OnCameraBrake set earlier in this frame.
+		cameraBrake = false;
+	}
+
+	void TryPaint()
+	{
+		if(!initialized || !on)
+		{
+			return;
+		}
+
+		// With no colour chosen and delete mode off, a tap does nothing.
+		if (color == PaintingColor.None && !delete)
+		{
+			return;
+		}
+
+		if (fingerID > -1)
+		{
+			Vector2 mapPosition;
+			Vector2 window;
+		
+			if (!ScreenToMapPosition(GetInputPosition(fingerID), out mapPosition))
+			{
+				return;
+			}
+				
+			System.Collections.Generic.List<Vector2> ctrPositions = new System.Collections.Generic.List<Vector2>();
+			ctrPositions.Add(mapPosition);
+			fingerID = -1;
+	
+			MapCell ctr;
+			for (int j = 0; j < ctrPositions.Count; j++)
+			{
+				window = ctrPositions[j];
+				// Rows outside 0 to height-1 are skipped.
+				if (Mathf2.Between(window.y, 0, mapLogic.GetHeight() - 1))
+				{
+					ctr = MapData.GetInstance().GetCellAt((int)window.x, (int)window.y);
+
+					// A cell that is transitioning or already has a colour pending is skipped, so
+					// a colour is never queued twice.
+					if (ctr.buildingMainCell.building.IsTransitioning() || paintedPositions.ContainsKey(ctr.index))
+					{
+						continue;
+					}
+					
+					if (delete)
+					{
+						// Deleting an empty cell only shakes it.
+						if (ctr.buildingID == BuildingID.None)
+						{
+							if (!ctr.building.IsTransitioning())
+							{
+								ctr.building.Shake();
+							}
+						}
+						else
+						{
+							mapLogic.DeleteAt(ctr.xIndex, ctr.yIndex);
+						}
+					}
+					else
+					{
+						// Stored before either branch, because ApplyColorAtIndex reads the colour
+						// from this dictionary.
+						paintedPositions[ctr.index] = color;
+						
+						if(!MapData.GetInstance().WillCombine(color, ctr))
+						{
+							ApplyColorAtIndex(ctr.index);
+						}
+						else
+						{
+							// When the building will combine, the colour is applied only when the
+							// effect finishes. The cell index comes back as its parameter.
+							PlacementParticles.EmitAbove(color, ctr, OnEffectComplete, ctr.index);
+						}					
+					}
+				}
+			}
+		
+			prevPosition = mapPosition;
+		}
+	}
+
+	void OnEffectComplete(object param)
+	{
+		int index = (int)param;
+		ApplyColorAtIndex(index);
+	}
+
+	void ApplyColorAtIndex(int index)
+	{
+		MapCell cell = MapData.GetInstance().data[index];
+
+		if (cell.buildingMainCell.building != null)
+		{
+			PaintingColor col = paintedPositions[index];
+			MapData.GetInstance().ApplyColorAt(col, cell);
+			paintedPositions.Remove(index);
+		}
+	}
+
+	void OnGameQuit(CityBuilderGame.QuitState state)
+	{
+		UnityInputDetectorBehaviour.OnTouchReleaseAnywhere -= OnTouchReleaseAnywhere;
+	}
+}

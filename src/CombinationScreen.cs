@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds no state or behaviour of its own.
+/// </summary>
+public class CombinationScreen : MonoBehaviour {
+
+	public CombinationScreen () {}
+	
+}

@@ -1,0 +1,392 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class IAPTestUnityInputDetectorTouch
+{
+	public int fingerId;
+	public Vector2 position;
+	public IAPTestUnityInputDetectorBehaviour source;
+	public Vector3 worldPosition;
+	public Camera camera;
+	public Ray ray;
+}
+
+/// <summary>
+/// Raycast-based touch and click detection. Per-object events fire on the detector that was hit.
+/// The static "Anywhere" events fire for every began, ended or processed move, hit or not.
+/// </summary>
+public class IAPTestUnityInputDetectorBehaviour : MonoBehaviour
+{
+	private static IAPTestUnityInputDetectorBehaviour lastTouchedDetector = null;
+	
+	public delegate void TouchHandler(IAPTestUnityInputDetectorTouch touch);
+	public event TouchHandler OnTouch;
+	public event TouchHandler OnTouchRelease;
+	public event TouchHandler OnTouchAndRelease;
+	public static event TouchHandler OnTouchReleaseAnywhere;
+	public static event TouchHandler OnTouchAnywhere;
+	public event TouchHandler OnTouchMove;
+	public bool detectMove;
+	public static event TouchHandler OnTouchMoveAnywhere;
+	
+	private static List<Camera> exclusiveCameras;
+
+	public static float maxRayCastDistance = 99999f;
+	public static bool considerOnlyColliderWithScriptAttached = false;
+	private static bool processed = false;
+	private static List<IAPTestUnityInputDetectorBehaviour> instances = new List<IAPTestUnityInputDetectorBehaviour>();
+
+	/// <summary>
+	/// The shared instance list lets processTouchAt check whether any detector wants move events.
+	/// </summary>
+	private void Awake()
+	{
+		if (exclusiveCameras == null)
+		{
+			exclusiveCameras = new List<Camera>();
+		}
+
+		IAPTestUnityInputDetectorBehaviour.instances.Add(this);
+	}
+
+	/// <summary>
+	/// Passing null leaves the list empty, which restores raycasting through every camera in the
+	/// scene.
+	/// </summary>
+	public static void SetExclusiveCamera(Camera camera)
+	{
+		exclusiveCameras.Clear();
+		
+		if(camera != null)
+		{
+			exclusiveCameras.Add(camera);
+		}
+	}
+	
+	public static void AddExclusiveCamera(Camera camera)
+	{
+		exclusiveCameras.Add(camera);
+	}
+	
+	public static void RemoveExclusiveCamera(Camera camera)
+	{
+		exclusiveCameras.Remove(camera);
+	}
+
+	private static Vector3 lastMousePosition = new Vector3();
+	private static bool mouseDown = false;
+	/// <summary>
+	/// Resets the shared mouse state so a press does not carry over as a drag.
+	/// </summary>
+	private void OnDisable()
+	{
+		mouseDown = false;
+		lastMousePosition = new Vector3();
+	}
+	
+	/// <summary>
+	/// -1 means each camera's own culling mask is used; any other value replaces it for every
+	/// camera.
+	/// </summary>
+	public static int mask = -1;
+	
+	private void Update()
+	{
+		// The first enabled detector to update in a frame handles input for all of them. The
+		// others return until LateUpdate clears the flag.
+		if (processed)
+		{
+			return;
+		}
+
+		processed = true;
+		
+		bool processMouse = false;
+		TouchPhase phase = new TouchPhase();
+		// The mouse is read only off iPhone and Android; on those platforms touches alone drive
+		// input.
+		if (Application.platform != RuntimePlatform.IPhonePlayer && Application.platform != RuntimePlatform.Android)
+		{
+			if (Input.GetMouseButtonDown(0))
+			{
+				processMouse = true;
+				IAPTestUnityInputDetectorBehaviour.mouseDown = true;
+				IAPTestUnityInputDetectorBehaviour.lastMousePosition = Input.mousePosition;
+				phase = TouchPhase.Began;
+			}
+			else if (Input.GetMouseButtonUp(0))
+			{
+				processMouse = true;
+				IAPTestUnityInputDetectorBehaviour.mouseDown = false;
+				phase = TouchPhase.Ended;
+			}
+			else if (IAPTestUnityInputDetectorBehaviour.mouseDown)
+			{
+				processMouse = true;
+				if (Input.mousePosition != IAPTestUnityInputDetectorBehaviour.lastMousePosition)
+				{
+					IAPTestUnityInputDetectorBehaviour.lastMousePosition = Input.mousePosition;
+					phase = TouchPhase.Moved;
+				}
+				else
+				{
+					phase = TouchPhase.Stationary;
+				}
+			}
+		}
+
+		foreach (Touch touch in Input.touches)
+		{
+			processTouchAt(touch.position, touch.phase, touch.fingerId);
+		}
+
+		if (processMouse)
+		{
+			// The mouse uses finger ID 0, the same as a first real touch.
+			processTouchAt(Input.mousePosition, phase, 0);
+		}
+	}
+
+	/// <summary>
+	/// Sorts by depth, highest first, so cameras drawn on top are tested first.
+	/// </summary>
+	private int SortCamera(Camera a, Camera b)
+	{
+		if (a.depth > b.depth)
+		{
+			return -1;
+		}
+		else if (a.depth == b.depth)
+		{
+			return 0;
+		}
+		else
+		{
+			return 1;
+		}
+	}
+	
+	private int SortHits(RaycastHit a, RaycastHit b)
+	{
+		if(a.distance < b.distance)
+		{
+			return -1;
+		}
+		else if(a.distance == b.distance)
+		{
+			return 0;
+		}
+		else
+		{
+			return 1;
+		}
+	}
+	
+	private bool RayCastCameras(Vector3 position, out RaycastHit info, out Camera hitCamera, out Ray rayOut)
+	{
+		RaycastHit hit;
+		Ray ray = new Ray(Vector3.zero, Vector3.one);
+		
+		List<Camera> cameras;
+		if (exclusiveCameras != null && exclusiveCameras.Count > 0)
+		{
+			cameras = exclusiveCameras;
+		}
+		else
+		{
+			Camera[] origCameras = FindObjectsOfType(typeof(Camera)) as Camera[];
+			cameras = new List<Camera>(origCameras);
+		}
+
+		// The first enabled camera with a hit wins, and lower cameras are not tried.
+		cameras.Sort(SortCamera);
+
+		foreach (Camera cam in cameras)
+		{
+			if (cam.enabled)
+			{
+				ray = cam.ScreenPointToRay(position);
+				Debug.DrawLine(ray.origin, ray.origin + ray.direction * maxRayCastDistance);
+				int maskForCamera = (mask == -1) ? cam.cullingMask : mask;
+
+				if (considerOnlyColliderWithScriptAttached)
+				{
+					// Hits are sorted nearest first, and the nearest collider carrying a detector
+					// is taken, even behind other colliders.
+					RaycastHit[] origHits = Physics.RaycastAll(ray, float.MaxValue, maskForCamera);
+					List<RaycastHit> hits = new List<RaycastHit>(origHits);
+					hits.Sort(SortHits);
+					foreach (RaycastHit aHit in hits)
+					{
+						if (aHit.collider.GetComponent<IAPTestUnityInputDetectorBehaviour>() != null)
+						{
+							info = aHit;
+							hitCamera = cam;
+							rayOut = ray;
+							return true;
+						}
+					}
+				}
+				else if (Physics.Raycast(ray, out hit, float.MaxValue, maskForCamera))
+				{
+						info = hit;
+						hitCamera = cam;
+						rayOut = ray;
+						return true;
+				}
+			}
+		}
+
+		// On a miss, rayOut holds the last enabled camera's ray, or the placeholder ray if no
+		// camera was enabled.
+		info = new RaycastHit();
+		rayOut = ray;
+		hitCamera = null;
+		return false;
+	}
+
+	private void processTouchAt(Vector2 position, TouchPhase phase, int index)
+	{
+		// Stationary and canceled touches produce no events.
+		if (phase == TouchPhase.Stationary || phase == TouchPhase.Canceled)
+		{
+			return;
+		}
+
+		bool mouseUp = phase == TouchPhase.Ended;
+		bool mouseDown = phase == TouchPhase.Began;
+		bool mouseMove = false;
+		// Move phases are processed only if some registered detector has detectMove set.
+		for (int i = 0; i < instances.Count; i++)
+		{
+			if (instances[i].detectMove)
+			{
+				mouseMove = true;
+			}
+		}
+
+		//if no event we want to notice
+		if (!mouseUp && !mouseDown && !mouseMove)
+		{
+			return;
+		}
+
+		RaycastHit info;
+		info = new RaycastHit();
+
+		Camera hitCamera;
+		Ray ray;
+		bool didHit = RayCastCameras(position, out info, out hitCamera, out ray);
+		
+		IAPTestUnityInputDetectorBehaviour detector = null;
+		if (didHit)
+		{
+			Collider usedCollider = info.collider;
+			GameObject go = usedCollider.gameObject;
+			detector = go.GetComponent<IAPTestUnityInputDetectorBehaviour>();
+		}
+
+		IAPTestUnityInputDetectorTouch touch = new IAPTestUnityInputDetectorTouch();
+
+		if (detector == null)
+		{
+			//nothing hit. Although dispatch anonymous events later.
+		}
+		else
+		{
+			if (detector.detectMove || mouseUp || mouseDown)
+			{
+				if (detector && detector.enabled)
+				{
+					touch.fingerId = index;
+					touch.position = position;
+					touch.source = detector;
+					touch.worldPosition = info.point;
+					touch.camera = hitCamera;
+					touch.ray = ray;
+					
+					bool releaseAndTouch = false;
+					if (mouseDown)
+					{
+						// Remembers the pressed detector so a release on the same one also fires
+						// OnTouchAndRelease.
+						lastTouchedDetector = detector;
+						if (detector.OnTouch != null)
+						{
+							detector.OnTouch(touch);
+						}
+					}
+					else if (mouseUp)
+					{
+						// Any release over a detector clears the pressed detector, even when it is
+						// a different one.
+						if (lastTouchedDetector == detector)
+						{
+							releaseAndTouch = true;
+						}
+						lastTouchedDetector = null;
+
+						if (detector.OnTouchRelease != null)
+						{
+							detector.OnTouchRelease(touch);
+						}
+					}
+					else if (detector.OnTouchMove != null)
+					{
+						detector.OnTouchMove(touch);
+					}
+
+					if (releaseAndTouch && detector.OnTouchAndRelease != null)
+					{
+						detector.OnTouchAndRelease(touch);
+					}
+				}
+			}
+		}
+
+		// Anywhere events always set finger ID and screen position. Source, world position, camera
+		// and ray are filled only when an enabled detector was hit.
+		if (mouseDown || mouseUp)
+		{
+			touch.fingerId = index;
+			touch.position = position;
+			if (mouseDown)
+			{
+				if (OnTouchAnywhere != null)
+				{
+					OnTouchAnywhere(touch);
+				}
+			}
+			else
+			{
+				if (OnTouchReleaseAnywhere != null)
+				{
+					OnTouchReleaseAnywhere(touch);
+				}
+			}
+		}
+		else
+		{
+			touch.fingerId = index;
+			touch.position = position;
+			if (OnTouchMoveAnywhere != null)
+			{
+				OnTouchMoveAnywhere(touch);
+			}
+		}
+	}
+
+	/// <summary>
+	/// Runs after every Update, so the next frame's first detector processes input again.
+	/// </summary>
+	private void LateUpdate()
+	{
+		processed = false;
+	}
+	
+	private void OnDestroy()
+	{
+		IAPTestUnityInputDetectorBehaviour.instances.Remove(this);
+	}
+}

@@ -1,0 +1,11 @@
+namespace LorleMex
+{
+    /// <summary>
+    /// Facebook links, also persisted in player prefs.
+    /// </summary>
+    public class CsDataFacebook : CsData
+	{
+		public string urllike;
+		public string appurllike;
+	}
+}
