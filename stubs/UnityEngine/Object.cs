@@ -1,0 +1,346 @@
+// Stand-in for the Unity engine's object model: Object, GameObject, Component, Behaviour and
+// MonoBehaviour with their lifecycle, SendMessage, Invoke and coroutines. Runs headless; the frame
+// loop is in Engine.cs.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 4, NotEditable = 8, HideAndDontSave = 13 }
+
+    public class Object
+    {
+        private static int nextId = 1;
+        private int instanceId = nextId++;
+        internal bool destroyed;
+        private string objectName = "";
+
+        public virtual string name { get { return objectName; } set { objectName = value; } }
+        public HideFlags hideFlags { get; set; }
+        public int GetInstanceID() { return instanceId; }
+
+        /// <summary>Instantiate of an asset (material, mesh, clip): a shallow copy.</summary>
+        internal virtual Object CloneAsset()
+        {
+            Object o = (Object)MemberwiseClone();
+            o.instanceId = nextId++;
+            o.destroyed = false;
+            return o;
+        }
+
+        public static bool operator ==(Object a, Object b)
+        {
+            bool an = ReferenceEquals(a, null) || a.destroyed, bn = ReferenceEquals(b, null) || b.destroyed;
+            if (an || bn) return an && bn;
+            return ReferenceEquals(a, b);
+        }
+        public static bool operator !=(Object a, Object b) { return !(a == b); }
+        public static implicit operator bool(Object o) { return o != null; }
+        public override bool Equals(object o) { return o is Object ? this == (Object)o : (o == null && destroyed); }
+        public override int GetHashCode() { return instanceId; }
+        public override string ToString() { return name + " (" + GetType().Name + ")"; }
+
+        public static void Destroy(Object obj) { Destroy(obj, 0f); }
+        public static void Destroy(Object obj, float t)
+        {
+            if (ReferenceEquals(obj, null)) return;
+            Engine.ScheduleDestroy(obj, t);
+        }
+        public static void DestroyImmediate(Object obj) { if (!ReferenceEquals(obj, null)) Engine.DestroyNow(obj); }
+        public static void DontDestroyOnLoad(Object obj)
+        {
+            GameObject go = obj as GameObject ?? (obj is Component ? ((Component)obj).gameObject : null);
+            if (go != null) go.transform.root.gameObject.keepOnLoad = true;
+        }
+
+        public static Object Instantiate(Object original) { return Engine.Clone(original, null); }
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+        {
+            Object clone = Engine.Clone(original, (Transform t) => { t.position = position; t.rotation = rotation; });
+            return clone;
+        }
+        public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original, null); }
+
+        public static Object FindObjectOfType(Type type)
+        {
+            Object[] all = FindObjectsOfType(type);
+            return all.Length > 0 ? all[0] : null;
+        }
+        public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
+        /// <summary>Active objects' components (or the active GameObjects), as a typed array.</summary>
+        public static Object[] FindObjectsOfType(Type type)
+        {
+            List<Object> found = new List<Object>();
+            foreach (GameObject go in Engine.AllObjects())
+            {
+                if (!go.activeInHierarchy) continue;
+                if (type.IsAssignableFrom(typeof(GameObject))) { found.Add(go); continue; }
+                foreach (Component c in go.components)
+                {
+                    if (!c.destroyed && type.IsInstanceOfType(c)) found.Add(c);
+                }
+            }
+            Array typed = Array.CreateInstance(type, found.Count);
+            for (int i = 0; i < found.Count; i++) typed.SetValue(found[i], i);
+            return (Object[])typed;
+        }
+        public static T[] FindObjectsOfType<T>() where T : Object { return (T[])FindObjectsOfType(typeof(T)); }
+    }
+
+    public class GameObject : Object
+    {
+        internal readonly List<Component> components = new List<Component>();
+        private bool activeSelfFlag = true;
+        internal bool keepOnLoad;
+        private Transform cachedTransform;
+
+        public GameObject() : this("New Game Object") { }
+        public GameObject(string name)
+        {
+            this.name = name;
+            cachedTransform = new Transform();
+            cachedTransform.AttachTo(this);
+            components.Add(cachedTransform);
+            Engine.Register(this);
+        }
+        public GameObject(string name, params Type[] types) : this(name)
+        {
+            foreach (Type t in types) AddComponent(t);
+        }
+
+        public Transform transform { get { return cachedTransform; } }
+        public GameObject gameObject { get { return this; } }
+        public string tag { get; set; }
+        public int layer { get; set; }
+        public bool activeSelf { get { return activeSelfFlag; } }
+        public bool activeInHierarchy
+        {
+            get { return activeSelfFlag && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
+        }
+        public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
+        public void SetActive(bool value)
+        {
+            if (value == activeSelfFlag) return;
+            bool wasActive = activeInHierarchy;
+            activeSelfFlag = value;
+            bool isActive = activeInHierarchy;
+            if (wasActive != isActive) Engine.ActivationChanged(this, isActive);
+        }
+        public void SetActiveRecursively(bool value)
+        {
+            SetActive(value);
+            foreach (Transform child in transform) child.gameObject.SetActiveRecursively(value);
+        }
+
+        public Component AddComponent(Type type)
+        {
+            Component c = (Component)Activator.CreateInstance(type);
+            c.AttachTo(this);
+            components.Add(c);
+            Engine.ComponentAdded(c);
+            return c;
+        }
+        public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+        public Component AddComponent(string className) { return AddComponent(Engine.FindType(className)); }
+
+        public Component GetComponent(Type type)
+        {
+            foreach (Component c in components) if (!c.destroyed && type.IsInstanceOfType(c)) return c;
+            return null;
+        }
+        public T GetComponent<T>() where T : class
+        {
+            foreach (Component c in components) if (!c.destroyed && c is T) return c as T;
+            return null;
+        }
+        public Component GetComponent(string typeName)
+        {
+            foreach (Component c in components) if (!c.destroyed && c.GetType().Name == typeName) return c;
+            return null;
+        }
+        public Component[] GetComponents(Type type)
+        {
+            List<Component> found = new List<Component>();
+            foreach (Component c in components) if (!c.destroyed && type.IsInstanceOfType(c)) found.Add(c);
+            Array typed = Array.CreateInstance(type, found.Count);
+            for (int i = 0; i < found.Count; i++) typed.SetValue(found[i], i);
+            return (Component[])typed;
+        }
+        public T[] GetComponents<T>() where T : Component { return (T[])GetComponents(typeof(T)); }
+        public Component GetComponentInChildren(Type type)
+        {
+            if (!activeInHierarchy) return null;
+            Component c = GetComponent(type);
+            if (c != null) return c;
+            foreach (Transform child in transform)
+            {
+                c = child.gameObject.GetComponentInChildren(type);
+                if (c != null) return c;
+            }
+            return null;
+        }
+        public T GetComponentInChildren<T>() where T : Component { return (T)GetComponentInChildren(typeof(T)); }
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
+        {
+            List<Component> found = new List<Component>();
+            CollectInChildren(type, includeInactive, found);
+            Array typed = Array.CreateInstance(type, found.Count);
+            for (int i = 0; i < found.Count; i++) typed.SetValue(found[i], i);
+            return (Component[])typed;
+        }
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : Component
+        {
+            return (T[])GetComponentsInChildren(typeof(T), includeInactive);
+        }
+        private void CollectInChildren(Type type, bool includeInactive, List<Component> found)
+        {
+            if (!includeInactive && !activeInHierarchy) return;
+            foreach (Component c in components) if (!c.destroyed && type.IsInstanceOfType(c)) found.Add(c);
+            foreach (Transform child in transform) child.gameObject.CollectInChildren(type, includeInactive, found);
+        }
+
+        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
+        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
+        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        {
+            bool received = false;
+            foreach (Component c in components.ToArray())
+            {
+                if (c is MonoBehaviour && !c.destroyed && Engine.CallByName(c, methodName, value, true)) received = true;
+            }
+            if (!received && options == SendMessageOptions.RequireReceiver)
+            {
+                Debug.LogError("SendMessage " + methodName + " has no receiver!");
+            }
+        }
+        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
+            foreach (Transform child in transform) child.gameObject.BroadcastMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
+        }
+
+        public static GameObject Find(string name)
+        {
+            foreach (GameObject go in Engine.AllObjects())
+            {
+                if (go.activeInHierarchy && go.name == name) return go;
+            }
+            return null;
+        }
+
+        // The component shortcuts of Unity 4.
+        public Renderer renderer { get { return GetComponent<Renderer>(); } }
+        public Collider collider { get { return GetComponent<Collider>(); } }
+        public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
+        public Animation animation { get { return GetComponent<Animation>(); } }
+        public AudioSource audio { get { return GetComponent<AudioSource>(); } }
+        public Camera camera { get { return GetComponent<Camera>(); } }
+        public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
+    }
+
+    public class Component : Object
+    {
+        private GameObject owner;
+        internal void AttachTo(GameObject go) { owner = go; }
+
+        public GameObject gameObject { get { return owner; } }
+        public Transform transform { get { return owner.transform; } }
+        public override string name { get { return owner != null ? owner.name : base.name; } set { if (owner != null) owner.name = value; } }
+        public string tag { get { return owner.tag; } set { owner.tag = value; } }
+
+        public Component GetComponent(Type type) { return owner.GetComponent(type); }
+        public T GetComponent<T>() where T : class { return owner.GetComponent<T>(); }
+        public Component GetComponent(string typeName) { return owner.GetComponent(typeName); }
+        public Component[] GetComponents(Type type) { return owner.GetComponents(type); }
+        public T[] GetComponents<T>() where T : Component { return owner.GetComponents<T>(); }
+        public Component GetComponentInChildren(Type type) { return owner.GetComponentInChildren(type); }
+        public T GetComponentInChildren<T>() where T : Component { return owner.GetComponentInChildren<T>(); }
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return owner.GetComponentsInChildren(type, includeInactive); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : Component { return owner.GetComponentsInChildren<T>(includeInactive); }
+        public void SendMessage(string methodName) { owner.SendMessage(methodName); }
+        public void SendMessage(string methodName, object value) { owner.SendMessage(methodName, value); }
+        public void SendMessage(string methodName, object value, SendMessageOptions options) { owner.SendMessage(methodName, value, options); }
+        public void SendMessage(string methodName, SendMessageOptions options) { owner.SendMessage(methodName, options); }
+        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            owner.BroadcastMessage(methodName, value, options);
+        }
+
+        public Renderer renderer { get { return owner.renderer; } }
+        public Collider collider { get { return owner.collider; } }
+        public Rigidbody rigidbody { get { return owner.rigidbody; } }
+        public Animation animation { get { return owner.animation; } }
+        public AudioSource audio { get { return owner.audio; } }
+        public Camera camera { get { return owner.camera; } }
+        public ParticleSystem particleSystem { get { return owner.particleSystem; } }
+    }
+
+    public class Behaviour : Component
+    {
+        private bool enabledFlag = true;
+        public bool enabled
+        {
+            get { return enabledFlag; }
+            set
+            {
+                if (value == enabledFlag) return;
+                enabledFlag = value;
+                if (gameObject != null && gameObject.activeInHierarchy && awoken) Engine.Call(this, value ? "OnEnable" : "OnDisable");
+            }
+        }
+        internal bool awoken;
+        internal bool started;
+    }
+
+    public class Coroutine : YieldInstruction
+    {
+        internal bool done;
+        internal MonoBehaviour owner;
+        internal Stack<IEnumerator> stack = new Stack<IEnumerator>();
+        internal object waitingFor;
+        internal float waitUntil;
+        internal string methodName;
+    }
+
+    public class YieldInstruction { }
+
+    public sealed class WaitForSeconds : YieldInstruction
+    {
+        internal float seconds;
+        public WaitForSeconds(float seconds) { this.seconds = seconds; }
+    }
+
+    public sealed class WaitForEndOfFrame : YieldInstruction { }
+    public sealed class WaitForFixedUpdate : YieldInstruction { }
+
+    public class MonoBehaviour : Behaviour
+    {
+        public bool useGUILayout { get; set; }
+
+        public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1f); }
+        public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
+        public void CancelInvoke() { Engine.CancelInvoke(this, null); }
+        public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
+        public bool IsInvoking() { return Engine.IsInvoking(this, null); }
+        public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
+
+        public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
+        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
+        public Coroutine StartCoroutine(string methodName, object value)
+        {
+            MethodInfo m = Engine.FindMethod(GetType(), methodName, value);
+            if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
+            object[] args = m.GetParameters().Length == 1 ? new object[] { value } : null;
+            return Engine.StartCoroutine(this, (IEnumerator)m.Invoke(this, args), methodName);
+        }
+        public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, methodName); }
+        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
+        public void StopAllCoroutines() { Engine.StopCoroutines(this, null); }
+
+        public static void print(object message) { Debug.Log(message); }
+    }
+}

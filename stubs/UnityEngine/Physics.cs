@@ -1,0 +1,132 @@
+// Stand-in for the Unity engine's physics: colliders as world boxes, raycasts against them
+// (nearest first) and rigidbodies that integrate forces, gravity and drag once a frame.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+
+    public class Collider : Component
+    {
+        public bool enabled = true;
+        public bool isTrigger;
+        protected virtual Bounds LocalBounds { get { return new Bounds(Vector3.zero, Vector3.one); } }
+        public Bounds bounds { get { return Physics.TransformBounds(transform.localToWorldMatrix, LocalBounds); } }
+        public Rigidbody attachedRigidbody { get { return GetComponent<Rigidbody>(); } }
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 center = Vector3.zero;
+        public Vector3 size = Vector3.one;
+        public Vector3 extents { get { return size * 0.5f; } set { size = value * 2f; } }
+        protected override Bounds LocalBounds { get { return new Bounds(center, size); } }
+    }
+
+    public class SphereCollider : Collider
+    {
+        public Vector3 center = Vector3.zero;
+        public float radius = 0.5f;
+        protected override Bounds LocalBounds { get { return new Bounds(center, Vector3.one * radius * 2f); } }
+    }
+
+    public struct RaycastHit
+    {
+        public Vector3 point { get; internal set; }
+        public Vector3 normal { get; internal set; }
+        public float distance { get; internal set; }
+        public Collider collider { get; internal set; }
+        public Transform transform { get { return collider != null ? collider.transform : null; } }
+        public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
+    }
+
+    public class Rigidbody : Component
+    {
+        public float mass = 1f;
+        public float drag;
+        public float angularDrag = 0.05f;
+        public bool isKinematic;
+        public bool useGravity = true;
+        public Vector3 velocity;
+        public Vector3 angularVelocity;
+        private Vector3 force;
+
+        public void AddForce(Vector3 f) { AddForce(f, ForceMode.Force); }
+        public void AddForce(Vector3 f, ForceMode mode)
+        {
+            switch (mode)
+            {
+                case ForceMode.Force: force += f / mass; break;
+                case ForceMode.Acceleration: force += f; break;
+                case ForceMode.Impulse: velocity += f / mass; break;
+                default: velocity += f; break;
+            }
+        }
+
+        internal void Step(float dt)
+        {
+            if (isKinematic) { force = Vector3.zero; return; }
+            Vector3 accel = force + (useGravity ? Physics.gravity : Vector3.zero);
+            force = Vector3.zero;
+            velocity = (velocity + accel * dt) * Mathf.Clamp01(1f - drag * dt);
+            angularVelocity *= Mathf.Clamp01(1f - angularDrag * dt);
+            transform.position += velocity * dt;
+            if (angularVelocity.sqrMagnitude > 1e-12f)
+            {
+                transform.rotation = Quaternion.AngleAxis(angularVelocity.magnitude * dt * Mathf.Rad2Deg, angularVelocity) * transform.rotation;
+            }
+        }
+    }
+
+    public static class Physics
+    {
+        public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
+
+        internal static Bounds TransformBounds(Matrix4x4 m, Bounds local)
+        {
+            Vector3 mn = local.min, mx = local.max;
+            Bounds b = new Bounds(m.MultiplyPoint3x4(mn), Vector3.zero);
+            for (int i = 1; i < 8; i++)
+            {
+                b.Encapsulate(m.MultiplyPoint3x4(new Vector3((i & 1) == 0 ? mn.x : mx.x, (i & 2) == 0 ? mn.y : mx.y, (i & 4) == 0 ? mn.z : mx.z)));
+            }
+            return b;
+        }
+
+        internal static void Step(float dt)
+        {
+            foreach (Rigidbody r in Object.FindObjectsOfType<Rigidbody>()) r.Step(dt);
+        }
+
+        public static RaycastHit[] RaycastAll(Ray ray) { return RaycastAll(ray, Mathf.Infinity, -1); }
+        public static RaycastHit[] RaycastAll(Ray ray, float distance) { return RaycastAll(ray, distance, -1); }
+        public static RaycastHit[] RaycastAll(Ray ray, float distance, int layerMask)
+        {
+            List<RaycastHit> hits = new List<RaycastHit>();
+            foreach (Collider c in Object.FindObjectsOfType<Collider>())
+            {
+                if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
+                float d;
+                if (c.bounds.IntersectRay(ray, out d) && d <= distance)
+                {
+                    RaycastHit hit = new RaycastHit();
+                    hit.collider = c;
+                    hit.distance = d;
+                    hit.point = ray.GetPoint(d);
+                    hit.normal = -ray.direction;
+                    hits.Add(hit);
+                }
+            }
+            hits.Sort((a, b) => a.distance.CompareTo(b.distance));
+            return hits.ToArray();
+        }
+        public static bool Raycast(Ray ray, out RaycastHit hit) { return Raycast(ray, out hit, Mathf.Infinity, -1); }
+        public static bool Raycast(Ray ray, out RaycastHit hit, float distance) { return Raycast(ray, out hit, distance, -1); }
+        public static bool Raycast(Ray ray, out RaycastHit hit, float distance, int layerMask)
+        {
+            RaycastHit[] hits = RaycastAll(ray, distance, layerMask);
+            hit = hits.Length > 0 ? hits[0] : new RaycastHit();
+            return hits.Length > 0;
+        }
+    }
+}
