@@ -75,8 +75,8 @@ public class GameHost
         Frames(1);
     }
 
-    /// <summary>What the cameras show: each enabled renderer that an enabled camera sees, with its
-    /// path, screen position and content.</summary>
+    /// <summary>What the cameras show: each enabled renderer that an enabled camera sees (and that
+    /// is not scaled to nothing), with its path, screen position and content.</summary>
     public List<string> Look()
     {
         List<string> lines = new List<string>();
@@ -86,7 +86,7 @@ public class GameHost
         {
             foreach (Renderer r in UnityEngine.Object.FindObjectsOfType<Renderer>())
             {
-                if (!r.enabled || (cam.cullingMask & (1 << r.gameObject.layer)) == 0 || !cam.Sees(r.bounds)) continue;
+                if (!r.enabled || (cam.cullingMask & (1 << r.gameObject.layer)) == 0 || r.bounds.extents == Vector3.zero || !cam.Sees(r.bounds)) continue;
                 Vector3 p = cam.WorldToScreenPoint(r.bounds.center);
                 lines.Add(string.Format(CultureInfo.InvariantCulture, "[{0}] {1} at ({2:F0}, {3:F0}) {4}", cam.name, PathOf(r.transform), p.x, p.y, ContentOf(r)));
             }

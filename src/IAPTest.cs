@@ -7,8 +7,8 @@ using NSObbeTorIAP;
 /// </summary>
 public class IAPTest : MonoBehaviour
 {
-	public IAPTestUnityInputDetectorBehaviour testButton;
-	public IAPTestUnityInputDetectorBehaviour nextButton;
+	public UnityInputDetectorBehaviour testButton;
+	public UnityInputDetectorBehaviour nextButton;
 
 	private static IAPTestCrossPromoConnector cpConnector;
 	private static ITPIAPConnector iapConnector;
@@ -39,7 +39,7 @@ public class IAPTest : MonoBehaviour
 		nextButton.OnTouch += OnTouchNext;
 	}
 
-	private void OnTouch(IAPTestUnityInputDetectorTouch touch)
+	private void OnTouch(UnityInputDetectorTouch touch)
 	{
 		// Touches are ignored while the overlay covers the screen.
 		if(!CsMainScreenOverlay.IsScreenCovering())
@@ -48,7 +48,7 @@ public class IAPTest : MonoBehaviour
 		}
 	}
 
-	private void OnTouchNext(IAPTestUnityInputDetectorTouch touch)
+	private void OnTouchNext(UnityInputDetectorTouch touch)
 	{
 		if(!CsMainScreenOverlay.IsScreenCovering())
 		{

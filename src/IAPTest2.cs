@@ -3,8 +3,8 @@ using NSObbeTorIAP;
 
 public class IAPTest2 : MonoBehaviour
 {
-	public IAPTestUnityInputDetectorBehaviour testButton;
-	public IAPTestUnityInputDetectorBehaviour backButton;
+	public UnityInputDetectorBehaviour testButton;
+	public UnityInputDetectorBehaviour backButton;
 
 	private void Start()
 	{
@@ -16,10 +16,10 @@ public class IAPTest2 : MonoBehaviour
 		
 		// Static flag: from here on, raycasts skip colliders without a detector, and it stays set
 		// after returning to "iaptest".
-		IAPTestUnityInputDetectorBehaviour.considerOnlyColliderWithScriptAttached = true;
+		UnityInputDetectorBehaviour.considerOnlyColliderWithScriptAttached = true;
 	}
 
-	private void OnTouch(IAPTestUnityInputDetectorTouch touch)
+	private void OnTouch(UnityInputDetectorTouch touch)
 	{
 		// Ignored while IsScreenCovered reports true.
 		if(!ObbeTorIAP.IsScreenCovered())
@@ -28,7 +28,7 @@ public class IAPTest2 : MonoBehaviour
 		}
 	}
 
-	private void OnTouchBack(IAPTestUnityInputDetectorTouch touch)
+	private void OnTouchBack(UnityInputDetectorTouch touch)
 	{
 		if(!ObbeTorIAP.IsScreenCovered())
 		{

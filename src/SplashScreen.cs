@@ -38,7 +38,7 @@ public class SplashScreen : MonoBehaviour
 
     private void Start()
     {
-        splashAnimation.TryPlay(firstTime ? SplashAnimation.PlayOccasion.First : SplashAnimation.PlayOccasion.ToTitle);
+        splashAnimation.TryPlay(firstTime ? SplashAnimation.PlayOccasion.AppLaunch : SplashAnimation.PlayOccasion.BackFromGame);
         splashAnimation.OnPlayButtonClicked += OnPlayButtonClicked;
         splashAnimation.OnPannedDown += OnBackToSplash;
 

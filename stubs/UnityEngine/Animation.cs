@@ -270,6 +270,14 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         public float length = 1f;
+        /// <summary>A WAV file: the length is the sound data's size over the header's bytes a second.</summary>
+        internal static AudioClip FromWav(byte[] data)
+        {
+            AudioClip clip = new AudioClip();
+            int byteRate = data.Length >= 44 ? BitConverter.ToInt32(data, 28) : 0;
+            if (byteRate > 0) clip.length = (float)(data.Length - 44) / byteRate;
+            return clip;
+        }
     }
 
     public class AudioSource : Behaviour

@@ -185,7 +185,8 @@ namespace UnityEngine
     }
 
     /// <summary>Loads from the Resources folder that the build copies beside the program (or the
-    /// folder that <see cref="root"/> names): .txt and .bytes as TextAsset, .png as Texture2D.</summary>
+    /// folder that <see cref="root"/> names): .txt and .bytes as TextAsset, .png as Texture2D, .wav as
+    /// AudioClip.</summary>
     public static class Resources
     {
         public static string root = Path.Combine(AppContext.BaseDirectory, "Resources");
@@ -199,7 +200,8 @@ namespace UnityEngine
             {
                 if (Path.GetFileNameWithoutExtension(candidate) != file) continue;
                 string ext = Path.GetExtension(candidate).ToLowerInvariant();
-                Object loaded = ext == ".png" || ext == ".jpg" ? Texture2D.FromFile(candidate) : (Object)new TextAsset(File.ReadAllBytes(candidate));
+                Object loaded = ext == ".png" || ext == ".jpg" ? Texture2D.FromFile(candidate)
+                    : ext == ".wav" ? AudioClip.FromWav(File.ReadAllBytes(candidate)) : (Object)new TextAsset(File.ReadAllBytes(candidate));
                 loaded.name = file;
                 return loaded;
             }

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's physics: colliders as world boxes, raycasts against them
-// (nearest first) and rigidbodies that integrate forces, gravity and drag once a frame.
+// (nearest first) and rigidbodies that integrate forces, gravity and drag once a frame; a body on
+// a hinge joint swings round its anchor.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -68,6 +69,8 @@ namespace UnityEngine
             if (isKinematic) { force = Vector3.zero; return; }
             Vector3 accel = force + (useGravity ? Physics.gravity : Vector3.zero);
             force = Vector3.zero;
+            HingeJoint hinge = GetComponent<HingeJoint>();
+            if (hinge != null) { Swing(hinge, accel, dt); return; }
             velocity = (velocity + accel * dt) * Mathf.Clamp01(1f - drag * dt);
             angularVelocity *= Mathf.Clamp01(1f - angularDrag * dt);
             transform.position += velocity * dt;
@@ -76,6 +79,28 @@ namespace UnityEngine
                 transform.rotation = Quaternion.AngleAxis(angularVelocity.magnitude * dt * Mathf.Rad2Deg, angularVelocity) * transform.rotation;
             }
         }
+
+        // A body hung on a hinge swings round the anchor like a pendulum whose mass sits at the
+        // collider's centre: forces turn it, the anchor stays where it is.
+        private void Swing(HingeJoint hinge, Vector3 accel, float dt)
+        {
+            Vector3 pivot = transform.TransformPoint(hinge.anchor);
+            Vector3 axis = transform.TransformDirection(hinge.axis).normalized;
+            Collider c = GetComponent<Collider>();
+            Vector3 r = (c != null ? c.bounds.center : transform.position) - pivot;
+            r -= axis * Vector3.Dot(r, axis);
+            if (r.sqrMagnitude > 1e-8f) angularVelocity += Vector3.Cross(r, accel) / r.sqrMagnitude * dt;
+            angularVelocity = axis * Vector3.Dot(angularVelocity, axis) * Mathf.Clamp01(1f - (drag + angularDrag) * dt);
+            velocity = Vector3.Cross(angularVelocity, r);
+            transform.RotateAround(pivot, axis, Vector3.Dot(angularVelocity, axis) * dt * Mathf.Rad2Deg);
+        }
+    }
+
+    /// <summary>Holds its rigidbody at a point (local anchor) so that it can only turn round the axis.</summary>
+    public class HingeJoint : Component
+    {
+        public Vector3 anchor;
+        public Vector3 axis = Vector3.forward;
     }
 
     public static class Physics

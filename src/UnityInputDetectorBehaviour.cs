@@ -2,25 +2,15 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-public class IAPTestUnityInputDetectorTouch
-{
-	public int fingerId;
-	public Vector2 position;
-	public IAPTestUnityInputDetectorBehaviour source;
-	public Vector3 worldPosition;
-	public Camera camera;
-	public Ray ray;
-}
-
 /// <summary>
 /// Raycast-based touch and click detection. Per-object events fire on the detector that was hit.
 /// The static "Anywhere" events fire for every began, ended or processed move, hit or not.
 /// </summary>
-public class IAPTestUnityInputDetectorBehaviour : MonoBehaviour
+public class UnityInputDetectorBehaviour : MonoBehaviour
 {
-	private static IAPTestUnityInputDetectorBehaviour lastTouchedDetector = null;
+	private static UnityInputDetectorBehaviour lastTouchedDetector = null;
 	
-	public delegate void TouchHandler(IAPTestUnityInputDetectorTouch touch);
+	public delegate void TouchHandler(UnityInputDetectorTouch touch);
 	public event TouchHandler OnTouch;
 	public event TouchHandler OnTouchRelease;
 	public event TouchHandler OnTouchAndRelease;
@@ -35,7 +25,8 @@ public class IAPTestUnityInputDetectorBehaviour : MonoBehaviour
 	public static float maxRayCastDistance = 99999f;
 	public static bool considerOnlyColliderWithScriptAttached = false;
 	private static bool processed = false;
-	private static List<IAPTestUnityInputDetectorBehaviour> instances = new List<IAPTestUnityInputDetectorBehaviour>();
+	private static bool handlingInput = true;
+	private static List<UnityInputDetectorBehaviour> instances = new List<UnityInputDetectorBehaviour>();
 
 	/// <summary>
 	/// The shared instance list lets processTouchAt check whether any detector wants move events.
@@ -47,7 +38,7 @@ public class IAPTestUnityInputDetectorBehaviour : MonoBehaviour
 			exclusiveCameras = new List<Camera>();
 		}
 
-		IAPTestUnityInputDetectorBehaviour.instances.Add(this);
+		UnityInputDetectorBehaviour.instances.Add(this);
 	}
 
 	/// <summary>
@@ -64,6 +55,19 @@ public class IAPTestUnityInputDetectorBehaviour : MonoBehaviour
 		}
 	}
 	
+	/// <summary>
+	/// While off, no touch event fires, per object or anywhere.
+	/// </summary>
+	public static void ToggleInputHandling(bool on)
+	{
+		handlingInput = on;
+	}
+
+	public static bool IsHandlingInput()
+	{
+		return handlingInput;
+	}
+
 	public static void AddExclusiveCamera(Camera camera)
 	{
 		exclusiveCameras.Add(camera);
@@ -111,22 +115,22 @@ public class IAPTestUnityInputDetectorBehaviour : MonoBehaviour
 			if (Input.GetMouseButtonDown(0))
 			{
 				processMouse = true;
-				IAPTestUnityInputDetectorBehaviour.mouseDown = true;
-				IAPTestUnityInputDetectorBehaviour.lastMousePosition = Input.mousePosition;
+				UnityInputDetectorBehaviour.mouseDown = true;
+				UnityInputDetectorBehaviour.lastMousePosition = Input.mousePosition;
 				phase = TouchPhase.Began;
 			}
 			else if (Input.GetMouseButtonUp(0))
 			{
 				processMouse = true;
-				IAPTestUnityInputDetectorBehaviour.mouseDown = false;
+				UnityInputDetectorBehaviour.mouseDown = false;
 				phase = TouchPhase.Ended;
 			}
-			else if (IAPTestUnityInputDetectorBehaviour.mouseDown)
+			else if (UnityInputDetectorBehaviour.mouseDown)
 			{
 				processMouse = true;
-				if (Input.mousePosition != IAPTestUnityInputDetectorBehaviour.lastMousePosition)
+				if (Input.mousePosition != UnityInputDetectorBehaviour.lastMousePosition)
 				{
-					IAPTestUnityInputDetectorBehaviour.lastMousePosition = Input.mousePosition;
+					UnityInputDetectorBehaviour.lastMousePosition = Input.mousePosition;
 					phase = TouchPhase.Moved;
 				}
 				else
@@ -219,7 +223,7 @@ public class IAPTestUnityInputDetectorBehaviour : MonoBehaviour
 					hits.Sort(SortHits);
 					foreach (RaycastHit aHit in hits)
 					{
-						if (aHit.collider.GetComponent<IAPTestUnityInputDetectorBehaviour>() != null)
+						if (aHit.collider.GetComponent<UnityInputDetectorBehaviour>() != null)
 						{
 							info = aHit;
 							hitCamera = cam;
@@ -248,6 +252,11 @@ public class IAPTestUnityInputDetectorBehaviour : MonoBehaviour
 
 	private void processTouchAt(Vector2 position, TouchPhase phase, int index)
 	{
+		if (!handlingInput)
+		{
+			return;
+		}
+
 		// Stationary and canceled touches produce no events.
 		if (phase == TouchPhase.Stationary || phase == TouchPhase.Canceled)
 		{
@@ -279,15 +288,15 @@ public class IAPTestUnityInputDetectorBehaviour : MonoBehaviour
 		Ray ray;
 		bool didHit = RayCastCameras(position, out info, out hitCamera, out ray);
 		
-		IAPTestUnityInputDetectorBehaviour detector = null;
+		UnityInputDetectorBehaviour detector = null;
 		if (didHit)
 		{
 			Collider usedCollider = info.collider;
 			GameObject go = usedCollider.gameObject;
-			detector = go.GetComponent<IAPTestUnityInputDetectorBehaviour>();
+			detector = go.GetComponent<UnityInputDetectorBehaviour>();
 		}
 
-		IAPTestUnityInputDetectorTouch touch = new IAPTestUnityInputDetectorTouch();
+		UnityInputDetectorTouch touch = new UnityInputDetectorTouch();
 
 		if (detector == null)
 		{
@@ -387,6 +396,6 @@ public class IAPTestUnityInputDetectorBehaviour : MonoBehaviour
 	
 	private void OnDestroy()
 	{
-		IAPTestUnityInputDetectorBehaviour.instances.Remove(this);
+		UnityInputDetectorBehaviour.instances.Remove(this);
 	}
 }
