@@ -1,4 +1,7 @@
+using System;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using LorleMex;
 using NSObbeTorIAP;
 using Xunit;
 
@@ -49,5 +52,55 @@ public class PurchaseStartTests : GameTest
         Assert.True(connector.CheckColorUnlocked(PaintingColor.Yellow));
         Assert.False(connector.CheckColorUnlocked(PaintingColor.Blue));
         Assert.Equal(new[] { PaintingColor.Yellow }, unlocked);
+    }
+
+    [Fact]
+    public void ParentsLockOpensOnlyForTheRightAnswerAndCloses()
+    {
+        CsMainScreenOverlay.Initialize(IAPTestCrossPromoConnector.GetInstance());
+        List<string> outcomes = new List<string>();
+        Action onUnlock = () => outcomes.Add("unlock"), onFail = () => outcomes.Add("fail");
+        CsIAPMediator.OnParentLockUnlock += onUnlock;
+        CsIAPMediator.OnParentLockUnlockFailed += onFail;
+        try
+        {
+            foreach (string choice in new[] { "wrong", "close", "right" })
+            {
+                Assert.True(CsIAPMediator.ShowParentsLock());
+                host.Frames(1);
+                Assert.True(CsMainScreenOverlay.IsScreenCovering());
+                TapGate(choice);
+                Assert.False(CsParentsLockScreen.IsShowing());
+            }
+        }
+        finally
+        {
+            CsIAPMediator.OnParentLockUnlock -= onUnlock;
+            CsIAPMediator.OnParentLockUnlockFailed -= onFail;
+        }
+        Assert.Equal(new[] { "fail", "fail", "unlock" }, outcomes);
+        Assert.False(CsMainScreenOverlay.IsScreenCovering());
+    }
+
+    /// <summary>Taps the close button, the right answer or a wrong one, as a player reads the screen.</summary>
+    private void TapGate(string choice)
+    {
+        int right = 0;
+        foreach (string line in host.Look())
+        {
+            Match q = Regex.Match(line, @"(\d+) x (\d+) = \?");
+            if (q.Success) right = int.Parse(q.Groups[1].Value) * int.Parse(q.Groups[2].Value);
+        }
+        foreach (string line in host.Look())
+        {
+            Match b = Regex.Match(line, @"/(Answer\d|Close) at \((\d+), (\d+)\) text ""(\w+)""");
+            if (!b.Success) continue;
+            string text = b.Groups[4].Value;
+            bool pick = choice == "close" ? text == "X" : text != "X" && (text == right.ToString()) == (choice == "right");
+            if (!pick) continue;
+            host.Tap(float.Parse(b.Groups[2].Value), float.Parse(b.Groups[3].Value));
+            return;
+        }
+        Assert.Fail("no " + choice + " button on screen");
     }
 }
