@@ -8,8 +8,8 @@ using UnityEngine;
 public class SplashScreen : MonoBehaviour
 {
     /// <summary>
-    /// Static, so it survives scene reloads; after the first Start, returning to this screen plays
-    /// the to-title animation instead.
+    /// Static, so it survives scene reloads; after the first Start, returning to this screen shows
+    /// the title at once instead.
     /// </summary>
     private static bool firstTime = true;
 
