@@ -8,8 +8,8 @@ using UnityEngine;
 public class SplashScreen : MonoBehaviour
 {
     /// <summary>
-    /// Static, so it survives scene reloads; after the first Start, returning to this screen plays
-    /// the to-title animation instead.
+    /// Static, so it survives scene reloads; after the first Start, returning to this screen shows
+    /// the title at once instead.
     /// </summary>
     private static bool firstTime = true;
 
@@ -38,7 +38,7 @@ public class SplashScreen : MonoBehaviour
 
     private void Start()
     {
-        splashAnimation.TryPlay(firstTime ? SplashAnimation.PlayOccasion.First : SplashAnimation.PlayOccasion.ToTitle);
+        splashAnimation.TryPlay(firstTime ? SplashAnimation.PlayOccasion.AppLaunch : SplashAnimation.PlayOccasion.BackFromGame);
         splashAnimation.OnPlayButtonClicked += OnPlayButtonClicked;
         splashAnimation.OnPannedDown += OnBackToSplash;
 
