@@ -212,7 +212,7 @@ public class BuildingPainter : MonoBehaviour
 					if (delete)
 					{
 						// Deleting an empty cell only shakes it.
-						if (ctr.buildingID == BuildingID.None)
+						if (ctr.buildingID == BuildingType.None)
 						{
 							if (!ctr.building.IsTransitioning())
 							{

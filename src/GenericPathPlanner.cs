@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using P31Extensions;
 
 /// <summary>
 /// Picks a random adjacent cell as the next target. Subclasses must override ValidateCellFunction,

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using P31Extensions;
 
 public class MapCellHelper
 {
@@ -293,13 +292,13 @@ public class MapCellHelper
 			return true;
 		}
 
-		// For straight-only cells, buildingSubID holds the axis: None means east-west and Vertical
+		// For straight-only cells, buildingSubID holds the axis: Horizontal means east-west and Vertical
 		// means north-south. Any other value rejects the exit.
 		TrafficConnectionType tct = (TrafficConnectionType) a.buildingSubID;
 
 		if ( a.straightTrafficConnectionOnly ) {
 			if ( !crossing ) {
-				if ( tct == TrafficConnectionType.None ) {
+				if ( tct == TrafficConnectionType.Horizontal ) {
 					return ( direction == Direction.E || direction == Direction.W );
 				}
 				else if ( tct == TrafficConnectionType.Vertical ) {

@@ -385,7 +385,7 @@ public class MapView : MonoBehaviour
             HousePool.GetInstance().GetHouse(out house, cell.buildingID,cell.buildingSubID);
             house.AppearAt(cell);
             cell.building = house;
-            if (cell.buildingID == BuildingType.Tree) {
+            if (cell.buildingID == BuildingType.Trees) {
                 BuildingPoofAwayParticles.GetInstance().ShowAt(cell.position, cell.up);
             }
         }

@@ -1,9 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-public delegate void OnDetermineMapSingleUpdate(MapCell cell, BuildingData solvedData, bool initiallySolve);
-public delegate void OnDetermineMapBlockUpdate(MapCell cell, BuildingData solvedData, bool initiallySolve);
-
 public class MatchSolver
 {
     
@@ -286,6 +283,7 @@ public class MatchSolver
 
 				if(cell.processed)
 				{
+					cell = cell.e;
 					continue;
 				}
 

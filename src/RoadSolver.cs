@@ -1,10 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Receives the cell, a building type and a TrafficConnectionType cast to int as the sub ID.
-/// </summary>
-public delegate void OnDetermineMapSingleIDUpdate(MapCell cell, BuildingType solvedData, int solvedSubID);
-
 // Part of the Match related code, this class is responsible for updating the right stuff for the traffic management side of the game.
 public class RoadSolver
 {
@@ -228,7 +223,7 @@ public class RoadSolver
         {
             // A crossing reports the traffic type on the axis being queried: east for a horizontal
             // neighbour, south for a vertical one.
-            usedTrafficType = MapCellHelper.GetTrafficTypeForCrossing(cell, isHorizontalNeighbour ? MapCellHelper.Direction.East: MapCellHelper.Direction.South);
+            usedTrafficType = MapCellHelper.GetTrafficTypeForCrossing(cell, isHorizontalNeighbour ? MapCellHelper.Direction.E: MapCellHelper.Direction.S);
         }
 
         // Guard against sub crossings, if there is no need to change the subID, move on.

@@ -172,7 +172,7 @@ public class WaterSolver
         for (int x = 0; x < height; x++) {
             for (int y = 0; y < width; y++) {
 
-                if (cell.waterType == MapCell.WaterType.None && Match(cell))
+                if (cell.waterType == MapCell.WaterType.River && Match(cell))
                 {
                     Fill(cell, singleCallback);
                 }
@@ -316,7 +316,7 @@ public class WaterSolver
             }
 
             // Process sides
-            if(currentCell.e != null && currentCell.e.waterType == MapCell.WaterType.None)
+            if(currentCell.e != null && currentCell.e.waterType == MapCell.WaterType.River)
             {
                 // Process, check against false positives
                 if(ProcessNeighbours(currentCell.e))
@@ -326,7 +326,7 @@ public class WaterSolver
                 }
             }
 
-            if(currentCell.s != null && currentCell.s.waterType == MapCell.WaterType.None)
+            if(currentCell.s != null && currentCell.s.waterType == MapCell.WaterType.River)
             {
                 // Process, check against false positives
                 if(ProcessNeighbours(currentCell.s))
@@ -336,7 +336,7 @@ public class WaterSolver
                 }
             }
 
-            if(currentCell.w != null && currentCell.w.waterType == MapCell.WaterType.None)
+            if(currentCell.w != null && currentCell.w.waterType == MapCell.WaterType.River)
             {
                 // Process, check against false positives
                 if(ProcessNeighbours(currentCell.w))
@@ -346,7 +346,7 @@ public class WaterSolver
                 }            
             }
 
-            if(currentCell.n != null && currentCell.n.waterType == MapCell.WaterType.None)
+            if(currentCell.n != null && currentCell.n.waterType == MapCell.WaterType.River)
             {
                 // Process, check against false positives
                 if(ProcessNeighbours(currentCell.n))
