@@ -62,6 +62,8 @@ namespace LorleMex
 			lockCamera.orthographicSize = 5f;
 			lockCamera.depth = 100f;
 			lockCamera.cullingMask = 1 << Layer;
+			// Behind the buttons and over the whole view, so no tap reaches the scene below.
+			CreateChild("Background", new Vector3(0f, 0f, 1f)).AddComponent<BoxCollider>().size = new Vector3(40f, 40f, 0.1f);
 
 			int a = Random.Range(3, 10);
 			int b = Random.Range(3, 10);

@@ -24,11 +24,14 @@ namespace NSObbeTorIAP {
 		bool on = true;
 
 		void Start() {
-			origScale = transform.localScale;
-			origScaleSet = true;
+			if (!origScaleSet) {
+				origScale = transform.localScale;
+				origScaleSet = true;
+			}
 			OnUIStateChange(IAPUI.GetStateStatic());
 			IAPUI.OnStateChangeStatic += OnUIStateChange;
 			detector = GetComponent<IAPUnityInputDetectorBehaviour>();
+			detector.OnTouch -= OnDetectorTouch;
 			detector.OnTouch += OnDetectorTouch;
 		}
 
@@ -45,6 +48,7 @@ namespace NSObbeTorIAP {
 			}
 			if (!origScaleSet) {
 				origScale = transform.localScale;
+				origScaleSet = true;
 			}
 			transform.localScale = on ? origScale : Vector3.zero;
 		}

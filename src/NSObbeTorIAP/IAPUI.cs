@@ -33,10 +33,22 @@ namespace NSObbeTorIAP {
 		[SerializeField]
 		private IAPDialogButton button;
 
+		/// <summary>
+		/// Where the closed dialog waits, from its open place: off the screen.
+		/// </summary>
+		[SerializeField]
+		private Vector3 hiddenOffset = new Vector3(0f, -12f, 0f);
+
+		[SerializeField]
+		private float animationTime = 0.5f;
+
+		private Vector3 openPosition;
+
 		void Awake() {
 			instance = this;
+			openPosition = dialog.transform.localPosition;
 			button.OnTouch += OnButtonTouch;
-			Show(state);
+			Show(state, false);
 		}
 
 		void OnDestroy() {
@@ -79,7 +91,7 @@ namespace NSObbeTorIAP {
 			}
 
 			if (instance != null) {
-				instance.Show(newState);
+				instance.Show(newState, animate);
 			}
 			if (OnStateChangeStatic != null) {
 				OnStateChangeStatic(newState);
@@ -99,10 +111,25 @@ namespace NSObbeTorIAP {
 		}
 
 		/// <summary>
-		/// The dialog is active only while open; the button shows in every state but Hidden.
+		/// The dialog stays active and moves on screen while open and off it otherwise, sliding when
+		/// animated; the button shows in every state but Hidden.
 		/// </summary>
-		void Show(State newState) {
-			dialog.gameObject.SetActive(newState == State.Open || newState == State.OpenFullscreen);
+		void Show(State newState, bool animate) {
+			Vector3 position = openPosition;
+			if (newState != State.Open && newState != State.OpenFullscreen) {
+				position += hiddenOffset;
+			}
+			IAPiTween.Stop(dialog.gameObject);
+			if (animate) {
+				IAPiTweenParams prms = new IAPiTweenParams();
+				prms.time = animationTime;
+				prms.easeType = IAPiTween.EaseType.easeOutExpo;
+				prms.position = position;
+				prms.isLocal = true;
+				IAPiTween.MoveTo(dialog.gameObject, prms.ToHash());
+			} else {
+				dialog.transform.localPosition = position;
+			}
 			button.Toggle(newState != State.Hidden);
 		}
 	}
