@@ -17,6 +17,8 @@ public class PurchaseStartTests : GameTest
         ResetStatic(typeof(IAPInventory), "instance");
         ResetStatic(typeof(GoogleIAB), "account", new List<string>());
         ResetStatic(typeof(GoogleIAB), "approvedPayments", new List<string>());
+        ResetStatic(typeof(IAPUI), "state", IAPUI.State.Hidden);
+        ResetStatic(typeof(IAPDialog), "id2Texture");
     }
 
     [Fact]
@@ -80,6 +82,27 @@ public class PurchaseStartTests : GameTest
         }
         Assert.Equal(new[] { "fail", "fail", "unlock" }, outcomes);
         Assert.False(CsMainScreenOverlay.IsScreenCovering());
+    }
+
+    [Fact]
+    public void ShopDialogCoversTheSceneUntilItsButtonClosesIt()
+    {
+        host.Start("iaptest");
+        host.Wait(0.5f);
+        Assert.Equal(IAPUI.State.Button, IAPUI.GetStateStatic());
+        Assert.False(CsMainScreenOverlay.IsScreenCovering());
+
+        host.Tap(282, 115);
+        host.Wait(1);
+        Assert.Equal(IAPUI.State.Open, IAPUI.GetStateStatic());
+        Assert.True(CsMainScreenOverlay.IsScreenCovering());
+        Assert.Contains(host.Look(), l => l.Contains("IAPDialog/BuyButton"));
+
+        host.Tap(934, 691);
+        host.Wait(1);
+        Assert.Equal(IAPUI.State.Button, IAPUI.GetStateStatic());
+        Assert.False(CsMainScreenOverlay.IsScreenCovering());
+        Assert.DoesNotContain(host.Look(), l => l.Contains("IAPDialog/"));
     }
 
     /// <summary>Taps the close button, the right answer or a wrong one, as a player reads the screen.</summary>
