@@ -11,11 +11,11 @@ public class MapData : MonoBehaviour
     /// <summary>
     /// Columns round the cylinder, as MapView's comments count them.
     /// </summary>
-    public const int Width = 36;
+    private const int Width = 36;
     /// <summary>
     /// Rows along the cylinder: room for a 5x5 sea with a beach row on either side.
     /// </summary>
-    public const int Height = 8;
+    private const int Height = 8;
 
     private const string BuiltBeforeKey = "BuiltBefore";
 
