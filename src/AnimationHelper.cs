@@ -13,4 +13,12 @@ public static class AnimationHelper
 		animation.Sample();
 		state.enabled = false;
 	}
+
+	/// <summary>
+	/// Sets the default clip's play speed: 0 holds it where it is, 1 plays on.
+	/// </summary>
+	public static void SetPlaySpeed(Animation animation, float speed)
+	{
+		animation[animation.clip.name].speed = speed;
+	}
 }

@@ -9,6 +9,8 @@ public class CityBuilderGame : MonoBehaviour
 
     private bool initialized;
 
+    public event System.Action OnInitialize;
+
     private void Awake()
     {
         instance = this;

@@ -20,7 +20,7 @@ public class CombinationCard : MonoBehaviour
 
 	bool started = false;
 
-	PagedSwipeContainerItem item = null;
+	NSObbeTorIAP.IAPPagedSwipeContainerItem item = null;
 
 	bool selected = false;
 
@@ -32,7 +32,7 @@ public class CombinationCard : MonoBehaviour
 
 	void Start()
 	{
-		item = GetComponent<PagedSwipeContainerItem>();
+		item = GetComponent<NSObbeTorIAP.IAPPagedSwipeContainerItem>();
 		
 		mapData = MapData.GetInstance();
 
@@ -64,7 +64,7 @@ public class CombinationCard : MonoBehaviour
 		}
 	}
 
-	void OnClick(PagedSwipeContainerItem item)
+	void OnClick(NSObbeTorIAP.IAPPagedSwipeContainerItem item)
 	{
 		selected = true;
 		UpdateSelectionGraphics();

@@ -15,8 +15,8 @@ public class CombinationPanelRing : MonoBehaviour {
 		started = true;
 
 		// This applies whichever state Hangup or Release recorded before Start.
-		if (hungup) Release();
-		else Hangup();
+		if (hungup) Hangup();
+		else Release();
 	}
 
 	private void OnTouch(UnityInputDetectorTouch touch) {

@@ -4,7 +4,7 @@ using UnityEngine;
 public class CombinationSwipeContainer : MonoBehaviour {
 	
 	[SerializeField]
-	private PagedSwipeContainer swipeContainer;
+	private NSObbeTorIAP.IAPPagedSwipeContainer swipeContainer;
 
 	[SerializeField]
 	private GameObject contentContainer;
@@ -161,7 +161,7 @@ public class CombinationSwipeContainer : MonoBehaviour {
 			return aUnlocked ? -1 : 1;
 		}
 
-		return ((int)a.buildingData.buildingID > (int)b.buildingData.buildingID) ? -1 : 1;
+		return ((int)b.buildingData.buildingID).CompareTo((int)a.buildingData.buildingID);
 	}
 
 	private bool aUnlocked;

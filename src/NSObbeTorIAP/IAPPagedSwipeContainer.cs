@@ -770,6 +770,32 @@ namespace NSObbeTorIAP
 			}
 		}
 		
+		/// <summary>
+		/// Jumps the content, without a tween, to a fraction of its scroll range: 0 lines its top
+		/// (vertical) or left edge up with this collider's, 1 its opposite edge. The current page
+		/// follows.
+		/// </summary>
+		public void SetToPercentage(float percentage) {
+			if(container == null) {
+				return;
+			}
+			
+			IAPiTween.Stop(container.gameObject);
+			
+			Bounds bounds = collider.bounds;
+			Bounds cBounds = container.collider.bounds;
+			Vector3 delta;
+			if(isVertical) {
+				delta = new Vector3(0, Mathf.Lerp(bounds.max.y - cBounds.max.y, bounds.min.y - cBounds.min.y, percentage), 0);
+			} else {
+				delta = new Vector3(Mathf.Lerp(bounds.min.x - cBounds.min.x, bounds.max.x - cBounds.max.x, percentage), 0, 0);
+			}
+			container.transform.position += delta;
+			
+			SetCurrentPage();
+			state = State.InActive;
+		}
+		
 		void OnRollOutComplete() {
 			state = State.InActive;
 			
