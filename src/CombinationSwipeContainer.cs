@@ -27,9 +27,9 @@ public class CombinationSwipeContainer : MonoBehaviour {
 	
 	private void Awake () {
 		wideEquivalents = new Dictionary<BuildingType, BuildingType>();
-	}
 
-	private void Start () {
+		// Fetched here, not in Start: CombinationPanel.Start calls Initialize at once when the game
+		// is already initialized, which can come before this Start.
 		mapData = MapData.GetInstance();
 		solver = MatchSolver.GetInstance();
 

@@ -40,7 +40,10 @@ public class tk2dSprite : MonoBehaviour, ILookContent
 		get
 		{
 			bool known = collection != null && _spriteId >= 0 && _spriteId < collection.spriteNames.Length;
-			return "sprite " + (known ? collection.spriteNames[_spriteId] : "#" + _spriteId);
+			// A material other than the collection's own (a dimmed copy, say) is named too.
+			Material m = renderer != null ? renderer.sharedMaterial : null;
+			bool own = m == null || collection == null || collection.materials.Length == 0 || m == collection.materials[0];
+			return "sprite " + (known ? collection.spriteNames[_spriteId] : "#" + _spriteId) + (own ? "" : " (" + m.name + ")");
 		}
 	}
 }
