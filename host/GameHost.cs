@@ -41,7 +41,12 @@ public class GameHost
 
     public void Frames(int count)
     {
-        for (int i = 0; i < count && !Engine.quitRequested; i++) Engine.Frame();
+        for (int i = 0; i < count && !Engine.quitRequested; i++)
+        {
+            Engine.Frame();
+            // While a web request is open, frames keep real time, as a player's would.
+            if (WWW.AnyPending) System.Threading.Thread.Sleep((int)(Time.FrameStep * 1000));
+        }
     }
 
     public void Wait(float seconds) { Frames(Mathf.Max(1, Mathf.RoundToInt(seconds / Time.FrameStep))); }

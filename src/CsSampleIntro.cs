@@ -1,5 +1,7 @@
 using UnityEngine;
 
+using LorleMex;
+
 public class CsSampleIntro : MonoBehaviour
 {
     /// <summary>
@@ -12,9 +14,9 @@ public class CsSampleIntro : MonoBehaviour
     static CsSampleConnector connector;
     
     [SerializeField]
-    private CsSampleUnityInputDetectorBehaviour showButton;
+    private CsUnityInputDetectorBehaviour showButton;
     [SerializeField]
-    private CsSampleUnityInputDetectorBehaviour hideButton;
+    private CsUnityInputDetectorBehaviour hideButton;
 
     void Awake()
     {
@@ -47,12 +49,12 @@ public class CsSampleIntro : MonoBehaviour
         hideButton.OnTouch += OnHideOverlayButtonTouched;
     }
     
-    void OnShowOverlayButtonTouched(CsSampleUnityInputDetectorTouch touch)
+    void OnShowOverlayButtonTouched(CsUnityInputDetectorTouch touch)
     {
         CsMainScreenOverlay.AnimateInOverlay();
     }
     
-    void OnHideOverlayButtonTouched(CsSampleUnityInputDetectorTouch touch)
+    void OnHideOverlayButtonTouched(CsUnityInputDetectorTouch touch)
     {
         CsMainScreenOverlay.AnimateOutOverlay();
     }

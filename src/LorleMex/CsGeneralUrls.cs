@@ -8,6 +8,7 @@ namespace LorleMex
 		private static string facebookUrl = "http://facebook.studio.example";
 		private static string reviewUrl = "http://rdr.promogames.example/review";
 		private static string subscribeUrl = "http://rdr.promogames.example/subscribe";
+		private static string promotionXmlUrl = "http://rdr.promogames.example/promotion?gid=";
 
         public CsGeneralUrls()
 		{
@@ -26,6 +27,14 @@ namespace LorleMex
 		public static string SubscribeUrl
 		{
 			get { return subscribeUrl; }
+		}
+
+		/// <summary>
+		/// The game id is appended as the parameter's value.
+		/// </summary>
+		public static string PromotionXmlUrl
+		{
+			get { return promotionXmlUrl; }
 		}
 	}
 }

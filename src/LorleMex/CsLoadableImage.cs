@@ -56,6 +56,7 @@ namespace LorleMex
 			// The 1x1 size is only a placeholder, because LoadImage resizes the texture to the
 			// decoded image.
 			Texture2D imageTexture = new Texture2D(1, 1, TextureFormat.ARGB32, false);
+			imageTexture.filterMode = textureFilterMode;
 			imageTexture.LoadImage(imageFileBytes);
 						
 			SetImageTexture(imageTexture);		

@@ -4,6 +4,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Http;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace UnityEngine
@@ -13,6 +14,10 @@ namespace UnityEngine
         private static readonly HttpClient client = new HttpClient();
         private readonly Task<byte[]> request;
         private bool disposed;
+        private static int pending;
+
+        /// <summary>For the host: whether a web request is still open (frames then keep real time).</summary>
+        public static bool AnyPending { get { return pending > 0; } }
 
         public string url { get; private set; }
 
@@ -27,6 +32,8 @@ namespace UnityEngine
             else
             {
                 request = client.GetByteArrayAsync(url);
+                Interlocked.Increment(ref pending);
+                request.ContinueWith(t => Interlocked.Decrement(ref pending));
             }
         }
 

@@ -60,11 +60,14 @@ namespace LorleMex.PromoPage
         {
             CsLogger.Log("CrossPromotion -> Opening url for the trailer (url: " + url + ").");
             Application.OpenURL(url);
+
+            Dictionary<string, string> logParameters = new Dictionary<string, string>();
+            logParameters.Add(CsTrackingParams.GameID.ToString(), gameId);
+            CsTracking.LogEvent(CsTrackingEvents.CrossPromoEnterTrailer.ToString(), logParameters);
         }
 
 		/// <summary>
-		/// Only the click before the gate is tracked here; OnOpen logs the URL but sends no
-		/// tracking event.
+		/// The click before the gate is tracked here; OnOpen tracks the open after it.
 		/// </summary>
 		public void OnTryingToOpen()
 		{
