@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using LorleMex;
+using NSObbeTorIAP;
+using Xunit;
+
+public class PurchaseStartTests : GameTest
+{
+    public PurchaseStartTests()
+    {
+        ResetStatic(typeof(PlatformChecker), "platformData");
+        ResetStatic(typeof(ObbeTorIAP), "needsInitializing", true);
+        ResetStatic(typeof(ObbeTorIAP), "initRetries", 3);
+        ResetStatic(typeof(IAPPlatformHandler), "createdInstance", false);
+        ResetStatic(typeof(IAPPlatformHandler), "instance");
+        ResetStatic(typeof(IAPInventory), "instance");
+        ResetStatic(typeof(GoogleIAB), "account", new List<string>());
+        ResetStatic(typeof(GoogleIAB), "approvedPayments", new List<string>());
+    }
+
+    [Fact]
+    public void StoreBuildStartsGoogleBillingAndOnlyAPaidPurchaseUnlocksAColour()
+    {
+        IAPCityConnector connector = IAPCityConnector.GetInstance();
+        ObbeTorIAP.Initialize(connector);
+        host.Frames(3);
+
+        AIAPPlatformHandler handler = IAPPlatformHandler.GetIAPPlatformHandler();
+        Assert.IsType<DRAVINORGoogle>(handler);
+        Assert.True(handler.IsInitialized());
+        Assert.True(connector.CheckColorIsIAP(PaintingColor.Yellow));
+        Assert.False(connector.CheckColorUnlocked(PaintingColor.Yellow));
+
+        // The store answers unpaid.
+        List<IAPPurchaseResult> results = new List<IAPPurchaseResult>();
+        handler.onPurchaseResult += (result, id) => results.Add(result);
+        handler.PurchaseItem("element_yellow");
+        host.Frames(2);
+        Assert.Equal(IAPPurchaseResult.Failed, results[0]);
+        Assert.False(connector.CheckColorUnlocked(PaintingColor.Yellow));
+
+        List<PaintingColor> unlocked = new List<PaintingColor>();
+        System.Action<PaintingColor> onUnlocked = color => unlocked.Add(color);
+        connector.OnColorUnlocked += onUnlocked;
+        GoogleIAB.TestApprovePayment("element_yellow");
+        handler.PurchaseItem("element_yellow");
+        host.Frames(2);
+        connector.OnColorUnlocked -= onUnlocked;
+
+        Assert.Equal(IAPPurchaseResult.Succesful, results[1]);
+        Assert.True(connector.CheckColorUnlocked(PaintingColor.Yellow));
+        Assert.False(connector.CheckColorUnlocked(PaintingColor.Blue));
+        Assert.Equal(new[] { PaintingColor.Yellow }, unlocked);
+    }
+
+    [Fact]
+    public void ParentsLockOpensOnlyForTheRightAnswerAndCloses()
+    {
+        CsMainScreenOverlay.Initialize(IAPTestCrossPromoConnector.GetInstance());
+        List<string> outcomes = new List<string>();
+        Action onUnlock = () => outcomes.Add("unlock"), onFail = () => outcomes.Add("fail");
+        CsIAPMediator.OnParentLockUnlock += onUnlock;
+        CsIAPMediator.OnParentLockUnlockFailed += onFail;
+        try
+        {
+            foreach (string choice in new[] { "wrong", "close", "right" })
+            {
+                Assert.True(CsIAPMediator.ShowParentsLock());
+                host.Frames(1);
+                Assert.True(CsMainScreenOverlay.IsScreenCovering());
+                TapGate(choice);
+                Assert.False(CsParentsLockScreen.IsShowing());
+            }
+        }
+        finally
+        {
+            CsIAPMediator.OnParentLockUnlock -= onUnlock;
+            CsIAPMediator.OnParentLockUnlockFailed -= onFail;
+        }
+        Assert.Equal(new[] { "fail", "fail", "unlock" }, outcomes);
+        Assert.False(CsMainScreenOverlay.IsScreenCovering());
+    }
+
+    /// <summary>Taps the close button, the right answer or a wrong one, as a player reads the screen.</summary>
+    private void TapGate(string choice)
+    {
+        int right = 0;
+        foreach (string line in host.Look())
+        {
+            Match q = Regex.Match(line, @"(\d+) x (\d+) = \?");
+            if (q.Success) right = int.Parse(q.Groups[1].Value) * int.Parse(q.Groups[2].Value);
+        }
+        foreach (string line in host.Look())
+        {
+            Match b = Regex.Match(line, @"/(Answer\d|Close) at \((\d+), (\d+)\) text ""(\w+)""");
+            if (!b.Success) continue;
+            string text = b.Groups[4].Value;
+            bool pick = choice == "close" ? text == "X" : text != "X" && (text == right.ToString()) == (choice == "right");
+            if (!pick) continue;
+            host.Tap(float.Parse(b.Groups[2].Value), float.Parse(b.Groups[3].Value));
+            return;
+        }
+        Assert.Fail("no " + choice + " button on screen");
+    }
+}
