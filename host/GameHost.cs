@@ -114,7 +114,12 @@ public class GameHost
         TextMesh text = r.GetComponent<TextMesh>();
         if (text != null) return "text \"" + text.text + "\"";
         Material m = r.sharedMaterial;
-        if (m != null && m.mainTexture != null) return "texture " + m.mainTexture.name;
+        if (m != null && m.mainTexture != null)
+        {
+            // A picture loaded at run time has no name: its size tells it.
+            Texture t = m.mainTexture;
+            return "texture " + (t.name != "" ? t.name : "(loaded " + t.width + "x" + t.height + ")");
+        }
         return m != null ? "material " + m.name : "";
     }
 

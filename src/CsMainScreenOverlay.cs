@@ -1,4 +1,5 @@
 using LorleMex;
+using LorleMex.Data;
 
 /// <summary>
 /// The cross-promotion overlay of the main screen: connector, tracking session, overlay show and
@@ -18,7 +19,8 @@ public static class CsMainScreenOverlay
         connector = _connector;
         CsTracking.StartSession(GetTrackingKey());
 
-        // The promo splash entry and the promo data fetch start here (cross-promotion issue).
+        CsDataXmlDownloader.DownloadOnce(connector.GetGameId());
+        CsMainScreenSplash.Create();
     }
 
     public static ICsConnector GetConnector()

@@ -15,9 +15,11 @@ namespace UnityEngine
         private readonly Task<byte[]> request;
         private bool disposed;
         private static int pending;
+        private static long lastDone = long.MinValue / 2;
 
-        /// <summary>For the host: whether a web request is still open (frames then keep real time).</summary>
-        public static bool AnyPending { get { return pending > 0; } }
+        /// <summary>For the host: whether a web request is open or ended less than half a second
+        /// ago (frames then keep real time, so work that follows an answer has time to run).</summary>
+        public static bool AnyPending { get { return pending > 0 || Environment.TickCount64 - Interlocked.Read(ref lastDone) < 500; } }
 
         public string url { get; private set; }
 
@@ -33,7 +35,7 @@ namespace UnityEngine
             {
                 request = client.GetByteArrayAsync(url);
                 Interlocked.Increment(ref pending);
-                request.ContinueWith(t => Interlocked.Decrement(ref pending));
+                request.ContinueWith(t => { Interlocked.Exchange(ref lastDone, Environment.TickCount64); Interlocked.Decrement(ref pending); });
             }
         }
 
