@@ -41,7 +41,12 @@ public class GameHost
 
     public void Frames(int count)
     {
-        for (int i = 0; i < count && !Engine.quitRequested; i++) Engine.Frame();
+        for (int i = 0; i < count && !Engine.quitRequested; i++)
+        {
+            Engine.Frame();
+            // While a web request is open, frames keep real time, as a player's would.
+            if (WWW.AnyPending) System.Threading.Thread.Sleep((int)(Time.FrameStep * 1000));
+        }
     }
 
     public void Wait(float seconds) { Frames(Mathf.Max(1, Mathf.RoundToInt(seconds / Time.FrameStep))); }
@@ -109,7 +114,12 @@ public class GameHost
         TextMesh text = r.GetComponent<TextMesh>();
         if (text != null) return "text \"" + text.text + "\"";
         Material m = r.sharedMaterial;
-        if (m != null && m.mainTexture != null) return "texture " + m.mainTexture.name;
+        if (m != null && m.mainTexture != null)
+        {
+            // A picture loaded at run time has no name: its size tells it.
+            Texture t = m.mainTexture;
+            return "texture " + (t.name != "" ? t.name : "(loaded " + t.width + "x" + t.height + ")");
+        }
         return m != null ? "material " + m.name : "";
     }
 

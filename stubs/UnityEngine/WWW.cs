@@ -4,6 +4,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Http;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace UnityEngine
@@ -13,6 +14,12 @@ namespace UnityEngine
         private static readonly HttpClient client = new HttpClient();
         private readonly Task<byte[]> request;
         private bool disposed;
+        private static int pending;
+        private static long lastDone = long.MinValue / 2;
+
+        /// <summary>For the host: whether a web request is open or ended less than half a second
+        /// ago (frames then keep real time, so work that follows an answer has time to run).</summary>
+        public static bool AnyPending { get { return pending > 0 || Environment.TickCount64 - Interlocked.Read(ref lastDone) < 500; } }
 
         public string url { get; private set; }
 
@@ -27,6 +34,8 @@ namespace UnityEngine
             else
             {
                 request = client.GetByteArrayAsync(url);
+                Interlocked.Increment(ref pending);
+                request.ContinueWith(t => { Interlocked.Exchange(ref lastDone, Environment.TickCount64); Interlocked.Decrement(ref pending); });
             }
         }
 
