@@ -14,5 +14,6 @@ public class FrameStatisticsLogger : MonoBehaviour
 	
 	void Update()
 	{
+		frameStats.Update();
 	}
 }

@@ -1,9 +1,10 @@
+using NSObbeTorIAP;
 using UnityEngine;
 
 public class PagedSwipeContainerItemExample : MonoBehaviour
 {
   private Drag drag;
-  private PagedSwipeContainerItem item;
+  private IAPPagedSwipeContainerItem item;
 
   // Use this for initialization
   void Start()
@@ -11,14 +12,14 @@ public class PagedSwipeContainerItemExample : MonoBehaviour
     // Static setting, so it changes input detection for every detector, not just this item.
     UnityInputDetectorBehaviour.considerOnlyColliderWithScriptAttached = true;
     drag = GetComponent<Drag>();
-    item = GetComponent<PagedSwipeContainerItem>();
+    item = GetComponent<IAPPagedSwipeContainerItem>();
     drag.OnDragStart += OnDragStart;
     drag.OnDragEnd += OnDragEnd;
     drag.OnDrag += OnDrag;
     item.OnClick += OnClick;
   }
 
-  void OnClick(PagedSwipeContainerItem item)
+  void OnClick(IAPPagedSwipeContainerItem item)
   {
     // Drops the item at a fixed world point and hands it to physics.
     transform.position = new Vector3(0.11f, -6.66f, 13.6f);
@@ -57,7 +58,7 @@ public class PagedSwipeContainerItemExample : MonoBehaviour
     {
       rigidbody.isKinematic = true;
       // Released away from a target, the item goes back to its container over one second.
-      GetComponent<PagedSwipeContainerItem>().PutBack(1f);
+      GetComponent<IAPPagedSwipeContainerItem>().PutBack(1f);
     }
   }
 

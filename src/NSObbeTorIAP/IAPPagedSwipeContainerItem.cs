@@ -108,6 +108,20 @@ namespace NSObbeTorIAP
 			releasedOnMeThisFrame = false;
 		}
 		
+		/// <summary>
+		/// Returns the item to its original parent and tweens it to its original local position.
+		/// </summary>
+		public void PutBack(float seconds) {
+			transform.parent = origParent;
+			
+			IAPiTweenParams prms = new IAPiTweenParams();
+			prms.time = seconds;
+			prms.position = origPosition;
+			prms.isLocal = true;
+			IAPiTween.Stop(gameObject);
+			IAPiTween.MoveTo(gameObject, prms.ToHash());
+		}
+		
 		public IAPPagedSwipeContainer GetContainer() {
 			return container;
 		}

@@ -9,6 +9,14 @@ public class tk2dSpriteCollectionData : MonoBehaviour
 	public Material[] materials;
 	/// <summary>The sprites of the collection; a sprite id is an index here.</summary>
 	public string[] spriteNames;
+
+	/// <summary>The collection's texture loads as it wakes, through the scene's texture loader if
+	/// there is one (neither kept across scenes nor readable).</summary>
+	protected void Awake()
+	{
+		tk2dTextureLoader loader = FindObjectOfType<tk2dTextureLoader>();
+		if (loader != null) loader.AddLoad(this, false, false);
+	}
 }
 
 public class tk2dSprite : MonoBehaviour, ILookContent
