@@ -3,7 +3,7 @@ using UnityEngine;
 public static class Vector3Helper
 {
 	/// <summary>
-	/// A copy of the vector with x replaced.
+	/// A copy of v with x replaced.
 	/// </summary>
 	public static Vector3 ModifyX(this Vector3 v, float x)
 	{
@@ -12,7 +12,7 @@ public static class Vector3Helper
 	}
 
 	/// <summary>
-	/// A copy of the vector with y replaced.
+	/// A copy of v with y replaced.
 	/// </summary>
 	public static Vector3 ModifyY(this Vector3 v, float y)
 	{
