@@ -9,12 +9,13 @@ using UnityEngine;
 public static partial class Scenes
 {
     /// <summary>The layer of the book's scrolling content, which only the view's camera draws.</summary>
-    private const int ContentLayer = 8;
+    private const int BookContentLayer = 9;
 
     [ScenePart("game")]
     private static void RecipeBook()
     {
-        Transform hud = Camera.main.transform;
+        Transform hud = GameObject.Find("HUD").transform;
+        Camera hudCamera = GameObject.Find("HudCamera").GetComponent<Camera>();
         Material icons = new Material(Shader.Find("Unlit/Transparent")) { name = "buildingicons" };
         Material dimmed = new Material(Shader.Find("Unlit/Transparent")) { name = "buildingicons_dimmed" };
         tk2dSpriteCollectionData buildings = Collection("buildingicons", icons, Enum.GetNames(typeof(BuildingType)));
@@ -22,8 +23,8 @@ public static partial class Scenes
         foreach (string color in Enum.GetNames(typeof(PaintingColor))) elements.Add("color_" + color.ToLower());
         tk2dSpriteCollectionData ui = Collection("combination", new Material(Shader.Find("Unlit/Transparent")) { name = "combination" }, elements.ToArray());
 
-        // The ring hangs from the top right edge of the screen.
-        GameObject ring = Child("CombinationPanelRing", null, hud.TransformPoint(new Vector3(5.9f, 5f, 9f)));
+        // The ring hangs from the top edge of the screen, between the palette and the delete button.
+        GameObject ring = Child("CombinationPanelRing", hud, new Vector3(3.3f, 5f, 0f));
         ring.AddComponent<BoxCollider>().center = new Vector3(0f, -1f, 0f);
         ring.GetComponent<BoxCollider>().size = new Vector3(1.2f, 1.6f, 0.2f);
         ring.AddComponent<Rigidbody>().angularDrag = 1.5f;
@@ -34,10 +35,10 @@ public static partial class Scenes
 
         // The panel's one clip: slide in from the right, hold (the event freezes it there), slide
         // out again.
-        GameObject panel = Child("CombinationPanel", hud, new Vector3(14f, 0f, 7f));
+        GameObject panel = Child("CombinationPanel", hud, new Vector3(14f, 0f, -1f));
         Transform p = panel.transform;
         Animated(panel, Clip("combinationpanel", 2.25f, WrapMode.Once,
-            (go, t) => p.localPosition = new Vector3(t < 1f ? 14f * (1f - Mathf.SmoothStep(0f, 1f, t)) : t < 1.25f ? 0f : 14f * Mathf.SmoothStep(0f, 1f, t - 1.25f), 0f, 7f),
+            (go, t) => p.localPosition = new Vector3(t < 1f ? 14f * (1f - Mathf.SmoothStep(0f, 1f, t)) : t < 1.25f ? 0f : 14f * Mathf.SmoothStep(0f, 1f, t - 1.25f), 0f, -1f),
             Event(1f, "OnAnimationComplete"), Event(2.25f, "OnAnimationComplete")));
         Sprite("Background", p, new Vector3(0f, 0f, 1f), new Vector3(13.4f, 10f, 1f), ui, "panel");
 
@@ -62,16 +63,15 @@ public static partial class Scenes
         GameObject content = Child("contentcontainer", swipe.transform, Vector3.zero);
         content.AddComponent<BoxCollider>().size = new Vector3(6f, 8f, 0.1f);
         GameObject page = Child("Page", content.transform, Vector3.zero);
-        Camera hudCamera = hud.GetComponent<Camera>();
-        Camera view = Child("CombinationViewCamera", hud, new Vector3(-2f, 0f, 0f)).AddComponent<Camera>();
+        Camera view = Child("CombinationViewCamera", hud, new Vector3(-2f, 0f, -10f)).AddComponent<Camera>();
         view.orthographic = true;
         view.orthographicSize = 3f;
         view.depth = hudCamera.depth + 1f;
-        view.cullingMask = 1 << ContentLayer;
-        Vector3 low = hudCamera.WorldToScreenPoint(view.transform.TransformPoint(new Vector3(-3f, -3f, 7f)));
-        Vector3 high = hudCamera.WorldToScreenPoint(view.transform.TransformPoint(new Vector3(3f, 3f, 7f)));
+        view.cullingMask = 1 << BookContentLayer;
+        Vector3 low = hudCamera.WorldToScreenPoint(hud.TransformPoint(new Vector3(-5f, -3f, 0f)));
+        Vector3 high = hudCamera.WorldToScreenPoint(hud.TransformPoint(new Vector3(1f, 3f, 0f)));
         view.rect = new Rect(low.x / Screen.width, low.y / Screen.height, (high.x - low.x) / Screen.width, (high.y - low.y) / Screen.height);
-        foreach (Camera other in Camera.allCameras) if (other != view) other.cullingMask &= ~(1 << ContentLayer);
+        foreach (Camera other in Camera.allCameras) if (other != view) other.cullingMask &= ~(1 << BookContentLayer);
 
         GameObject card = Child("Card", page.transform, new Vector3(0f, 0f, -0.1f));
         card.AddComponent<BoxCollider>().size = new Vector3(1.9f, 1.9f, 0.2f);
@@ -92,8 +92,6 @@ public static partial class Scenes
             .Set("cards", new List<CombinationCard>());
         CombinationSwipeContainer container = swipe.AddComponent<CombinationSwipeContainer>()
             .Set("swipeContainer", paged).Set("contentContainer", content).Set("firstPage", firstPage);
-
-        foreach (Transform t in content.GetComponentsInChildren<Transform>()) t.gameObject.layer = ContentLayer;
 
         // The readout: a column of grid, plus, colour, plus, colour and result, kept centred.
         GameObject readout = Child("CombinationReadout", p, new Vector3(4.2f, 0f, 0f));
@@ -120,6 +118,11 @@ public static partial class Scenes
         align.AddComponent<CombinationReadoutAlign>().Set("lastAlign", resultAlign);
         CombinationReadout combinationReadout = readout.AddComponent<CombinationReadout>().Set("grid", gridObject.GetComponent<CombinationColorGrid>())
             .Set("colorBSprite", colorB).Set("colorCSprite", colorC).Set("plusSprite", plus).Set("extraPlusSprite", extraPlus).Set("resultSprite", resultSprite);
+
+        // On the HUD's layer, but for the content that the view's camera draws.
+        foreach (Transform t in ring.GetComponentsInChildren<Transform>()) t.gameObject.layer = hud.gameObject.layer;
+        foreach (Transform t in panel.GetComponentsInChildren<Transform>()) t.gameObject.layer = hud.gameObject.layer;
+        foreach (Transform t in content.GetComponentsInChildren<Transform>()) t.gameObject.layer = BookContentLayer;
 
         panel.AddComponent<CombinationPanel>().Set("readout", combinationReadout).Set("backButton", back.AddComponent<CombinationBackButton>())
             .Set("ring", ring.AddComponent<CombinationPanelRing>()).Set("container", container);

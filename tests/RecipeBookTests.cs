@@ -17,7 +17,7 @@ public class RecipeBookTests : GameTest
         foreach (BuildingType type in built) PlayerPrefs.SetInt("BuiltBefore" + (int)type, 1);
         host.Start("game");
         host.Wait(2);
-        Vector3 ring = Camera.main.WorldToScreenPoint(GameObject.Find("CombinationPanelRing").collider.bounds.center);
+        Vector3 ring = GameObject.Find("HudCamera").GetComponent<Camera>().WorldToScreenPoint(GameObject.Find("CombinationPanelRing").collider.bounds.center);
         host.Tap(ring.x, ring.y);
         host.Wait(3);
         return host.Look();
