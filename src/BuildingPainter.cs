@@ -184,10 +184,8 @@ public class BuildingPainter : MonoBehaviour
 			Vector2 mapPosition;
 			Vector2 window;
 		
-			if (!ScreenToMapPosition(GetInputPosition(fingerID), out mapPosition))
-			{
-				return;
-			}
+			// The release position, already cast at the release.
+			mapPosition = prevPosition;
 				
 			System.Collections.Generic.List<Vector2> ctrPositions = new System.Collections.Generic.List<Vector2>();
 			ctrPositions.Add(mapPosition);
@@ -262,8 +260,8 @@ public class BuildingPainter : MonoBehaviour
 		{
 			PaintingColor col = paintedPositions[index];
 			MapData.GetInstance().ApplyColorAt(col, cell);
-			paintedPositions.Remove(index);
 		}
+		paintedPositions.Remove(index);
 	}
 
 	void OnGameQuit(CityBuilderGame.QuitState state)

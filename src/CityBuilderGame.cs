@@ -1,13 +1,35 @@
+using System;
 using UnityEngine;
 
 /// <summary>
-/// The start of the game scene. Here only what the loader asks of it: whether the scene is set up.
+/// The start of the game scene. It does not build the scene; it sets its parts going in order: the
+/// map (MapData sets up its cells, solvers and rules when it wakes), the view, the painter, then
+/// OnInitialize. The HUD comes in once the loading screen has uncovered the city. Quit goes back to
+/// the title.
 /// </summary>
 public class CityBuilderGame : MonoBehaviour
 {
+    public enum QuitState
+    {
+        QuitStarted,
+        QuitComplete
+    }
+
+    public delegate void GameQuitHandler(QuitState state);
+
+    /// <summary>
+    /// Raised once the scene is set up; IsInitialized is true from then on.
+    /// </summary>
+    public event Action OnInitialize;
+    /// <summary>
+    /// Raised as the game quits, last with QuitComplete.
+    /// </summary>
+    public event GameQuitHandler onGameQuit;
+
     private static CityBuilderGame instance;
 
     private bool initialized;
+    private bool quitting;
 
     private void Awake()
     {
@@ -22,5 +44,64 @@ public class CityBuilderGame : MonoBehaviour
     public bool IsInitialized()
     {
         return initialized;
+    }
+
+    private void Start()
+    {
+        MapView.GetInstance().Initialize();
+        BuildingPainter.GetInstance().Initialize();
+
+        initialized = true;
+        if (OnInitialize != null)
+        {
+            OnInitialize();
+        }
+
+        // The title sets the sound up; the game scene may be the first one.
+        CitySoundSettings.ApplyVolumeSettings();
+        MusicManager.StartMusicFor("game");
+        Loader.OnLoadAnimationOutComplete += OnLoadAnimationOutComplete;
+    }
+
+    private void OnLoadAnimationOutComplete(Loader loader)
+    {
+        Loader.OnLoadAnimationOutComplete -= OnLoadAnimationOutComplete;
+
+        foreach (PaintingColor color in Enum.GetValues(typeof(PaintingColor)))
+        {
+            if (color != PaintingColor.None)
+            {
+                ColorButton.GetForColor(color).Show();
+            }
+        }
+        ColorButton.GetDelete().Show();
+        BackButton.GetInstance().Show();
+        ScrollButton.GetInstance().Show();
+    }
+
+    /// <summary>
+    /// Back to the title; a second call while quitting is ignored.
+    /// </summary>
+    public void Quit()
+    {
+        if (quitting)
+        {
+            return;
+        }
+        quitting = true;
+        Debug.Log("Game: quit");
+
+        if (onGameQuit != null)
+        {
+            onGameQuit(QuitState.QuitStarted);
+            onGameQuit(QuitState.QuitComplete);
+        }
+        CityBuilderLoader.LoadIntro();
+    }
+
+    private void OnDestroy()
+    {
+        Loader.OnLoadAnimationOutComplete -= OnLoadAnimationOutComplete;
+        instance = null;
     }
 }

@@ -6,10 +6,6 @@ using System.Collections.Generic;
 public partial class MapCell
 {
     /// <summary>
-    /// The actor of the building; set only on the main cell, and null while off screen.
-    /// </summary>
-    public House building;
-    /// <summary>
     /// Never replaced: TrainCrossingLogic keeps a reference to the list.
     /// </summary>
     public List<Vehicle> vehicles = new List<Vehicle>();

@@ -71,6 +71,10 @@ public partial class MapCell
     /// </summary>
     public MapCell topRightCell;
     public int buildingWidth = 1;
+    /// <summary>
+    /// The actor of the building; set only on the main cell, and null while off screen.
+    /// </summary>
+    public House building;
 
     // Traffic and water
     public TrafficType trafficType;

@@ -302,7 +302,7 @@ public class MapView : MonoBehaviour
     /// switched on inclusive, then cells are switched off eastward. Each off-walk stops at the
     /// first cell that has no building and is its own main cell.
     /// </summary>
-    void CheckToggles(int screenStartColumn,int startEndColumn)
+    void CheckToggles(int screenStartColumn,int screenEndColumn)
     {
         startCell = mapData.data[screenStartColumn];
         int columnNo = screenStartColumn;
@@ -345,7 +345,9 @@ public class MapView : MonoBehaviour
     }
 
     private void OnButOneFailedToSolve(MapCell cell) {
-        cell.building.Shake();
+        if (cell.buildingMainCell.building != null) {
+            cell.buildingMainCell.building.Shake();
+        }
     }
    
 
@@ -437,9 +439,6 @@ public class MapView : MonoBehaviour
         else if (!on && house!=null) {
             house.DissappearNow();
             cell.building = null;
-        }
-        
-        if (cell.vehicles.Count > 0) {
         }
     }
 

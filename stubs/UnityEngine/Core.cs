@@ -61,6 +61,13 @@ namespace UnityEngine
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
     }
 
+    /// <summary>Editor scene-view drawing: nothing is drawn.</summary>
+    public static class Gizmos
+    {
+        public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
+        public static void DrawWireCube(Vector3 center, Vector3 size) { }
+    }
+
     public static class Screen
     {
         public static int width { get; set; } = 1024;
