@@ -40,7 +40,7 @@ public class BackButton : MonoBehaviour
 		msg.onUpdateTarget = gameObject;
 		msg.easeType = LeanTweenType.easeOutCubic;
 		
-		LeanTween.value(gameObject, ColorUpdate, sprite.color.a, 1, 1.0f);
+		LeanTween.value(gameObject, ColorUpdate, sprite.color.a, 1, 1.0f, msg.ToHash());
 	}
 	
 	private void ColorUpdate(float val) 

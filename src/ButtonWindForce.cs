@@ -68,7 +68,7 @@ public class ButtonWindForce : MonoBehaviour
 		
 		origDrag = rigidbody.drag;
 		
-		LeanTween.value(gameObject, OnTweenUpdate, 0, 1, 2.0f);
+		LeanTween.value(gameObject, OnTweenUpdate, 0, 1, 2.0f, msg.ToHash());
 	}
 	
 	public void StopInfiniteSway() 

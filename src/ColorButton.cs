@@ -124,7 +124,7 @@ public class ColorButton : MonoBehaviour
 		LeanTweenParams msg = new LeanTweenParams();
 		msg.easeType = LeanTweenType.punch;
 		
-		LeanTween.scale(gameObject, Vector3.one, 0.7f);
+		LeanTween.scale(gameObject, Vector3.one, 0.7f, msg.ToHash());
 	}
 	
 	private void OnTouch(UnityInputDetectorTouch touch) 

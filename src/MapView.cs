@@ -302,7 +302,7 @@ public class MapView : MonoBehaviour
     /// switched on inclusive, then cells are switched off eastward. Each off-walk stops at the
     /// first cell that has no building and is its own main cell.
     /// </summary>
-    void CheckToggles(int screenStartColumn,int screenEndColumn)
+    void CheckToggles(int screenStartColumn,int startEndColumn)
     {
         startCell = mapData.data[screenStartColumn];
         int columnNo = screenStartColumn;

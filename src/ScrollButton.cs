@@ -128,7 +128,7 @@ public class ScrollButton : MonoBehaviour
 		ltparams.easeType = LeanTweenType.easeOutCubic;
 		// Uses the scaleDuration stored by StartTutorialSequence. If that never ran, the value is
 		// 0.
-		LeanTween.scale( dragRotate.gameObject, Vector3.one, scaleDuration );
+		LeanTween.scale( dragRotate.gameObject, Vector3.one, scaleDuration, ltparams.ToHash() );
 	}
 	
 	public void ToggleActive( bool on )
