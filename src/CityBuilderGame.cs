@@ -4,8 +4,7 @@ using UnityEngine;
 /// <summary>
 /// The start of the game scene. It does not build the scene; it sets its parts going in order: the
 /// map (MapData sets up its cells, solvers and rules when it wakes), the view, the painter, then
-/// OnInitialize. The HUD comes in once the loading screen has uncovered the city. Quit goes back to
-/// the title.
+/// OnInitialize. The HUD comes in once its buttons have started. Quit goes back to the title.
 /// </summary>
 public class CityBuilderGame : MonoBehaviour
 {
@@ -60,13 +59,11 @@ public class CityBuilderGame : MonoBehaviour
         // The title sets the sound up; the game scene may be the first one.
         CitySoundSettings.ApplyVolumeSettings();
         MusicManager.StartMusicFor("game");
-        Loader.OnLoadAnimationOutComplete += OnLoadAnimationOutComplete;
+        Invoke("ShowHUD", 0);
     }
 
-    private void OnLoadAnimationOutComplete(Loader loader)
+    private void ShowHUD()
     {
-        Loader.OnLoadAnimationOutComplete -= OnLoadAnimationOutComplete;
-
         foreach (PaintingColor color in Enum.GetValues(typeof(PaintingColor)))
         {
             if (color != PaintingColor.None)
@@ -101,7 +98,6 @@ public class CityBuilderGame : MonoBehaviour
 
     private void OnDestroy()
     {
-        Loader.OnLoadAnimationOutComplete -= OnLoadAnimationOutComplete;
         instance = null;
     }
 }
