@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class HouseLogic : MonoBehaviour
 {
-	protected House house;
+	private House house;
 
 	public virtual void Initialize(House house)
 	{

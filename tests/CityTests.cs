@@ -67,4 +67,26 @@ public class CityTests : GameTest
         Assert.NotNull(Cell((centre % 36 + 36) % 36, 0).building);
         Assert.Equal(12, ShownColumns().Replace(".", "").Length);
     }
+
+    [Fact]
+    public void ACellThatLeavesTheViewDuringThePaintEffectCanBePaintedAgain()
+    {
+        DragRotate dial = GameObject.Find("Sun").GetComponent<DragRotate>();
+        host.Tap(143f, ButtonY);
+        host.Tap(547f, 279f);
+        dial.idleRotationSpeed = 20000f;
+        host.Frames(1);
+        dial.idleRotationSpeed = 0f;
+        host.Wait(0.5f);
+        Assert.Null(Cell(0, 2).building);
+
+        dial.idleRotationSpeed = -20000f;
+        host.Frames(1);
+        dial.idleRotationSpeed = 0f;
+        host.Wait(0.5f);
+        Assert.Equal(0f, GameCameraRig.GetInstance().GetZAngle());
+        host.Tap(547f, 279f);
+        host.Wait(1);
+        Assert.Equal(BuildingType.Trees, Cell(0, 2).buildingID);
+    }
 }
