@@ -7,6 +7,9 @@ public static partial class Scenes
     /// <summary>The HUD's layer: only the HUD camera draws and hits it.</summary>
     private const int HudLayer = 8;
 
+    /// <summary>The map's rows (MapData's height), which the painter's collider covers.</summary>
+    private const int MapRows = 8;
+
     /// <summary>Buildings that cover more than one cell: width (east) and height (north).</summary>
     private static readonly Dictionary<BuildingType, Vector2> BlockSizes = new Dictionary<BuildingType, Vector2>
     {
@@ -47,8 +50,8 @@ public static partial class Scenes
         // The painter's collider covers the cylinder; the raycaster finds the cell.
         GameObject painter = new GameObject("BuildingPainter");
         BoxCollider painterCollider = painter.AddComponent<BoxCollider>();
-        painterCollider.center = new Vector3(0f, 0f, MapData.Height / 2f);
-        painterCollider.size = new Vector3(12f, 12f, MapData.Height);
+        painterCollider.center = new Vector3(0f, 0f, MapRows / 2f);
+        painterCollider.size = new Vector3(12f, 12f, MapRows);
         painter.AddComponent<UnityInputDetectorBehaviour>();
         painter.AddComponent<BuildingPainter>();
 

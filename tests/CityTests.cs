@@ -19,7 +19,7 @@ public class CityTests : GameTest
     private static string ShownColumns()
     {
         string shown = "";
-        for (int x = 0; x < MapData.Width; x++) shown += Cell(x, 0).building != null ? "X" : ".";
+        for (int x = 0; x < MapData.GetInstance().GetWidth(); x++) shown += Cell(x, 0).building != null ? "X" : ".";
         return shown;
     }
 
