@@ -345,7 +345,9 @@ public class MapView : MonoBehaviour
     }
 
     private void OnButOneFailedToSolve(MapCell cell) {
-        cell.building.Shake();
+        if (cell.buildingMainCell.building != null) {
+            cell.buildingMainCell.building.Shake();
+        }
     }
    
 
@@ -437,9 +439,6 @@ public class MapView : MonoBehaviour
         else if (!on && house!=null) {
             house.DissappearNow();
             cell.building = null;
-        }
-        
-        if (cell.vehicles.Count > 0) {
         }
     }
 
