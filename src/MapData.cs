@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// The map: Width columns round the cylinder and Height rows along it, row-major in data. Painting
 /// runs the rules (MatchSolver, RoadSolver, WaterSolver) and reports every changed cell through
-/// onBuildingSet. The map starts as grass.
+/// onBuildingSet. The map starts as grass, or as the current savegame left it.
 /// </summary>
 public class MapData : MonoBehaviour
 {
@@ -50,6 +50,7 @@ public class MapData : MonoBehaviour
     {
         instance = this;
         CreateCells();
+        SavegameManager.LoadCurrentSavegame(this);
 
         matchSolver = MatchSolver.GetInstance();
         roadSolver = RoadSolver.GetInstance();

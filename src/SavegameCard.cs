@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using NSObbeTorIAP;
 
 public class SavegameCard : MonoBehaviour {
 
@@ -17,7 +18,7 @@ public class SavegameCard : MonoBehaviour {
 
 	[SerializeField] private SavegamePage page;
 	private int savegameID;
-	private PagedSwipeContainerItem containerItem;
+	private IAPPagedSwipeContainerItem containerItem;
 	private bool visible;
 	private bool started;
 	[SerializeField] private Renderer screenshotRenderer;
@@ -52,7 +53,7 @@ public class SavegameCard : MonoBehaviour {
 	}
 
 	private void Start() {
-		containerItem = GetComponent<PagedSwipeContainerItem>();
+		containerItem = GetComponent<IAPPagedSwipeContainerItem>();
 		started = true;
 		if(visible) {
 			Show(savegameID);
@@ -142,7 +143,7 @@ public class SavegameCard : MonoBehaviour {
 	/**
 	 * tapped the card
 	 */
-	private void OnItemClick(PagedSwipeContainerItem item) {
+	private void OnItemClick(IAPPagedSwipeContainerItem item) {
 		if(!interactive) {
 			return;
 		}

@@ -61,6 +61,14 @@ namespace UnityEngine
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
     }
 
+    /// <summary>Editor drawing in the scene view: there is none, so gizmos draw nothing.</summary>
+    public static class Gizmos
+    {
+        public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
+        public static Color color { get; set; } = Color.white;
+        public static void DrawLine(Vector3 from, Vector3 to) { }
+    }
+
     public static class Screen
     {
         public static int width { get; set; } = 1024;

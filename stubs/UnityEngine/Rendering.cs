@@ -137,6 +137,44 @@ namespace UnityEngine
         }
         public void Apply() { }
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
+        /// <summary>Nothing is drawn, so what is read from the screen is blank.</summary>
+        public void ReadPixels(Rect source, int destX, int destY) { }
+        /// <summary>A valid PNG of this size, all black: what the blank pixels encode to.</summary>
+        public byte[] EncodeToPNG()
+        {
+            MemoryStream png = new MemoryStream();
+            png.Write(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10 }, 0, 8);
+            byte[] header = new byte[13];
+            PutInt(header, 0, width);
+            PutInt(header, 4, height);
+            header[8] = 8; // bit depth; colour type 0 (grey), no interlace
+            PngChunk(png, "IHDR", header);
+            MemoryStream pixels = new MemoryStream();
+            using (System.IO.Compression.ZLibStream z = new System.IO.Compression.ZLibStream(pixels, System.IO.Compression.CompressionLevel.Optimal, true))
+            {
+                byte[] row = new byte[width + 1]; // filter byte, then one byte a pixel
+                for (int y = 0; y < height; y++) z.Write(row, 0, row.Length);
+            }
+            PngChunk(png, "IDAT", pixels.ToArray());
+            PngChunk(png, "IEND", new byte[0]);
+            return png.ToArray();
+        }
+        private static void PutInt(byte[] b, int at, int v) { b[at] = (byte)(v >> 24); b[at + 1] = (byte)(v >> 16); b[at + 2] = (byte)(v >> 8); b[at + 3] = (byte)v; }
+        private static void PngChunk(Stream png, string type, byte[] data)
+        {
+            byte[] b = new byte[data.Length + 12];
+            PutInt(b, 0, data.Length);
+            for (int i = 0; i < 4; i++) b[4 + i] = (byte)type[i];
+            data.CopyTo(b, 8);
+            uint crc = 0xFFFFFFFF;
+            for (int i = 4; i < b.Length - 4; i++)
+            {
+                crc ^= b[i];
+                for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
+            }
+            PutInt(b, b.Length - 4, (int)~crc);
+            png.Write(b, 0, b.Length);
+        }
         internal static Texture2D FromFile(string path)
         {
             Texture2D t = new Texture2D(2, 2);
