@@ -138,7 +138,7 @@ public static class SavegameManager
             }
         }
 
-        System.Action onPostRender = null;
+        Action onPostRender = null;
         onPostRender = delegate
         {
             cameraEvents.onPostRender -= onPostRender;
