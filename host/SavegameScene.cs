@@ -87,6 +87,15 @@ public static partial class Scenes
             .Set("prevButton", prev).Set("nextButton", next).Set("backButton", back).Set("deleteButton", deleteMode.GetComponent<SavegameDeleteButton>());
     }
 
+    /// <summary>The game camera tells when it has drawn, which is when the city's screenshot is
+    /// taken as the game quits.</summary>
+    [ScenePart("game")]
+    private static void GameCameraEvents()
+    {
+        CameraEventDispatcher events = GameObject.Find("GameCamera").AddComponent<CameraEventDispatcher>();
+        Object.FindObjectOfType<CityBuilderGame>().Set("gameCameraEvents", events);
+    }
+
     private static tk2dAnimatedSprite AnimatedSprite(string name, Transform parent, Vector3 size, tk2dSpriteCollectionData collection, params string[] frames)
     {
         GameObject go = Child(name, parent, new Vector3(0f, 0f, -0.1f));

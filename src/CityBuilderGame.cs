@@ -3,8 +3,9 @@ using UnityEngine;
 
 /// <summary>
 /// The start of the game scene. It does not build the scene; it sets its parts going in order: the
-/// map (MapData sets up its cells, solvers and rules when it wakes), the view, the painter, then
-/// OnInitialize. The HUD comes in once its buttons have started. Quit goes back to the title.
+/// map (MapData sets up its cells, solvers and rules and loads the current savegame when it wakes),
+/// the view, the painter, then OnInitialize. The HUD comes in once its buttons have started. Quit
+/// saves the city and goes back to the title.
 /// </summary>
 public class CityBuilderGame : MonoBehaviour
 {
@@ -24,6 +25,8 @@ public class CityBuilderGame : MonoBehaviour
     /// Raised as the game quits, last with QuitComplete.
     /// </summary>
     public event GameQuitHandler onGameQuit;
+
+    [SerializeField] private CameraEventDispatcher gameCameraEvents;
 
     private static CityBuilderGame instance;
 
@@ -91,6 +94,15 @@ public class CityBuilderGame : MonoBehaviour
         if (onGameQuit != null)
         {
             onGameQuit(QuitState.QuitStarted);
+        }
+        // The city is saved; its screenshot is taken once the game camera has drawn.
+        SavegameManager.SaveCurrentSavegame(MapData.GetInstance(), gameCameraEvents, OnSaved);
+    }
+
+    private void OnSaved()
+    {
+        if (onGameQuit != null)
+        {
             onGameQuit(QuitState.QuitComplete);
         }
         CityBuilderLoader.LoadIntro();

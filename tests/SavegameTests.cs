@@ -1,9 +1,10 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Savegames: what a save writes and a load reads back, and the list on the title.</summary>
+/// <summary>Savegames: the city kept as the game quits, listed on the title, resumed and deleted.</summary>
 public class SavegameTests : GameTest
 {
     public SavegameTests()
@@ -12,67 +13,76 @@ public class SavegameTests : GameTest
         ResetStatic(typeof(SplashScreen), "firstTime", true);
         ResetStatic(typeof(PlayerPrefs), "values");
         ResetStatic(typeof(SavegameManager), "currentSavegame", -1);
+        DiskData.SetGameEnteredBefore(true);
     }
 
-    /// <summary>Saves the map as a new city, screenshot included (taken once the camera has drawn).</summary>
-    private void SaveNewCity(MapData map)
+    private static List<string> MapState()
     {
-        GameObject camera = new GameObject("Camera");
-        camera.AddComponent<Camera>();
-        bool saved = false;
-        SavegameManager.SetCurrentSavegame(-1);
-        SavegameManager.SaveCurrentSavegame(map, camera.AddComponent<CameraEventDispatcher>(), () => saved = true);
-        host.Frames(1);
-        Assert.True(saved);
+        return MapData.GetInstance().data.Select(c => string.Join(" ", c.buildingID, c.buildingSubID, c.buildingMainCell.index,
+            c.topRightCell?.index, c.buildingWidth, c.trafficType, c.isWater, c.isBeach, c.waterType)).ToList();
+    }
+
+    /// <summary>The title's play button, after the launch's splash, pans up to the list.</summary>
+    private void PlayToTheList()
+    {
+        host.Wait(7);
+        host.Tap(781, 192);
+        host.Wait(2);
     }
 
     [Fact]
-    public void ASavedMapLoadsBackEqualWithAScreenshotOfTheScreensSize()
+    public void ACityQuitToTheTitleIsListedAndItsCardBringsItBackAsItWasLeft()
     {
-        MapData map = new GameObject("map").AddComponent<MapData>();
-        map.ApplyColorAt(PaintingColor.Red, map.GetCellAt(3, 3));
-        for (int x = 4; x <= 6; x++) map.ApplyColorAt(PaintingColor.Grey, map.GetCellAt(x, 2));
-        map.ApplyColorAt(PaintingColor.Blue, map.GetCellAt(10, 4));
-        SaveNewCity(map);
+        host.Start("game");
+        host.Wait(4);
+        host.Tap(51, 707); // grey
+        host.Tap(547, 279); // a road at column 0, row 2
+        host.Tap(408, 419);
+        host.Wait(1);
+        List<string> left = MapState();
+
+        host.Key(KeyCode.Escape);
+        host.Wait(2);
         Assert.Equal(new[] { 0 }, SavegameManager.GetAllSavegames());
+        PlayToTheList();
+        SavegameCard card = Object.FindObjectsOfType<SavegameCard>().Single(c => c.GetSavegameID() == 0 && c.transform.localScale == Vector3.one);
+        Renderer shot = card.transform.Find("Screenshot").renderer;
+        // The screenshot is read in the background, as WWW does.
+        for (int i = 0; i < 100 && shot.sharedMaterial.mainTexture.name != "savegame0"; i++) { host.Frames(1); System.Threading.Thread.Sleep(10); }
+        Texture texture = shot.sharedMaterial.mainTexture;
+        Assert.Equal(("savegame0", Screen.width, Screen.height), (texture.name, texture.width, texture.height));
 
-        MapData loaded = new GameObject("map").AddComponent<MapData>();
-        Assert.NotSame(map.GetCellAt(3, 3), loaded.GetCellAt(3, 3));
-        for (int i = 0; i < map.data.Length; i++)
-        {
-            MapCell a = map.data[i], b = loaded.data[i];
-            Assert.Equal((a.buildingID, a.buildingSubID, a.buildingMainCell.index, a.topRightCell?.index, a.buildingWidth, a.trafficType, a.isWater, a.isBeach, a.waterType),
-                (b.buildingID, b.buildingSubID, b.buildingMainCell.index, b.topRightCell?.index, b.buildingWidth, b.trafficType, b.isWater, b.isBeach, b.waterType));
-        }
-
-        Texture2D screenshot = null;
-        loaded.StartCoroutine(SavegameManager.LoadScreenshot(0, shot => screenshot = shot));
-        // The file is read in the background, as WWW does.
-        for (int i = 0; i < 100 && screenshot == null; i++) { host.Frames(1); System.Threading.Thread.Sleep(10); }
-        Assert.Equal((Screen.width, Screen.height), (screenshot.width, screenshot.height));
+        host.Tap(512, 430); // the save's card, next to the new-city card
+        host.Wait(3);
+        Assert.Equal("game", Application.loadedLevelName);
+        Assert.Equal(left, MapState());
     }
 
     [Fact]
     public void TwoTapsOnACardsCrossInDeleteModeRemoveTheSaveAndTheNextCardMovesUp()
     {
         MapData map = new GameObject("map").AddComponent<MapData>();
-        SaveNewCity(map);
-        SaveNewCity(map);
-        DiskData.SetGameEnteredBefore(true);
+        GameObject camera = new GameObject("Camera");
+        camera.AddComponent<Camera>();
+        CameraEventDispatcher cameraEvents = camera.AddComponent<CameraEventDispatcher>();
+        for (int i = 0; i < 2; i++)
+        {
+            SavegameManager.SetCurrentSavegame(-1);
+            SavegameManager.SaveCurrentSavegame(map, cameraEvents, null);
+            host.Frames(1);
+        }
         string folder = Path.Combine(dataPath, "savegames");
         Assert.Equal(4, Directory.GetFiles(folder).Length);
 
         host.Start("intro");
-        host.Wait(7);
-        host.Tap(781, 192); // play: the camera pans up to the list
-        host.Wait(2);
+        PlayToTheList();
         host.Tap(942, 84); // delete mode
         host.Tap(635, 522); // the cross of the first save's card arms...
         host.Tap(635, 522); // ...and deletes it
         host.Wait(2);
 
         Assert.Equal(new[] { "1.png", "1.sav" }, Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(f => f));
-        SavegameCard moved = System.Array.Find(Object.FindObjectsOfType<SavegameCard>(), c => c.GetSavegameID() == 1);
+        SavegameCard moved = Object.FindObjectsOfType<SavegameCard>().Single(c => c.GetSavegameID() == 1);
         Assert.Equal(0f, moved.transform.localPosition.x, 3);
     }
 }
