@@ -73,6 +73,7 @@ namespace NSObbeTorIAP
 			}
 
 			inventory = IAPInventory.GetInstance();
+			state = State.Initializing;
 
 			Invoke("DispatchInitialize", UnityEngine.Random.Range(MinRequestDuration, MaxRequestDuration));
 		}
@@ -117,6 +118,7 @@ namespace NSObbeTorIAP
 			}
 
 			purchasingItem = id;
+			state = State.Purchasing;
 
 			Invoke("DispatchPurchaseResult", UnityEngine.Random.Range(MinRequestDuration, MaxRequestDuration));
 		}
@@ -178,6 +180,7 @@ namespace NSObbeTorIAP
 		private void DispatchPurchaseResult()
 		{
 			CancelInvoke();
+			state = State.Idle;
 			bool result = !failNextRequest;
 
 			IAPPurchaseResult purchaseResult;

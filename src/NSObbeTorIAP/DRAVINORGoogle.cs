@@ -225,7 +225,6 @@ namespace NSObbeTorIAP
 			{
 				// See OnQueryInventoryFailed
 				OnQueryInventoryFailed("Error processing inventory response: "+e.Message);
-				CompleteInitialization(false);
 			}
 		}
 

@@ -359,7 +359,6 @@ namespace NSObbeTorIAP {
 					itemWaitingForParentsLock = item;
 					if (LorleMex.CsIAPMediator.ShowParentsLock()) {
 						ToggleLockListeners(true);
-						LorleMex.CsIAPMediator.ShowParentsLock();
 						swipeContainer.AllowInteraction(false);
 					} else if (Application.isEditor) {
 						Debug.LogError("IAPDialog.OnBuyButtonTouch: IAP was not initialized during mainscreenoverlay, assuming you are testing: purchasing without parentslock");
