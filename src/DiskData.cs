@@ -18,12 +18,11 @@ public static class DiskData
     private const string GameEnteredBeforeKey = "GameEnteredBefore";
 
     /// <summary>
-    /// Gets a parents' setting; unset ones read as on, except in-app purchases, which start off.
+    /// Gets a parents' setting; unset ones read as on.
     /// </summary>
     public static bool GetParentSetting(ParentOption option)
     {
-        int defaultValue = option == ParentOption.IAPEnabled ? 0 : 1;
-        return PlayerPrefs.GetInt(ParentSettingPrefix + option, defaultValue) == 1;
+        return PlayerPrefs.GetInt(ParentSettingPrefix + option, 1) == 1;
     }
 
     public static void SetParentSetting(ParentOption option, bool on)

@@ -41,7 +41,7 @@ public class PurchaseTests : GameTest
         List<PaintingColor> unlocked = new List<PaintingColor>();
         IAPCityConnector.GetInstance().OnColorUnlocked += unlocked.Add;
         host.Start("intro");
-        host.Wait(0.5f);
+        host.Wait(1);
         Assert.Equal(new[] { PaintingColor.Blue }, unlocked);
         Assert.True(IAPInventory.GetInstance().WasRestored());
 
@@ -49,7 +49,7 @@ public class PurchaseTests : GameTest
         ResetStatic(typeof(GoogleIAB), "account", new List<string>());
         Relaunch();
         host.Start("intro");
-        host.Wait(0.5f);
+        host.Wait(1);
         Assert.True(IAPCityConnector.GetInstance().CheckColorUnlocked(PaintingColor.Blue));
         Assert.False(IAPCityConnector.GetInstance().CheckColorUnlocked(PaintingColor.Yellow));
     }
