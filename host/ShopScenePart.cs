@@ -16,6 +16,12 @@ public static partial class Scenes
         Shop();
     }
 
+    [ScenePart("game")]
+    private static void GameShop()
+    {
+        Shop();
+    }
+
     /// <summary>The shop as its prefab held it: the open/close button, and the dialog with its
     /// paged item list, description and buy button, seen by a camera of its own over the scene.</summary>
     private static void Shop()
@@ -26,7 +32,7 @@ public static partial class Scenes
         camera.orthographic = true;
         camera.orthographicSize = 5f;
         camera.depth = 10f;
-        GameObject openClose = Child("IAPDialogButton", ui.transform, new Vector3(5.5f, 4f, -1f));
+        GameObject openClose = Child("IAPDialogButton", ui.transform, new Vector3(4f, 4f, -1f));
         openClose.AddComponent<BoxCollider>();
         openClose.AddComponent<IAPUnityInputDetectorBehaviour>();
         IAPDialogButton dialogButton = openClose.AddComponent<IAPDialogButton>();

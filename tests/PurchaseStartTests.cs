@@ -71,7 +71,7 @@ public class PurchaseStartTests : GameTest
                 Assert.True(CsIAPMediator.ShowParentsLock());
                 host.Frames(1);
                 Assert.True(CsMainScreenOverlay.IsScreenCovering());
-                TapGate(choice);
+                TapGate(host, choice);
                 Assert.False(CsParentsLockScreen.IsShowing());
             }
         }
@@ -98,7 +98,7 @@ public class PurchaseStartTests : GameTest
         Assert.True(CsMainScreenOverlay.IsScreenCovering());
         Assert.Contains(host.Look(), l => l.Contains("IAPDialog/BuyButton"));
 
-        host.Tap(934, 691);
+        host.Tap(819, 691);
         host.Wait(1);
         Assert.Equal(IAPUI.State.Button, IAPUI.GetStateStatic());
         Assert.False(CsMainScreenOverlay.IsScreenCovering());
@@ -106,7 +106,7 @@ public class PurchaseStartTests : GameTest
     }
 
     /// <summary>Taps the close button, the right answer or a wrong one, as a player reads the screen.</summary>
-    private void TapGate(string choice)
+    internal static void TapGate(GameHost host, string choice)
     {
         int right = 0;
         foreach (string line in host.Look())

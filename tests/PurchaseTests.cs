@@ -53,4 +53,52 @@ public class PurchaseTests : GameTest
         Assert.True(IAPCityConnector.GetInstance().CheckColorUnlocked(PaintingColor.Blue));
         Assert.False(IAPCityConnector.GetInstance().CheckColorUnlocked(PaintingColor.Yellow));
     }
+
+    [Fact]
+    public void ALockedColourOpensTheShopAndOnlyAPaidPurchaseBehindTheGateUnlocksItForPainting()
+    {
+        host.Start("intro");
+        host.Wait(7);
+        host.Tap(781, 192);
+        host.Wait(4);
+        Assert.Contains(host.Look(), l => l.Contains("ColorButtonYellow/Lock"));
+
+        host.Tap(512, 707);
+        host.Wait(1);
+        Assert.Equal(IAPUI.State.Open, IAPUI.GetStateStatic());
+        host.Drag(700, 400, 300, 400, 0.3f);
+        host.Wait(1);
+        Assert.Contains(host.Look(), l => l.Contains("/Id at (512, 553) text \"element_yellow\""));
+        Assert.Contains(host.Look(), l => l.Contains("/Price at (512, 315) text \"0,99 €\""));
+
+        // A wrong answer and the way out cancel; the right answer reaches the store, which refuses.
+        foreach (string answer in new[] { "wrong", "close", "right" }) Buy(answer);
+        Assert.Single(log, l => l.Contains("PurchaseItem, id:element_yellow"));
+        Assert.Contains("Error: DRAVINORGoogle: Purchase failed: Unable to buy item (response: 6:Error)", log);
+        Assert.Contains(host.Look(), l => l.Contains("ColorButtonYellow/Lock"));
+
+        GoogleIAB.TestApprovePayment("element_yellow");
+        Buy("right");
+        Assert.DoesNotContain(host.Look(), l => l.Contains("ColorButtonYellow/Lock"));
+        // Later refused purchases: the store is asked only behind the gate.
+        for (int i = 0; i < 6; i++) Buy("right");
+        Assert.Equal(8, log.FindAll(l => l.Contains("CsTracking: Event: LockSuccess")).Count);
+        Assert.Equal(8, log.FindAll(l => l.Contains("DRAVINORGoogle: PurchaseItem")).Count);
+
+        host.Tap(819, 691);
+        host.Wait(1);
+        Assert.False(IAPUI.IsOpen());
+        host.Tap(512, 707);
+        host.Tap(547, 279);
+        host.Wait(1);
+        Assert.Equal(BuildingType.Flowers, MapData.GetInstance().GetCellAt(0, 2).buildingID);
+    }
+
+    private void Buy(string answer)
+    {
+        host.Tap(512, 169);
+        host.Wait(0.5f);
+        PurchaseStartTests.TapGate(host, answer);
+        host.Wait(1);
+    }
 }

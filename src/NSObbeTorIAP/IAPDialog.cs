@@ -280,6 +280,7 @@ namespace NSObbeTorIAP {
 			IAPInventory inventory = IAPInventory.GetInstance();
 			IAPDialogItem item;
 			IAPBundleInfo bundle;
+			numberOfOwnedItems = 0;
 			for (int i = items.Count - 1; i >= 0; i--) {
 				item = items[i];
 				string itemId = item.GetIAPId();
