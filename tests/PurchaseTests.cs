@@ -97,8 +97,8 @@ public class PurchaseTests : GameTest
     private void Buy(string answer)
     {
         host.Tap(512, 169);
-        host.Wait(0.5f);
+        host.Frames(2);
         PurchaseStartTests.TapGate(host, answer);
-        host.Wait(1);
+        host.Frames(3);
     }
 }
