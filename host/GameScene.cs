@@ -45,7 +45,6 @@ public static partial class Scenes
         new GameObject("CityBuilderGame").AddComponent<CityBuilderGame>();
         new GameObject("MapData").AddComponent<MapData>();
         new GameObject("MapView").AddComponent<MapView>();
-        new GameObject("CombinationPanel").AddComponent<CombinationPanel>();
 
         // The painter's collider covers the cylinder; the raycaster finds the cell.
         GameObject painter = new GameObject("BuildingPainter");

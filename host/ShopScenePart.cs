@@ -32,7 +32,7 @@ public static partial class Scenes
         camera.orthographic = true;
         camera.orthographicSize = 5f;
         camera.depth = 10f;
-        GameObject openClose = Child("IAPDialogButton", ui.transform, new Vector3(4f, 4f, -1f));
+        GameObject openClose = Child("IAPDialogButton", ui.transform, new Vector3(0f, -4.4f, -1f));
         openClose.AddComponent<BoxCollider>();
         openClose.AddComponent<IAPUnityInputDetectorBehaviour>();
         IAPDialogButton dialogButton = openClose.AddComponent<IAPDialogButton>();

@@ -4,7 +4,7 @@ using UnityEngine;
 public class CombinationSwipeContainer : MonoBehaviour {
 	
 	[SerializeField]
-	private PagedSwipeContainer swipeContainer;
+	private NSObbeTorIAP.IAPPagedSwipeContainer swipeContainer;
 
 	[SerializeField]
 	private GameObject contentContainer;
@@ -27,9 +27,9 @@ public class CombinationSwipeContainer : MonoBehaviour {
 	
 	private void Awake () {
 		wideEquivalents = new Dictionary<BuildingType, BuildingType>();
-	}
 
-	private void Start () {
+		// Fetched here, not in Start: CombinationPanel.Start calls Initialize at once when the game
+		// is already initialized, which can come before this Start.
 		mapData = MapData.GetInstance();
 		solver = MatchSolver.GetInstance();
 
@@ -161,7 +161,7 @@ public class CombinationSwipeContainer : MonoBehaviour {
 			return aUnlocked ? -1 : 1;
 		}
 
-		return ((int)a.buildingData.buildingID > (int)b.buildingData.buildingID) ? -1 : 1;
+		return ((int)b.buildingData.buildingID).CompareTo((int)a.buildingData.buildingID);
 	}
 
 	private bool aUnlocked;

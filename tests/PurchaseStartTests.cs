@@ -98,7 +98,7 @@ public class PurchaseStartTests : GameTest
         Assert.True(CsMainScreenOverlay.IsScreenCovering());
         Assert.Contains(host.Look(), l => l.Contains("IAPDialog/BuyButton"));
 
-        host.Tap(819, 691);
+        host.Tap(512, 46);
         host.Wait(1);
         Assert.Equal(IAPUI.State.Button, IAPUI.GetStateStatic());
         Assert.False(CsMainScreenOverlay.IsScreenCovering());

@@ -85,7 +85,7 @@ public class PurchaseTests : GameTest
         Assert.Equal(8, log.FindAll(l => l.Contains("CsTracking: Event: LockSuccess")).Count);
         Assert.Equal(8, log.FindAll(l => l.Contains("DRAVINORGoogle: PurchaseItem")).Count);
 
-        host.Tap(819, 691);
+        host.Tap(512, 46);
         host.Wait(1);
         Assert.False(IAPUI.IsOpen());
         host.Tap(512, 707);
