@@ -280,6 +280,7 @@ namespace NSObbeTorIAP {
 			IAPInventory inventory = IAPInventory.GetInstance();
 			IAPDialogItem item;
 			IAPBundleInfo bundle;
+			numberOfOwnedItems = 0;
 			for (int i = items.Count - 1; i >= 0; i--) {
 				item = items[i];
 				string itemId = item.GetIAPId();
@@ -359,7 +360,6 @@ namespace NSObbeTorIAP {
 					itemWaitingForParentsLock = item;
 					if (LorleMex.CsIAPMediator.ShowParentsLock()) {
 						ToggleLockListeners(true);
-						LorleMex.CsIAPMediator.ShowParentsLock();
 						swipeContainer.AllowInteraction(false);
 					} else if (Application.isEditor) {
 						Debug.LogError("IAPDialog.OnBuyButtonTouch: IAP was not initialized during mainscreenoverlay, assuming you are testing: purchasing without parentslock");
