@@ -13,4 +13,12 @@ public static class AnimationHelper
 		animation.Sample();
 		state.enabled = false;
 	}
+
+	/// <summary>
+	/// Sets the playback speed of the default clip; 0 holds it at its current pose.
+	/// </summary>
+	public static void SetPlaySpeed(Animation animation, float speed)
+	{
+		animation[animation.clip.name].speed = speed;
+	}
 }
