@@ -224,11 +224,18 @@ public class MapData : MonoBehaviour
         return PlayerPrefs.GetInt(BuiltBeforeKey + (int)type, 0) == 1;
     }
 
-    void SetBuiltBefore(BuildingType type)
+    /// <summary>
+    /// The first building of its type shows the new-building effect on its house, when in view.
+    /// </summary>
+    void SetBuiltBefore(MapCell cell)
     {
-        if (!CheckBuildingBuiltBefore(type))
+        if (!CheckBuildingBuiltBefore(cell.buildingID))
         {
-            PlayerPrefs.SetInt(BuiltBeforeKey + (int)type, 1);
+            PlayerPrefs.SetInt(BuiltBeforeKey + (int)cell.buildingID, 1);
+            if (cell.building != null)
+            {
+                NewBuildingEffect.GetInstance().ShowAt(cell.building, delegate { });
+            }
         }
     }
 
@@ -245,11 +252,11 @@ public class MapData : MonoBehaviour
         cell.buildingSubID = buildingData.buildingID == BuildingType.Water ? (int)cell.waterType : Random.Range(0, buildingData.randomAmount);
         cell.useForButOneMatch = useForButOneMatch;
 
-        SetBuiltBefore(cell.buildingID);
         if (onBuildingSet != null)
         {
             onBuildingSet(cell, cell.prevBuildingID);
         }
+        SetBuiltBefore(cell);
     }
 
     /// <summary>
@@ -288,7 +295,6 @@ public class MapData : MonoBehaviour
         cell.topRightCell = blockCells[blockCells.Count - 1];
         cell.buildingWidth = buildingData.width;
 
-        SetBuiltBefore(buildingData.buildingID);
         // The main cell comes first, so the other cells find its new actor.
         for (int i = 0; i < blockCells.Count; i++)
         {
@@ -297,6 +303,7 @@ public class MapData : MonoBehaviour
                 onBuildingSet(blockCells[i], blockCells[i].prevBuildingID);
             }
         }
+        SetBuiltBefore(cell);
     }
 
     /// <summary>

@@ -236,6 +236,19 @@ namespace UnityEngine
 
     public class MeshRenderer : Renderer { }
 
+    /// <summary>Draws its particle system: a unit box while the system plays or particles live, else nothing.</summary>
+    public class ParticleSystemRenderer : Renderer
+    {
+        protected override Bounds LocalBounds
+        {
+            get
+            {
+                ParticleSystem p = GetComponent<ParticleSystem>();
+                return p != null && (p.isPlaying || p.particleCount > 0) ? base.LocalBounds : new Bounds(Vector3.zero, Vector3.zero);
+            }
+        }
+    }
+
     public class SkinnedMeshRenderer : Renderer
     {
         public Mesh sharedMesh;
