@@ -59,7 +59,7 @@ public class BlackOverlay : MonoBehaviour
 		
 		float cur = material.color.a;
 		
-		LeanTween.value(gameObject, OnTweenUpdate, cur, targetAlpha, tweenDuration);
+		LeanTween.value(gameObject, OnTweenUpdate, cur, targetAlpha, tweenDuration, msg.ToHash());
 	}
 	
 	// Color

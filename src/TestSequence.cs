@@ -79,7 +79,7 @@ public class TestSequence : MonoBehaviour
             {
                 MapData mapData = MapData.GetInstance();
                 
-                int random = Mathf2.BetterRandomInt(0, cellsInView - amt - 2);
+                int random = Mathf2.BetterRandomInt(0, cellsInView - amt - 1);
 
                 // The chosen slot is swapped with the last one. With amt at 1, that is always slot
                 // cellsInView - 1.

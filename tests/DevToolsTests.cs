@@ -1,0 +1,50 @@
+using UnityEngine;
+using Xunit;
+
+public class DevToolsTests : GameTest
+{
+    public DevToolsTests()
+    {
+        host.Start("game");
+        host.Wait(4);
+    }
+
+    private int Houses() { return log.FindAll(l => l.StartsWith("Log: House: ")).Count; }
+
+    [Fact]
+    public void TheSoakTestPaintsAndDeletesUntilItsSwitchIsTouchedAgain()
+    {
+        Random.seed = 1;
+        host.Tap(36f, 384f);
+        host.Wait(20);
+        host.Tap(36f, 384f);
+        int houses = Houses();
+        host.Wait(2);
+
+        Assert.True(houses > 20);
+        Assert.Contains(log, l => l.StartsWith("Log: House: None/"));
+        Assert.DoesNotContain(log, l => l.StartsWith("Exception") || l.StartsWith("Error"));
+        Assert.Equal(houses, Houses());
+        Assert.Contains("Log: Frame rate: 60.0 fps", log);
+    }
+
+    [Fact]
+    public void TheTrailerButtonsZoomEveryCameraAndThreeTimesOnlyFromUnzoomed()
+    {
+        Camera game = GameCameraRig.GetInstance().GetCamera();
+        Camera hud = GameObject.Find("HudCamera").GetComponent<Camera>();
+        host.Tap(100f, 12f);
+        Assert.Equal(2.75f, game.orthographicSize);
+        Assert.Equal(2.75f, hud.orthographicSize);
+        host.Tap(300f, 12f);
+        Assert.Equal(2.75f, game.orthographicSize);
+
+        host.Tap(100f, 12f);
+        Assert.Equal(5.5f, hud.orthographicSize);
+        host.Tap(300f, 12f);
+        Assert.Equal(5.5f / 3f, game.orthographicSize);
+
+        host.Tap(500f, 12f);
+        Assert.False(hud.enabled);
+    }
+}
