@@ -26,6 +26,8 @@ public static partial class Scenes
         Animated(icon, Clip("weathericon", 1f, WrapMode.Once, (go, t) => go.transform.localScale = Vector3.one * Mathf.Sin(Mathf.PI * t), Event(0.5f, "OnAnimatedIn")));
         icon.AddComponent<ScrollButtonWeatherIcon>();
 
+        // The clouds hang on a sky camera drawn under the game camera: taps on the map reach the
+        // painter before the clouds' boxes.
         GameObject sky = Child("Sky", null, new Vector3(-100f, 0f, -10f));
         Camera skyCamera = Child("SkyCamera", sky.transform, Vector3.zero).AddComponent<Camera>();
         skyCamera.orthographic = true;
