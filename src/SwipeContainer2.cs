@@ -446,7 +446,7 @@ public class SwipeContainer2 : MonoBehaviour
 		}
 	}
 	void Coast(){
-		iTweenParams i = new iTweenParams();
+		NSObbeTorIAP.IAPiTweenParams i = new NSObbeTorIAP.IAPiTweenParams();
 		i.time = rollOutTime;
 		i.easeType = iTween.EaseType.easeOutSine;
 		
@@ -501,7 +501,7 @@ public class SwipeContainer2 : MonoBehaviour
 
 		Vector3 offset = isVertical ? new Vector3(0, offsetAmount, 0) : new Vector3(offsetAmount, 0, 0);
 
-		iTweenParams i = new iTweenParams();
+		NSObbeTorIAP.IAPiTweenParams i = new NSObbeTorIAP.IAPiTweenParams();
 		i.time = rollOutTime;
 		i.easeType = tweenInOut ? iTween.EaseType.easeInOutSine : iTween.EaseType.easeOutSine;
 		i.position = container.transform.position + offset;
