@@ -217,16 +217,17 @@ public class GenericVehicleView : MonoBehaviour
         {
             return;
         }
-        vehicles = cell.vehicles;
+        // A copy: a notified vehicle that hides leaves the cell's list.
+        List<Vehicle> onCell = new List<Vehicle>(cell.vehicles);
 
-        for (int i = 0; i < vehicles.Count; i++)
+        for (int i = 0; i < onCell.Count; i++)
         {
             
-            vehicle = vehicles[i];
+            vehicle = onCell[i];
 
             // A cell's list can hold vehicles of any traffic type; only those of this view's type
-            // are notified.
-            if (vehicle.GetTrafficType() == trafficType && vehicles.Contains(vehicle))
+            // that are still on the cell are notified.
+            if (vehicle.GetTrafficType() == trafficType && cell.vehicles.Contains(vehicle))
             {
                 
                 vehicle.NotifyBuildingChanged(cell);
@@ -234,7 +235,7 @@ public class GenericVehicleView : MonoBehaviour
         }
     }
 
-    private void OnDestroy()
+    protected virtual void OnDestroy()
     {
         MapData.GetInstance().onBuildingSet -= OnBuildingSet;
     }

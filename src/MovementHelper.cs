@@ -42,7 +42,7 @@ public class MovementHelper
 
         Vector3 rotated = refToWorld.MultiplyVector(xzCurrent);
         
-        bool doneXZ = Vector3.Angle(ownTransform.forward, forward) <= XZRotSpeedRad * Time.deltaTime;
+        bool doneXZ = Vector3.Angle(ownTransform.forward, forward) <= XZRotSpeedRad * Mathf.Rad2Deg * Time.deltaTime;
 
         ownTransform.LookAt(ownTransform.position + rotated, up);
 		return doneXZ;

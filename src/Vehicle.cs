@@ -155,6 +155,13 @@ public class Vehicle : MonoBehaviour
             Hide();
         }
 
+        // Only a cell with no traffic type is rejected here; a cell of another type passes.
+        if (cell.trafficType == MapCell.TrafficType.None)
+        {
+            Debug.LogError("MapCell " + cell.xIndex + "," + cell.yIndex + " cannot take " + trafficType + " vehicle! It can only take " + cell.trafficType);
+            return;
+        }
+
         if (!isPresent)
         {
             isPresent = true;
@@ -163,13 +170,6 @@ public class Vehicle : MonoBehaviour
                 presentList[trafficType] = new List<Vehicle>();
             }
             presentList[trafficType].Add(this);
-        }
-
-        // Only a cell with no traffic type is rejected here; a cell of another type passes.
-        if (cell.trafficType == MapCell.TrafficType.None)
-        {
-            Debug.LogError("MapCell " + cell.xIndex + "," + cell.yIndex + " cannot take " + trafficType + " vehicle! It can only take " + cell.trafficType);
-            return;
         }
 
         pathPlanner.ResetAt(cell);
@@ -736,7 +736,7 @@ public class Vehicle : MonoBehaviour
         }
     }
 
-    void OnDestroy()
+    protected virtual void OnDestroy()
     {
         if (presentList.ContainsKey(trafficType))
         {
