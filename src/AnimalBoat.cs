@@ -5,7 +5,7 @@ public class AnimalBoat : Vehicle {
 
 	/// <summary>
 	/// Shared pool; the first boat's Start creates it and subscribes the static building handler
-	/// once.
+	/// once per game.
 	/// </summary>
 	private static List<AnimalBoat> available = null;
 	private Transform ownTransform;
@@ -71,11 +71,12 @@ public class AnimalBoat : Vehicle {
 		if(cell == null)
 			return;
 		
-		vehicles = cell.vehicles;
+		// A copy: a notified vehicle that hides leaves the cell's list.
+		vehicles = new List<Vehicle>(cell.vehicles);
 		for(int i = 0; i < vehicles.Count; ++i) {
 			vehicle = vehicles[i];
-			// Only boats standing on the changed cell are notified.
-			if(vehicle is AnimalBoat) {
+			// Only boats still on the changed cell are notified.
+			if(vehicle is AnimalBoat && cell.vehicles.Contains(vehicle)) {
 				vehicle.NotifyBuildingChanged(cell);
 			}
 		}
@@ -110,10 +111,14 @@ public class AnimalBoat : Vehicle {
 	private void OnGameQuit(CityBuilderGame.QuitState state) {
 		if(state == CityBuilderGame.QuitState.QuitComplete) {
 			MapData.GetInstance().onBuildingSet -= OnBuildingSet;
+			// The next game's first Start subscribes again.
+			available = null;
 		}
 	}
 
-	void OnDestroy() {
-		available.Remove(this);
+	protected override void OnDestroy() {
+		base.OnDestroy();
+		if(available != null)
+			available.Remove(this);
 	}
 }

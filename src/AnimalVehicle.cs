@@ -88,11 +88,12 @@ public class AnimalVehicle : Vehicle {
 		if(cell == null)
 			return;
 		
-		vehicles = cell.vehicles;
+		// A copy: a notified vehicle that hides leaves the cell's list.
+		vehicles = new List<Vehicle>(cell.vehicles);
 		for(int i = 0; i < vehicles.Count; ++i) {
 			vehicle = vehicles[i];
-			// Only animal vehicles on the changed cell are notified.
-			if(vehicle is AnimalVehicle) {
+			// Only animal vehicles still on the changed cell are notified.
+			if(vehicle is AnimalVehicle && cell.vehicles.Contains(vehicle)) {
 				vehicle.NotifyBuildingChanged(cell);
 			}
 		}
@@ -113,10 +114,14 @@ public class AnimalVehicle : Vehicle {
 	private void OnGameQuit(CityBuilderGame.QuitState state) {
 		if(state == CityBuilderGame.QuitState.QuitComplete) {
 			MapData.GetInstance().onBuildingSet -= OnBuildingSet;
+			// The next game's first Start subscribes again.
+			available = null;
 		}
 	}
 
-	void OnDestroy() {
-		available.Remove(this);
+	protected override void OnDestroy() {
+		base.OnDestroy();
+		if(available != null)
+			available.Remove(this);
 	}
 }

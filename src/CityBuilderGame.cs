@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// The start of the game scene. It does not build the scene; it sets its parts going in order: the
-/// map (MapData sets up its cells, solvers and rules when it wakes), the view, the painter, then
+/// map (MapData sets up its cells, solvers and rules when it wakes), the view, the painter, the animals, then
 /// OnInitialize. The HUD comes in once its buttons have started. Quit goes back to the title.
 /// </summary>
 public class CityBuilderGame : MonoBehaviour
@@ -49,6 +49,8 @@ public class CityBuilderGame : MonoBehaviour
     {
         MapView.GetInstance().Initialize();
         BuildingPainter.GetInstance().Initialize();
+        AnimalsView.GetInstance().Initialize();
+        AnimalsView.GetInstance().ToggleAllowSpawn(true);
 
         initialized = true;
         if (OnInitialize != null)

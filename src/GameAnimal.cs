@@ -3,9 +3,9 @@ using System.Collections.ObjectModel;
 using UnityEngine;
 
 /// <summary>
-/// An animal of the city. AnimalsView lets it appear on visible cells; it walks from cell to cell,
-/// goes into buildings that take animals and comes out again, and rides boats and ride-on
-/// vehicles.
+/// An animal of the city. AnimalsView lets it appear on visible cells; it walks from cell centre to
+/// cell centre on the map view's updates, as its AnimalPathPlanner picks them, goes into buildings
+/// that take animals and comes out again, and rides boats and ride-on vehicles for a few cells.
 /// </summary>
 public class GameAnimal : MonoBehaviour
 {
@@ -19,6 +19,12 @@ public class GameAnimal : MonoBehaviour
 		Riding // On a boat or a ride-on vehicle
 	}
 
+	/// <summary>
+	/// Cells ridden before the animal gets off, and seconds on foot before it rides again.
+	/// </summary>
+	private const int RideCells = 3;
+	private const float RidePause = 10f;
+
 	private static List<GameAnimal> allAnimals = new List<GameAnimal>();
 
 	public float normalScale = 1f;
@@ -29,11 +35,14 @@ public class GameAnimal : MonoBehaviour
 	private Transform ownTransform;
 	private GameAnimalAnimator animator;
 	private InHouseAnimalBehaviour inHouse;
-	private MapCell currentCell;
+	private AnimalPathPlanner pathPlanner;
 	/// <summary>
 	/// The building it is in or walking into.
 	/// </summary>
 	private House building;
+	private Vehicle ride;
+	private int rideCells;
+	private float nextRideTime;
 
 	public static ReadOnlyCollection<GameAnimal> GetAllAnimals()
 	{
@@ -45,14 +54,28 @@ public class GameAnimal : MonoBehaviour
 		ownTransform = transform;
 		animator = GetComponentInChildren<GameAnimalAnimator>();
 		inHouse = GetComponent<InHouseAnimalBehaviour>();
+		pathPlanner = new AnimalPathPlanner(ownTransform, this);
 		allAnimals.Add(this);
+	}
+
+	void Start()
+	{
+		MapView.GetInstance().onUpdate += OnMapViewUpdate;
+		AnimalsView.GetInstance().AddAnimal(this);
 	}
 
 	public GameAnimalAnimator GetAnimator() { return animator; }
 	public Transform GetTransform() { return ownTransform; }
-	public MapCell GetCurrentCell() { return currentCell; }
 	public bool IsPresent() { return isPresent; }
 	public State GetState() { return state; }
+
+	/// <summary>
+	/// On a ride, the ride's cell.
+	/// </summary>
+	public MapCell GetCurrentCell()
+	{
+		return ride != null ? ride.GetCurrentCell() : pathPlanner.GetCurrentCell();
+	}
 
 	/// <summary>
 	/// Stands on the cell's centre; walk: it sets off at once, else it stands still.
@@ -64,33 +87,97 @@ public class GameAnimal : MonoBehaviour
 			Hide();
 		}
 		isPresent = true;
-		currentCell = cell;
+		ownTransform.localScale = Vector3.one * normalScale;
 		ownTransform.position = cell.center;
-		state = walk ? State.Walking : State.Idle;
+		ownTransform.rotation = Quaternion.LookRotation(cell.transformMatrix.MultiplyVector(Vector3.forward), cell.up);
+		pathPlanner.ResetAt(cell);
+		if (walk)
+		{
+			SwitchToState(State.Walking, cell, Vector3.zero);
+		}
+		else
+		{
+			state = State.Idle;
+			animator.Play(GameAnimalAnimator.AnimationType.Idle);
+		}
 	}
 
+	/// <summary>
+	/// Leaves its seat or ride, poofs away and waits far above the map.
+	/// </summary>
 	public void Hide()
 	{
 		if (state == State.InBuilding)
 		{
 			LeaveSeat();
 		}
+		if (ride != null)
+		{
+			GetOff().Hide();
+		}
 		ownTransform.parent = null;
+		pathPlanner.TakeOffMap();
+		if (isPresent)
+		{
+			PoofAwayParticles.GetInstance().ShowAt(ownTransform.position, ownTransform.up);
+		}
 		ownTransform.localScale = Vector3.one * normalScale;
 		ownTransform.position = new Vector3(0, 10000, 0);
-		currentCell = null;
 		building = null;
 		state = State.None;
 		isPresent = false;
 	}
 
+	/// <summary>
+	/// A building changed on or near its cells: it goes when its building went or its way closed.
+	/// Riding, the ride sees to it.
+	/// </summary>
 	public void NotifyBuildingChanged(MapCell cell)
 	{
+		if (!isPresent || state == State.Riding)
+		{
+			return;
+		}
+		if (state == State.InBuilding || state == State.EnterBuilding)
+		{
+			MapCell buildingCell = state == State.InBuilding ? pathPlanner.GetCurrentCell() : pathPlanner.GetTargetCell();
+			if (buildingCell.buildingMainCell.building != building)
+			{
+				Hide();
+			}
+		}
+		else if (!pathPlanner.CheckPathValid())
+		{
+			Hide();
+		}
 	}
 
+	/// <summary>
+	/// Walking: sets off from the cell (position, unless zero, is where it stands). EnterBuilding:
+	/// walks into the building on the cell.
+	/// </summary>
 	public void SwitchToState(State newState, MapCell cell, Vector3 position)
 	{
-		state = newState;
+		if (position != Vector3.zero)
+		{
+			ownTransform.position = position;
+		}
+		switch (newState)
+		{
+		case State.Walking:
+			state = State.Walking;
+			ChooseNextTarget();
+			break;
+		case State.EnterBuilding:
+			building = cell.buildingMainCell.building;
+			pathPlanner.SetNextTarget(cell);
+			state = State.EnterBuilding;
+			animator.Play(GameAnimalAnimator.AnimationType.Walk);
+			break;
+		default:
+			state = newState;
+			break;
+		}
 	}
 
 	/// <summary>
@@ -106,12 +193,14 @@ public class GameAnimal : MonoBehaviour
 	{
 		building = house;
 		state = State.InBuilding;
-		Debug.Log("Animal: " + name + " goes into " + house.buildingType + " at (" + currentCell.xIndex + ", " + currentCell.yIndex + ")");
+		MapCell cell = pathPlanner.GetCurrentCell();
+		Debug.Log("Animal: " + name + " goes into " + house.buildingType + " at (" + cell.xIndex + ", " + cell.yIndex + ")");
 		house.GetLogic().AttachAnimal(inHouse);
 	}
 
 	/// <summary>
-	/// From InHouseAnimalBehaviour.ExitBuilding.
+	/// From InHouseAnimalBehaviour.ExitBuilding: hide, it went away (with a ride, or the building
+	/// went); else it walks out.
 	/// </summary>
 	public void LeaveBuilding(bool hide)
 	{
@@ -130,7 +219,8 @@ public class GameAnimal : MonoBehaviour
 		}
 		else
 		{
-			AppearAt(currentCell, true);
+			ownTransform.position = pathPlanner.GetCurrentCell().center;
+			SwitchToState(State.Walking, pathPlanner.GetCurrentCell(), Vector3.zero);
 		}
 	}
 
@@ -143,6 +233,164 @@ public class GameAnimal : MonoBehaviour
 				point.animal = null;
 			}
 		}
+	}
+
+	void OnMapViewUpdate(int newStartColumn, int newEndColumn, int changedStart, int changedEnd, MapView.MapViewEventType eventType)
+	{
+		if (isPresent && (state == State.Walking || state == State.EnterBuilding))
+		{
+			WalkingUpdate(newStartColumn);
+		}
+	}
+
+	/// <summary>
+	/// Walks toward the target cell's centre; there it goes in, or takes the next target.
+	/// </summary>
+	void WalkingUpdate(int startColumn)
+	{
+		MapCell target = pathPlanner.GetTargetCell();
+		Vector3 delta = target.center - ownTransform.position;
+		float step = speed * Time.deltaTime;
+		if (delta.magnitude > step)
+		{
+			ownTransform.position += delta.normalized * step;
+			ownTransform.rotation = Quaternion.LookRotation(delta, target.up);
+			return;
+		}
+
+		ownTransform.position = target.center;
+		if (state == State.EnterBuilding)
+		{
+			pathPlanner.ResetAt(target);
+			EnterBuilding(building);
+		}
+		else
+		{
+			ChooseNextTarget(startColumn);
+		}
+	}
+
+	void ChooseNextTarget()
+	{
+		int start, end;
+		MapView.GetInstance().GetColumnsInView(out start, out end);
+		ChooseNextTarget(start);
+	}
+
+	/// <summary>
+	/// Into a building that takes animals it walks in; onto water it takes a boat; onto a road it
+	/// takes a ride-on vehicle when one is free.
+	/// </summary>
+	void ChooseNextTarget(int startColumn)
+	{
+		pathPlanner.ChooseNextTarget(startColumn);
+		MapCell current = pathPlanner.GetCurrentCell();
+		MapCell target = pathPlanner.GetTargetCell();
+		if (target == current)
+		{
+			animator.Play(GameAnimalAnimator.AnimationType.Idle);
+			return;
+		}
+
+		House house = target.buildingMainCell.building;
+		if (house != null && house.CanAttachAnimal() && house.GetLogic() != null)
+		{
+			SwitchToState(State.EnterBuilding, target, Vector3.zero);
+			return;
+		}
+
+		animator.Play(GameAnimalAnimator.AnimationType.Walk);
+		if (target.trafficType == MapCell.TrafficType.Boat)
+		{
+			AnimalBoat boat = AnimalBoat.TryClaim();
+			if (boat != null)
+			{
+				GetOn(boat, target, boat.GetAttachPoint(), boat.GetAnimalAnimationType());
+			}
+		}
+		else if (target.trafficType == MapCell.TrafficType.Road && Time.time >= nextRideTime && AnimalVehicle.IsAvailable()
+			&& AnimalPathPlanner.HasWayOn(target, MapCell.TrafficType.Road))
+		{
+			AnimalVehicle vehicle = AnimalVehicle.TryClaim();
+			GetOn(vehicle, target, vehicle.GetAttachPoint(), vehicle.GetAnimalAnimationType());
+		}
+	}
+
+	/// <summary>
+	/// The ride appears on the cell and the animal sits on its attach point.
+	/// </summary>
+	void GetOn(Vehicle vehicle, MapCell cell, Transform attachPoint, GameAnimalAnimator.AnimationType animationType)
+	{
+		vehicle.AppearAt(cell);
+		if (!vehicle.IsPresent())
+		{
+			return;
+		}
+		Debug.Log("Animal: " + name + " rides " + vehicle.name + " from (" + cell.xIndex + ", " + cell.yIndex + ")");
+		pathPlanner.TakeOffMap();
+		ride = vehicle;
+		rideCells = 0;
+		state = State.Riding;
+		ownTransform.parent = attachPoint;
+		ownTransform.localPosition = Vector3.zero;
+		ownTransform.localRotation = Quaternion.identity;
+		animator.Play(animationType);
+		ride.onArrivedAtCell += OnRideArrivedAtCell;
+		ride.onDissappear += OnRideDissappear;
+	}
+
+	Vehicle GetOff()
+	{
+		Vehicle vehicle = ride;
+		ride.onArrivedAtCell -= OnRideArrivedAtCell;
+		ride.onDissappear -= OnRideDissappear;
+		ride = null;
+		ownTransform.parent = null;
+		nextRideTime = Time.time + RidePause;
+		return vehicle;
+	}
+
+	/// <summary>
+	/// After a few cells it gets off onto open ground next to the ride, or where a road goes on.
+	/// </summary>
+	void OnRideArrivedAtCell(MapCell cell)
+	{
+		rideCells++;
+		if (rideCells < RideCells)
+		{
+			return;
+		}
+		MapCell land = cell.trafficType == MapCell.TrafficType.Road ? cell : MapCellHelper.FindValidCellAround(cell, CanLandOn, false);
+		if (land == null)
+		{
+			return;
+		}
+
+		Vehicle vehicle = GetOff();
+		Debug.Log("Animal: " + name + " gets off " + vehicle.name + " at (" + land.xIndex + ", " + land.yIndex + ")");
+		vehicle.Hide();
+		pathPlanner.ResetAt(cell);
+		state = State.Walking;
+		if (land == cell)
+		{
+			ChooseNextTarget();
+		}
+		else
+		{
+			pathPlanner.SetNextTarget(land);
+			animator.Play(GameAnimalAnimator.AnimationType.Walk);
+		}
+	}
+
+	bool CanLandOn(MapCell cell)
+	{
+		return cell.trafficType != MapCell.TrafficType.Boat && cell.occupants.Count == 0 && pathPlanner.IsOpen(cell);
+	}
+
+	void OnRideDissappear()
+	{
+		GetOff();
+		Hide();
 	}
 
 	void OnDestroy()
