@@ -12,8 +12,9 @@ public static partial class Scenes
     };
 
     /// <summary>The animals of the city, waiting above the map until AnimalsView lets them appear;
-    /// two boats and two ride-on vehicles (a bicycle that needs a bicycle shop, a go-kart that needs
-    /// a car shop), all with placeholder bodies; and the seats of the buildings that take animals.</summary>
+    /// two boats and two ride-on vehicles (a bicycle that needs a bicycle shop on the map, a toy fire
+    /// truck that needs a fire department), all with placeholder bodies; and the seats of the
+    /// buildings that take animals.</summary>
     [ScenePart("game")]
     private static void Animals()
     {
@@ -43,11 +44,11 @@ public static partial class Scenes
             boat.Set("attachPoint", Child("Seat", rocking.transform, new Vector3(0f, 0.1f, 0f)).transform)
                 .Set("animalAnimationType", GameAnimalAnimator.AnimationType.Sit).Set("boatAnimation", rocking);
         }
-        foreach (BuildingType shop in new[] { BuildingType.BicyleShop, BuildingType.CarShop })
+        foreach (BuildingType required in new[] { BuildingType.BicyleShop, BuildingType.FireDepartment })
         {
-            AnimalVehicle vehicle = AnimalRide<AnimalVehicle>(shop == BuildingType.BicyleShop ? "Bicycle" : "GoKart", rides.transform, MapCell.TrafficType.Road, "animalvehicle");
+            AnimalVehicle vehicle = AnimalRide<AnimalVehicle>(required == BuildingType.BicyleShop ? "Bicycle" : "ToyFireTruck", rides.transform, MapCell.TrafficType.Road, "animalvehicle");
             vehicle.Set("attachPoint", Child("Seat", vehicle.transform, new Vector3(0f, 0.1f, 0f)).transform)
-                .Set("animalAnimationType", GameAnimalAnimator.AnimationType.Ride).Set("requiredBuildingType", shop);
+                .Set("animalAnimationType", GameAnimalAnimator.AnimationType.Ride).Set("requiredBuildingType", required);
         }
 
         HousePool pool = UnityEngine.Object.FindObjectOfType<HousePool>();
