@@ -213,6 +213,7 @@ public class GameAnimal : MonoBehaviour
 		ownTransform.parent = null;
 		ownTransform.localScale = Vector3.one * normalScale;
 		building = null;
+		state = State.Idle;
 		if (hide)
 		{
 			Hide();

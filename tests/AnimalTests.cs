@@ -1,0 +1,75 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class AnimalTests : GameTest
+{
+    public AnimalTests()
+    {
+        ResetStatic(typeof(AnimalBoat), "available");
+        ResetStatic(typeof(AnimalVehicle), "available");
+        host.Start("game");
+        host.Wait(1);
+        AnimalsView.GetInstance().ToggleAllowSpawn(false);
+    }
+
+    private static MapCell Cell(int x, int y) { return MapData.GetInstance().GetCellAt(x, y); }
+
+    private static void Paint(PaintingColor color, int x, int y) { MapData.GetInstance().ApplyColorAt(color, Cell(x, y)); }
+
+    [Fact]
+    public void AnAnimalDoesNotWalkOntoAHouse()
+    {
+        // A wall of houses round the whole map on row 4.
+        for (int x = 0; x < MapData.GetInstance().GetWidth(); x++) Paint(PaintingColor.Red, x, 4);
+        host.Wait(0.5f);
+
+        Dictionary<GameAnimal, MapCell> start = new Dictionary<GameAnimal, MapCell>();
+        foreach (GameAnimal animal in GameAnimal.GetAllAnimals())
+        {
+            if (animal.IsPresent()) start[animal] = animal.GetCurrentCell();
+        }
+        Assert.NotEmpty(start);
+        bool walked = false;
+        for (int i = 0; i < 30; i++)
+        {
+            host.Wait(0.5f);
+            foreach (KeyValuePair<GameAnimal, MapCell> s in start)
+            {
+                MapCell cell = s.Key.GetCurrentCell();
+                Assert.True(s.Key.IsPresent());
+                Assert.NotEqual(4, cell.yIndex);
+                Assert.Equal(s.Value.yIndex < 4, cell.yIndex < 4);
+                walked |= cell != s.Value;
+            }
+        }
+        Assert.True(walked);
+    }
+
+    [Fact]
+    public void AnAnimalGoesIntoAShopAndComesOutButNotIntoAHouse()
+    {
+        // A shop south of (0, 3), houses on its other sides.
+        Paint(PaintingColor.Red, 0, 2);
+        Paint(PaintingColor.Yellow, 0, 2);
+        Paint(PaintingColor.Red, 0, 4);
+        Paint(PaintingColor.Red, 1, 3);
+        Paint(PaintingColor.Red, 35, 3);
+        // The new shop's own animal shows itself for two seconds.
+        host.Wait(3);
+        Assert.Contains(log, l => l.Contains(" goes into Shop at (0, 2)"));
+        Assert.Equal(0, Cell(0, 2).building.GetLogic().GetNumAttachedAnimals());
+
+        GameAnimal animal = GameAnimal.GetAllAnimals()[0];
+        foreach (GameAnimal other in GameAnimal.GetAllAnimals()) other.Hide();
+        log.Clear();
+        animal.AppearAt(Cell(0, 3), true);
+        host.Wait(7);
+
+        Assert.Contains("Log: Animal: " + animal.name + " goes into Shop at (0, 2)", log);
+        Assert.Contains("Log: Animal: " + animal.name + " leaves Shop on foot", log);
+        Assert.DoesNotContain(log, l => l.Contains("goes into House"));
+        Assert.Equal(GameAnimal.State.Walking, animal.GetState());
+        Assert.Equal(Vector3.one * animal.normalScale, animal.GetTransform().localScale);
+    }
+}
