@@ -52,6 +52,8 @@ public class Airplane : MonoBehaviour {
 		airport.onPlaneLeft += OnTakenOff;
 
 		state = State.Landing;
+		MapCell cell = airport.GetCurrentCell();
+		Debug.Log("Airplane: " + name + " lands at the airport at (" + cell.xIndex + ", " + cell.yIndex + ")");
 
 		airport.AttachAndAnimateLanding(this);
 	}
@@ -60,10 +62,12 @@ public class Airplane : MonoBehaviour {
 		// Landed and left fire once per visit, so each handler unsubscribes itself; onDissappear
 		// stays until Hide.
 		airport.onPlaneLanded -= OnLanded;
+		Debug.Log("Airplane: " + name + " has landed");
 	}
 
 	void OnTakenOff (Airplane plane) {
 		airport.onPlaneLeft -= OnTakenOff;
+		Debug.Log("Airplane: " + name + " has taken off");
 		Hide ();
 	}
 
@@ -79,6 +83,7 @@ public class Airplane : MonoBehaviour {
 			return;
 		}
 
+		Debug.Log("Airplane: " + name + " takes off");
 		airport.AnimateTakeoff ();
 	}
 	

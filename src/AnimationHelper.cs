@@ -13,4 +13,23 @@ public static class AnimationHelper
 		animation.Sample();
 		state.enabled = false;
 	}
+
+	/// <summary>
+	/// Sets the default clip's play speed: 0 holds it where it is, 1 plays it on, -1 backwards.
+	/// </summary>
+	public static void SetPlaySpeed(Animation animation, float speed)
+	{
+		animation[animation.clip.name].speed = speed;
+	}
+
+	/// <summary>
+	/// Plays the default clip from a fraction of its length (0..1) at that speed.
+	/// </summary>
+	public static void SetToPercentageAndPlay(Animation animation, float normalizedTime, float speed)
+	{
+		AnimationState state = animation[animation.clip.name];
+		state.normalizedTime = normalizedTime;
+		state.speed = speed;
+		animation.Play(animation.clip.name);
+	}
 }

@@ -100,8 +100,9 @@ public class CarView : GenericVehicleView
     #endregion
 
     #region Utility
-    private void OnDestroy()
+    protected override void OnDestroy()
     {
+        base.OnDestroy();
         // The event is static, so without this it would keep calling a destroyed view.
         House.onAppearAny -= this.OnAppearAny;
     }

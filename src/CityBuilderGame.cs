@@ -3,8 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// The start of the game scene. It does not build the scene; it sets its parts going in order: the
-/// map (MapData sets up its cells, solvers and rules when it wakes), the view, the painter, then
-/// OnInitialize. The HUD comes in once its buttons have started. Quit goes back to the title.
+/// map (MapData sets up its cells, solvers and rules when it wakes), the view, the painter, the
+/// traffic, then OnInitialize. The HUD comes in once its buttons have started. Quit goes back to the title.
 /// </summary>
 public class CityBuilderGame : MonoBehaviour
 {
@@ -49,6 +49,8 @@ public class CityBuilderGame : MonoBehaviour
     {
         MapView.GetInstance().Initialize();
         BuildingPainter.GetInstance().Initialize();
+        CarView.GetInstance().Initialize();
+        TrainView.GetInstance().Initialize();
 
         initialized = true;
         if (OnInitialize != null)

@@ -24,7 +24,7 @@ public class StopForTrainCrossing: MonoBehaviour
     private void OnArrivedAtCell( MapCell cell ) {
         MapCell target = vehicle.GetTargetCell();
 
-        if (target.buildingID == BuildingType.TrainCrossing) {
+        if (target.buildingID == BuildingType.TrainCrossing && target.building != null) {
             crossing = target.building.GetLogic() as TrainCrossingLogic;
 
             if ( crossing.IsOpen()) {
@@ -78,6 +78,7 @@ public class StopForTrainCrossing: MonoBehaviour
     private void Update() {
         
         if (crossing != null && crossing.IsOpen()) {
+            crossing = null;
             vehicle.Resume();
         }
     }

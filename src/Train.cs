@@ -130,6 +130,7 @@ public class Train : MonoBehaviour
         station = null;
 
         presentList.Remove(this);
+        available.Remove(this);
         available.Add(this);
     }
 

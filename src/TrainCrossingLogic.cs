@@ -87,6 +87,7 @@ public class TrainCrossingLogic : HouseLogic {
             currentTime = 1;
         }
         open = false;
+        Debug.Log("TrainCrossing at " + CellName() + " closes");
         PlayIfNotPlaying();
         AnimationHelper.SetToPercentageAndPlay(ownAnimation, currentTime, -1);
         ToggleBlinking(true);
@@ -94,6 +95,7 @@ public class TrainCrossingLogic : HouseLogic {
     void Open() {
         PlayIfNotPlaying();
         open = true;
+        Debug.Log("TrainCrossing at " + CellName() + " opens");
         AnimationHelper.SetPlaySpeed(ownAnimation, 1);
         ToggleBlinking(false);
     }
@@ -112,6 +114,11 @@ public class TrainCrossingLogic : HouseLogic {
             }
         }
     }
+    string CellName() {
+        MapCell cell = GetCurrentCell();
+        return "(" + cell.xIndex + ", " + cell.yIndex + ")";
+    }
+
     public void OnDissappear( House.AppearanceEvent e ) {
         switch (e) {
         case House.AppearanceEvent.TransitionStart:

@@ -8,6 +8,7 @@ public class TrainStationLogic : HouseLogic {
 
     public override void Initialize( House house ) {
         base.Initialize( house );
+        house.onDissappear += OnDissappear;
     }
 
     /// <summary>

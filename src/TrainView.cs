@@ -44,7 +44,8 @@ public class TrainView : GenericVehicleView
         return cell.trafficType == MapCell.TrafficType.Rail && MapCellHelper.CanTrafficConnect(cell, baseCell);
     }
 
-    private void OnDestroy() {
+    protected override void OnDestroy() {
+        base.OnDestroy();
         // The event is static, so it would otherwise keep calling this destroyed view.
         House.onAppearAny -= OnAppearAny;
     }    

@@ -199,6 +199,7 @@ public class Vehicle : MonoBehaviour
                 graphic.UpdateNow();
             }
 
+            Debug.Log("Vehicle: " + name + " appears at " + CellName(cell));
             if (onAppear != null)
             {
                 onAppear();
@@ -482,6 +483,7 @@ public class Vehicle : MonoBehaviour
                 DetermineArrivalPoint(lastCell, currentCell, targetCell);
                 state = State.DrivingToTarget;
 
+                Debug.Log("Vehicle: " + name + " enters " + CellName(currentCell));
                 doArrivalAtEdgeEvent = true;
             }
             else
@@ -539,6 +541,10 @@ public class Vehicle : MonoBehaviour
         if (selectForDebug)
         {
             Debug.LogWarning("Vehicle hide");
+        }
+        if (isPresent)
+        {
+            Debug.Log("Vehicle: " + name + " hides");
         }
         ownTransform.parent = null;
 		pathPlanner.TakeOffMap();
@@ -634,6 +640,7 @@ public class Vehicle : MonoBehaviour
         if (state == State.Stopped)
         {
             state = stateBeforeStop;
+            Debug.Log("Vehicle: " + name + " drives on");
             if (onResume != null)
             {
                 onResume();
@@ -651,6 +658,7 @@ public class Vehicle : MonoBehaviour
         // vehicle stopped.
         stateBeforeStop = state;
         state = State.Stopped;
+        Debug.Log("Vehicle: " + name + " stops at " + CellName(GetCurrentCell()));
         if (onStop != null)
         {
             onStop();
@@ -734,6 +742,11 @@ public class Vehicle : MonoBehaviour
         {
             arrivalPoint = leftTurnArrivalPoint;
         }
+    }
+
+    static string CellName(MapCell cell)
+    {
+        return cell == null ? "no cell" : "(" + cell.xIndex + ", " + cell.yIndex + ")";
     }
 
     protected virtual void OnDestroy()

@@ -13,6 +13,7 @@ public class VehicleGraphic : MonoBehaviour
 
     public float yChangeSpeed = 0.1f;
     private bool in180Turn;
+    private bool inTunnel;
 
     void Awake()
     {
@@ -76,6 +77,11 @@ public class VehicleGraphic : MonoBehaviour
         float percentage = 0;
         float tunnelBridgeHeight = VehicleTunnelBridgeHelper.GetHeight(cell, vehicleTransform.position, out percentage);
         ownTransform.position += vehicleTransform.up * tunnelBridgeHeight;
+        if (inTunnel != percentage > 0)
+        {
+            inTunnel = percentage > 0;
+            Debug.Log("VehicleGraphic: " + vehicle.name + (inTunnel ? " dips into the tunnel at (" : " comes up at (") + cell.xIndex + ", " + cell.yIndex + ")");
+        }
         float scale = HeightPercentageToScale(percentage);
         ownTransform.localScale = new Vector3(scale, scale, scale);
     }
