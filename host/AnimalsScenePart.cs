@@ -14,7 +14,7 @@ public static partial class Scenes
     /// <summary>The animals of the city, waiting above the map until AnimalsView lets them appear;
     /// two boats and two ride-on vehicles (a bicycle that needs a bicycle shop on the map, a toy fire
     /// truck that needs a fire department), all with placeholder bodies; and the seats of the
-    /// buildings that take animals.</summary>
+    /// buildings that take animals: shops, bus stops, train stations and airports.</summary>
     [ScenePart("game")]
     private static void Animals()
     {
@@ -22,23 +22,19 @@ public static partial class Scenes
         GameObject animals = new GameObject("Animals");
         foreach (string kind in new[] { "Cat", "Dog", "Pig", "Sheep", "Cow", "Duck", "Rabbit", "Horse" })
         {
-            GameObject animal = Child(kind, animals.transform, new Vector3(0f, 10000f, 0f));
+            GameObject animal = Child(kind, animals.transform, Parked);
             animal.AddComponent<GameAnimal>();
             animal.AddComponent<InHouseAnimalBehaviour>();
-            GameObject model = AnimalModel("Model", animal.transform, new Vector3(0.25f, 0.3f, 0.35f), "animal/" + kind);
-            AnimationClip[] clips = new AnimationClip[Enum.GetValues(typeof(GameAnimalAnimator.AnimationType)).Length];
-            foreach (GameAnimalAnimator.AnimationType type in Enum.GetValues(typeof(GameAnimalAnimator.AnimationType)))
-            {
-                clips[(int)type] = Clip(type.ToString(), 1f, WrapMode.Loop, null);
-            }
-            Animated(model, clips);
+            GameObject model = Box("Model", animal.transform, new Vector3(0.25f, 0.3f, 0.35f), "animal/" + kind);
+            string[] types = Enum.GetNames(typeof(GameAnimalAnimator.AnimationType));
+            Animated(model, Array.ConvertAll(types, type => Clip(type, 1f, WrapMode.Loop, null)));
             model.AddComponent<GameAnimalAnimator>();
         }
 
         GameObject rides = new GameObject("AnimalRides");
-        for (int i = 0; i < 2; i++)
+        for (int i = 1; i <= 2; i++)
         {
-            AnimalBoat boat = AnimalRide<AnimalBoat>("AnimalBoat" + i, rides.transform, MapCell.TrafficType.Boat, "animalboat");
+            AnimalBoat boat = MakeVehicle<AnimalBoat>("AnimalBoat" + i, rides.transform, MapCell.TrafficType.Boat, new Vector3(0.3f, 0.15f, 0.5f));
             Animation rocking = Animated(Child("Rocking", boat.transform, Vector3.zero),
                 Clip("rock", 2f, WrapMode.Loop, (go, t) => go.transform.localRotation = Quaternion.Euler(0f, 0f, 5f * Mathf.Sin(t * Mathf.PI))));
             boat.Set("attachPoint", Child("Seat", rocking.transform, new Vector3(0f, 0.1f, 0f)).transform)
@@ -46,54 +42,55 @@ public static partial class Scenes
         }
         foreach (BuildingType required in new[] { BuildingType.BicyleShop, BuildingType.FireDepartment })
         {
-            AnimalVehicle vehicle = AnimalRide<AnimalVehicle>(required == BuildingType.BicyleShop ? "Bicycle" : "ToyFireTruck", rides.transform, MapCell.TrafficType.Road, "animalvehicle");
-            vehicle.Set("attachPoint", Child("Seat", vehicle.transform, new Vector3(0f, 0.1f, 0f)).transform)
+            AnimalVehicle vehicle = MakeVehicle<AnimalVehicle>(required == BuildingType.BicyleShop ? "Bicycle" : "ToyFireTruck", rides.transform, MapCell.TrafficType.Road, new Vector3(0.2f, 0.15f, 0.4f));
+            vehicle.Set("attachPoint", Child("Seat", vehicle.transform, new Vector3(0f, 0.15f, 0f)).transform)
                 .Set("animalAnimationType", GameAnimalAnimator.AnimationType.Ride).Set("requiredBuildingType", required);
         }
 
-        HousePool pool = UnityEngine.Object.FindObjectOfType<HousePool>();
-        foreach (House house in (House[])typeof(HousePool).GetField("prefabs", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(pool))
+        House[] houses = (House[])typeof(HousePool).GetField("prefabs", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(UnityEngine.Object.FindObjectOfType<HousePool>());
+        foreach (House house in houses)
         {
-            if (Array.IndexOf(AnimalShops, house.buildingType) < 0) continue;
+            Transform prefab = house.transform;
+            if (Array.IndexOf(AnimalShops, house.buildingType) >= 0)
+            {
+                prefab.gameObject.AddComponent<UnlockShopLogic>();
+                // The shop's animal waves at its door.
+                Seat(prefab, new Vector3(0.5f, 0f, 0.1f), Vector3.zero, 2f, Event(0.5f, "PlayAnimalAnimation", "wave"));
+            }
+            else if (house.buildingType == BuildingType.BusStop || house.buildingType == BuildingType.TrainStation)
+            {
+                // Three seats along the south (sub ID 0) or west (1) side; they hop on the bus or
+                // train that stops there.
+                for (int i = 1; i <= 3; i++)
+                {
+                    Vector3 side = house.buildingSubID == 1 ? new Vector3(0.05f, 0f, 0.25f * i) : new Vector3(0.25f * i, 0f, 0.05f);
+                    Seat(prefab, side, house.buildingSubID == 1 ? new Vector3(0.2f, 0f, 0f) : new Vector3(0f, 0f, 0.2f), 1.5f);
+                }
+            }
+            else if (house.buildingType == BuildingType.AirportHorizontal || house.buildingType == BuildingType.AirportVertical)
+            {
+                // Four seats beside the runway; they walk up to the plane.
+                for (int i = 0; i < 4; i++)
+                {
+                    Seat(prefab, new Vector3(0.3f + 0.3f * i, 0f, 0.3f), new Vector3(0f, 0f, 0.5f), 2f);
+                }
+            }
+            else
+            {
+                continue;
+            }
             house.Set("canAttachAnimal", true);
-            house.gameObject.AddComponent<UnlockShopLogic>();
-            // The shop's animal waves at its door for two seconds.
-            Seat(house.transform, new Vector3(0.5f, 0f, 0.1f), Clip("seat", 2f, WrapMode.Once, null, Event(0.5f, "PlayAnimalAnimation", "wave")));
         }
     }
 
-    /// <summary>A seat for an animal in a building: an attach point with its clip.</summary>
-    private static AnimalAttachPoint Seat(Transform building, Vector3 localPosition, AnimationClip clip)
+    /// <summary>A seat for an animal in a building: an attach point whose clip hops it a step
+    /// along.</summary>
+    private static void Seat(Transform building, Vector3 localPosition, Vector3 step, float length, params AnimationEvent[] events)
     {
         GameObject seat = Child("AnimalAttachPoint", building, localPosition);
         AnimalAttachPoint point = seat.AddComponent<AnimalAttachPoint>();
-        point.animation = Animated(seat, clip);
+        point.animation = Animated(seat, Clip("seat", length, WrapMode.Once, (go, t) =>
+            go.transform.localPosition = localPosition + step * t / length + Vector3.up * 0.1f * Mathf.Abs(Mathf.Sin(t * 2f * Mathf.PI)), events));
         point.animalAnimation = GameAnimalAnimator.AnimationType.IdleSit;
-        return point;
-    }
-
-    /// <summary>A vehicle body that drives in the right-hand lane: its lane is 0.25 right of the
-    /// centre line, which its arrival points (0.25 left of it) follow; it turns about pivots 0.25
-    /// either side.</summary>
-    private static T AnimalRide<T>(string name, Transform parent, MapCell.TrafficType trafficType, string art) where T : Vehicle
-    {
-        GameObject ride = Child(name, parent, new Vector3(0f, 10000f, 0f));
-        AnimalModel("Model", ride.transform, new Vector3(0.3f, 0.2f, 0.5f), art);
-        return ride.AddComponent<T>().Set("trafficType", trafficType)
-            .Set("leftTurnPivot", Child("LeftTurnPivot", ride.transform, new Vector3(-0.25f, 0f, 0f)).transform)
-            .Set("rightTurnPivot", Child("RightTurnPivot", ride.transform, new Vector3(0.25f, 0f, 0f)).transform)
-            .Set("edgeArrivalPoint", Child("EdgeArrivalPoint", ride.transform, new Vector3(-0.25f, 0f, 0f)).transform)
-            .Set("leftTurnArrivalPoint", Child("LeftTurnArrivalPoint", ride.transform, new Vector3(-0.25f, 0f, 0f)).transform)
-            .Set("rightTurnArrivalPoint", Child("RightTurnArrivalPoint", ride.transform, new Vector3(-0.25f, 0f, 0.5f)).transform);
-    }
-
-    private static GameObject AnimalModel(string name, Transform parent, Vector3 size, string art)
-    {
-        GameObject model = Child(name, parent, new Vector3(0f, size.y / 2f, 0f));
-        model.transform.localScale = size;
-        Material material = new Material(Shader.Find("Diffuse"));
-        material.mainTexture = new Texture2D(2, 2) { name = art };
-        model.AddComponent<MeshRenderer>().sharedMaterial = material;
-        return model;
     }
 }
