@@ -17,6 +17,15 @@ public class AnimalTests : GameTest
 
     private static void Paint(PaintingColor color, int x, int y) { MapData.GetInstance().ApplyColorAt(color, Cell(x, y)); }
 
+    /// <summary>Hides every animal but one, which sets off from the cell.</summary>
+    private static GameAnimal OnlyAnimalAt(int x, int y)
+    {
+        foreach (GameAnimal other in GameAnimal.GetAllAnimals()) other.Hide();
+        GameAnimal animal = GameAnimal.GetAllAnimals()[0];
+        animal.AppearAt(Cell(x, y), true);
+        return animal;
+    }
+
     [Fact]
     public void AnAnimalDoesNotWalkOntoAHouse()
     {
@@ -60,10 +69,8 @@ public class AnimalTests : GameTest
         Assert.Contains(log, l => l.Contains(" goes into Shop at (0, 2)"));
         Assert.Equal(0, Cell(0, 2).building.GetLogic().GetNumAttachedAnimals());
 
-        GameAnimal animal = GameAnimal.GetAllAnimals()[0];
-        foreach (GameAnimal other in GameAnimal.GetAllAnimals()) other.Hide();
         log.Clear();
-        animal.AppearAt(Cell(0, 3), true);
+        GameAnimal animal = OnlyAnimalAt(0, 3);
         host.Wait(7);
 
         Assert.Contains("Log: Animal: " + animal.name + " goes into Shop at (0, 2)", log);
@@ -71,5 +78,38 @@ public class AnimalTests : GameTest
         Assert.DoesNotContain(log, l => l.Contains("goes into House"));
         Assert.Equal(GameAnimal.State.Walking, animal.GetState());
         Assert.Equal(Vector3.one * animal.normalScale, animal.GetTransform().localScale);
+    }
+
+    [Fact]
+    public void AnAnimalWaitingAtTheAirportLeavesWithAPlane()
+    {
+        for (int x = 0; x < 3; x++) for (int y = 2; y < 4; y++) Paint(PaintingColor.Grey, x, y);
+        Paint(PaintingColor.Blue, 0, 2);
+        Paint(PaintingColor.Red, 0, 4);
+        Paint(PaintingColor.Red, 2, 4);
+        Paint(PaintingColor.Red, 1, 5);
+        host.Wait(1);
+        Assert.Equal(BuildingType.AirportHorizontal, Cell(1, 3).buildingID);
+
+        GameAnimal animal = OnlyAnimalAt(1, 4);
+        host.Wait(20);
+        Assert.Contains("Log: Animal: " + animal.name + " goes into AirportHorizontal at (1, 3)", log);
+        Assert.Contains("Log: Animal: " + animal.name + " leaves AirportHorizontal and goes away", log);
+        Assert.Contains(log, l => l.Contains("takes off"));
+    }
+
+    [Fact]
+    public void AnAnimalCrossesWaterOnABoat()
+    {
+        for (int x = 0; x < 6; x++) Paint(PaintingColor.Blue, x, 5);
+        Paint(PaintingColor.Red, 1, 4);
+        Paint(PaintingColor.Red, 3, 4);
+        Paint(PaintingColor.Red, 2, 3);
+        host.Wait(1);
+
+        GameAnimal animal = OnlyAnimalAt(2, 4);
+        host.Wait(15);
+        Assert.Contains(log, l => l.StartsWith("Log: Animal: " + animal.name + " rides AnimalBoat"));
+        Assert.Contains(log, l => l.StartsWith("Log: Animal: " + animal.name + " gets off AnimalBoat"));
     }
 }
