@@ -165,6 +165,7 @@ public class GameAnimal : MonoBehaviour
 		switch (newState)
 		{
 		case State.Walking:
+			pathPlanner.ResetAt(cell);
 			state = State.Walking;
 			ChooseNextTarget();
 			break;
