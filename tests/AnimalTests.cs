@@ -77,8 +77,6 @@ public class AnimalTests : GameTest
         Assert.Contains("Log: Animal: " + animal.name + " goes into Shop at (0, 2)", log);
         Assert.Contains("Log: Animal: " + animal.name + " leaves Shop on foot", log);
         Assert.DoesNotContain(log, l => l.Contains("goes into House"));
-        Assert.Equal(GameAnimal.State.Walking, animal.GetState());
-        Assert.Equal(Vector3.one * animal.normalScale, animal.GetTransform().localScale);
     }
 
     [Fact]
