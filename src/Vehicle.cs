@@ -194,12 +194,12 @@ public class Vehicle : MonoBehaviour
             lastCell = cell;
             state = State.DrivingToEdge;
 
+            Debug.Log("Vehicle: " + name + " appears at " + CellName(cell));
             if (graphic != null)
             {
                 graphic.UpdateNow();
             }
 
-            Debug.Log("Vehicle: " + name + " appears at " + CellName(cell));
             if (onAppear != null)
             {
                 onAppear();
