@@ -4,7 +4,8 @@ using UnityEngine;
 /// <summary>
 /// The start of the game scene. It does not build the scene; it sets its parts going in order: the
 /// map (MapData sets up its cells, solvers and rules when it wakes), the view, the painter, the
-/// traffic, then OnInitialize. The HUD comes in once its buttons have started. Quit goes back to the title.
+/// traffic, the animals, then OnInitialize. The HUD comes in once its buttons have started. Quit goes
+/// back to the title.
 /// </summary>
 public class CityBuilderGame : MonoBehaviour
 {
@@ -51,6 +52,8 @@ public class CityBuilderGame : MonoBehaviour
         BuildingPainter.GetInstance().Initialize();
         CarView.GetInstance().Initialize();
         TrainView.GetInstance().Initialize();
+        AnimalsView.GetInstance().Initialize();
+        AnimalsView.GetInstance().ToggleAllowSpawn(true);
 
         initialized = true;
         if (OnInitialize != null)
