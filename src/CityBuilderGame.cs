@@ -4,8 +4,8 @@ using UnityEngine;
 /// <summary>
 /// The start of the game scene. It does not build the scene; it sets its parts going in order: the
 /// map (MapData sets up its cells, solvers and rules and loads the current savegame when it wakes),
-/// the view, the painter, then OnInitialize. The HUD comes in once its buttons have started. Quit
-/// saves the city and goes back to the title.
+/// the view, the painter, the traffic, the animals, then OnInitialize. The HUD comes in once its
+/// buttons have started. Quit saves the city and goes back to the title.
 /// </summary>
 public class CityBuilderGame : MonoBehaviour
 {
@@ -52,6 +52,10 @@ public class CityBuilderGame : MonoBehaviour
     {
         MapView.GetInstance().Initialize();
         BuildingPainter.GetInstance().Initialize();
+        CarView.GetInstance().Initialize();
+        TrainView.GetInstance().Initialize();
+        AnimalsView.GetInstance().Initialize();
+        AnimalsView.GetInstance().ToggleAllowSpawn(true);
 
         initialized = true;
         if (OnInitialize != null)

@@ -155,6 +155,13 @@ public class Vehicle : MonoBehaviour
             Hide();
         }
 
+        // Only a cell with no traffic type is rejected here; a cell of another type passes.
+        if (cell.trafficType == MapCell.TrafficType.None)
+        {
+            Debug.LogError("MapCell " + cell.xIndex + "," + cell.yIndex + " cannot take " + trafficType + " vehicle! It can only take " + cell.trafficType);
+            return;
+        }
+
         if (!isPresent)
         {
             isPresent = true;
@@ -163,13 +170,6 @@ public class Vehicle : MonoBehaviour
                 presentList[trafficType] = new List<Vehicle>();
             }
             presentList[trafficType].Add(this);
-        }
-
-        // Only a cell with no traffic type is rejected here; a cell of another type passes.
-        if (cell.trafficType == MapCell.TrafficType.None)
-        {
-            Debug.LogError("MapCell " + cell.xIndex + "," + cell.yIndex + " cannot take " + trafficType + " vehicle! It can only take " + cell.trafficType);
-            return;
         }
 
         pathPlanner.ResetAt(cell);
@@ -194,6 +194,7 @@ public class Vehicle : MonoBehaviour
             lastCell = cell;
             state = State.DrivingToEdge;
 
+            Debug.Log("Vehicle: " + name + " appears at " + CellName(cell));
             if (graphic != null)
             {
                 graphic.UpdateNow();
@@ -482,6 +483,7 @@ public class Vehicle : MonoBehaviour
                 DetermineArrivalPoint(lastCell, currentCell, targetCell);
                 state = State.DrivingToTarget;
 
+                Debug.Log("Vehicle: " + name + " enters " + CellName(currentCell));
                 doArrivalAtEdgeEvent = true;
             }
             else
@@ -539,6 +541,10 @@ public class Vehicle : MonoBehaviour
         if (selectForDebug)
         {
             Debug.LogWarning("Vehicle hide");
+        }
+        if (isPresent)
+        {
+            Debug.Log("Vehicle: " + name + " hides");
         }
         ownTransform.parent = null;
 		pathPlanner.TakeOffMap();
@@ -634,6 +640,7 @@ public class Vehicle : MonoBehaviour
         if (state == State.Stopped)
         {
             state = stateBeforeStop;
+            Debug.Log("Vehicle: " + name + " drives on");
             if (onResume != null)
             {
                 onResume();
@@ -651,6 +658,7 @@ public class Vehicle : MonoBehaviour
         // vehicle stopped.
         stateBeforeStop = state;
         state = State.Stopped;
+        Debug.Log("Vehicle: " + name + " stops at " + CellName(GetCurrentCell()));
         if (onStop != null)
         {
             onStop();
@@ -736,7 +744,12 @@ public class Vehicle : MonoBehaviour
         }
     }
 
-    void OnDestroy()
+    static string CellName(MapCell cell)
+    {
+        return cell == null ? "no cell" : "(" + cell.xIndex + ", " + cell.yIndex + ")";
+    }
+
+    protected virtual void OnDestroy()
     {
         if (presentList.ContainsKey(trafficType))
         {
