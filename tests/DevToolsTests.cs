@@ -5,8 +5,7 @@ public class DevToolsTests : GameTest
 {
     public DevToolsTests()
     {
-        host.Start("game");
-        host.Wait(4);
+        StartCity();
     }
 
     private int Houses() { return log.FindAll(l => l.StartsWith("Log: House: ")).Count; }
