@@ -46,7 +46,7 @@ public class AirportLogic : HouseLogic
 	}
 	
 	
-	void Start() 
+	void Awake() 
 	{
 		if (available == null)
 		{

@@ -59,6 +59,29 @@ public class SavegameTests : GameTest
     }
 
     [Fact]
+    public void ASavedAirportAppearsAtOnceInAFreshRunWithoutError()
+    {
+        host.Start("game");
+        host.Wait(1);
+        MapData map = MapData.GetInstance();
+        foreach (int[] c in new[] { new[] { 35, 3 }, new[] { 0, 3 }, new[] { 1, 3 }, new[] { 35, 4 }, new[] { 0, 4 }, new[] { 1, 4 } })
+        {
+            map.ApplyColorAt(PaintingColor.Grey, map.GetCellAt(c[0], c[1]));
+        }
+        map.ApplyColorAt(PaintingColor.Blue, map.GetCellAt(0, 3));
+        host.Key(KeyCode.Escape);
+        host.Wait(2);
+
+        ResetStatic(typeof(AirportLogic), "available");
+        SavegameManager.SetCurrentSavegame(0);
+        log.Clear();
+        host.Execute("scene game");
+        host.Wait(1);
+        Assert.Equal(BuildingType.AirportHorizontal, MapData.GetInstance().GetCellAt(35, 3).buildingID);
+        Assert.DoesNotContain(log, l => l.StartsWith("Exception") && l.Contains("at AirportLogic."));
+    }
+
+    [Fact]
     public void TwoTapsOnACardsCrossInDeleteModeRemoveTheSaveAndTheNextCardMovesUp()
     {
         MapData map = new GameObject("map").AddComponent<MapData>();
