@@ -86,8 +86,6 @@ namespace UnityEngine
             foreach (AnimationClip c in clips) if (c != null && c.name == name) return c;
             return null;
         }
-        public void AddClip(AnimationClip c, string name) { c.name = name; clips.Add(c); }
-        public int GetClipCount() { return clips.Count; }
 
         public bool isPlaying { get { foreach (AnimationState s in states.Values) if (s.enabled) return true; return false; } }
         public bool IsPlaying(string name) { AnimationState s = State(name); return s != null && s.enabled; }
@@ -260,11 +258,6 @@ namespace UnityEngine
             }
             return last.value;
         }
-        public static AnimationCurve Linear(float t0, float v0, float t1, float v1)
-        {
-            float slope = (v1 - v0) / (t1 - t0);
-            return new AnimationCurve(new Keyframe(t0, v0, 0f, slope), new Keyframe(t1, v1, slope, 0f));
-        }
     }
 
     public class AudioClip : Object
@@ -295,8 +288,6 @@ namespace UnityEngine
         public bool isPlaying { get { return playing && delay <= 0f; } }
         public void Play() { playing = clip != null; delay = 0f; time = 0f; }
         public void PlayDelayed(float seconds) { playing = clip != null; delay = seconds; time = 0f; }
-        public void PlayOneShot(AudioClip oneShot) { }
-        public void PlayOneShot(AudioClip oneShot, float volumeScale) { }
         public void Stop() { playing = false; time = 0f; }
         public void Pause() { playing = false; }
 
@@ -331,7 +322,6 @@ namespace UnityEngine
         private bool awoken;
 
         public bool isPlaying { get { return playing && !paused; } }
-        public bool isPaused { get { return paused; } }
         public bool isStopped { get { return !playing && !paused; } }
         public int particleCount { get { return particles.Count; } }
         public void Play() { if (!playing) time = 0f; playing = true; paused = false; }

@@ -118,7 +118,6 @@ namespace UnityEngine
     {
         public bool isDone { get; private set; }
         public float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
         bool IYieldWait.keepWaiting { get { return !isDone; } }
         internal void Complete() { isDone = true; }
     }
@@ -162,7 +161,6 @@ namespace UnityEngine
 
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
         public static void SetString(string key, string value) { Values[key] = "s:" + value; Save(); }
         public static void SetInt(string key, int value) { Values[key] = "i:" + value.ToString(CultureInfo.InvariantCulture); Save(); }
         public static void SetFloat(string key, float value) { Values[key] = "f:" + value.ToString("R", CultureInfo.InvariantCulture); Save(); }
@@ -184,7 +182,6 @@ namespace UnityEngine
             string v;
             return Values.TryGetValue(key, out v) && v.StartsWith("f:") ? float.Parse(v.Substring(2), CultureInfo.InvariantCulture) : defaultValue;
         }
-        public static void Save(bool unused) { Save(); }
     }
 
     public class TextAsset : Object
@@ -222,14 +219,6 @@ namespace UnityEngine
         {
             Object o = Load(path);
             return o != null && type.IsInstanceOfType(o) ? o : null;
-        }
-        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
-        public static void UnloadAsset(Object asset) { }
-        public static AsyncOperation UnloadUnusedAssets()
-        {
-            AsyncOperation op = new AsyncOperation();
-            op.Complete();
-            return op;
         }
     }
 }

@@ -334,15 +334,6 @@ namespace UnityEngine
 
         internal static void Call(object target, string name) { CallByName(target, name, null, false); }
 
-        internal static Type FindType(string name)
-        {
-            foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                Type t = a.GetType(name);
-                if (t != null) return t;
-            }
-            return null;
-        }
 
         // ---- Invoke ----
         internal static void AddInvoke(MonoBehaviour target, string method, float time, float repeat)
@@ -383,10 +374,6 @@ namespace UnityEngine
             return co;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, string name)
-        {
-            foreach (Coroutine co in coroutines) if (co.owner == owner && (name == null || co.methodName == name)) co.done = true;
-        }
 
         private static bool Ready(Coroutine co, bool endOfFrame)
         {

@@ -27,15 +27,11 @@ namespace UnityEngine
         public static bool mousePresent { get { return true; } }
         public static bool multiTouchEnabled { get; set; } = true;
         public static Vector3 mousePosition { get { return new Vector3(fingerPos.x, fingerPos.y, 0f); } }
-        public static bool GetMouseButton(int button) { return button == 0 && fingerDown; }
         public static bool GetMouseButtonDown(int button) { return button == 0 && fingerDown && !fingerWasDown; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && fingerReleased; }
         public static bool GetKey(KeyCode key) { return keysHeld.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
-        public static bool anyKeyDown { get { return keysDown.Count > 0 || GetMouseButtonDown(0); } }
 
-        public static int touchCount { get { return touches.Length; } }
-        public static Touch GetTouch(int index) { return touches[index]; }
         public static Touch[] touches
         {
             get
@@ -72,7 +68,6 @@ namespace UnityEngine
         }
         /// <summary>Presses a key for the next frame; it is released after it.</summary>
         public static void PressKey(KeyCode key) { keysDown.Add(key); keysHeld.Add(key); }
-        public static void HoldKey(KeyCode key, bool held) { if (held) keysHeld.Add(key); else keysHeld.Remove(key); }
 
         internal static void EndFrame()
         {

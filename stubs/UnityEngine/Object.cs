@@ -20,7 +20,6 @@ namespace UnityEngine
 
         public virtual string name { get { return objectName; } set { objectName = value; } }
         public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() { return instanceId; }
 
         /// <summary>Instantiate of an asset (material, mesh, clip): a shallow copy.</summary>
         internal virtual Object CloneAsset()
@@ -129,11 +128,6 @@ namespace UnityEngine
             bool isActive = activeInHierarchy;
             if (wasActive != isActive) Engine.ActivationChanged(this, isActive);
         }
-        public void SetActiveRecursively(bool value)
-        {
-            SetActive(value);
-            foreach (Transform child in transform) child.gameObject.SetActiveRecursively(value);
-        }
 
         public Component AddComponent(Type type)
         {
@@ -144,7 +138,6 @@ namespace UnityEngine
             return c;
         }
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-        public Component AddComponent(string className) { return AddComponent(Engine.FindType(className)); }
 
         public Component GetComponent(Type type)
         {
@@ -154,11 +147,6 @@ namespace UnityEngine
         public T GetComponent<T>() where T : class
         {
             foreach (Component c in components) if (!c.destroyed && c is T) return c as T;
-            return null;
-        }
-        public Component GetComponent(string typeName)
-        {
-            foreach (Component c in components) if (!c.destroyed && c.GetType().Name == typeName) return c;
             return null;
         }
         public Component[] GetComponents(Type type)
@@ -217,11 +205,6 @@ namespace UnityEngine
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
             }
         }
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-            foreach (Transform child in transform) child.gameObject.BroadcastMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-        }
 
         public static GameObject Find(string name)
         {
@@ -254,7 +237,6 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) { return owner.GetComponent(type); }
         public T GetComponent<T>() where T : class { return owner.GetComponent<T>(); }
-        public Component GetComponent(string typeName) { return owner.GetComponent(typeName); }
         public Component[] GetComponents(Type type) { return owner.GetComponents(type); }
         public T[] GetComponents<T>() where T : Component { return owner.GetComponents<T>(); }
         public Component GetComponentInChildren(Type type) { return owner.GetComponentInChildren(type); }
@@ -265,10 +247,6 @@ namespace UnityEngine
         public void SendMessage(string methodName, object value) { owner.SendMessage(methodName, value); }
         public void SendMessage(string methodName, object value, SendMessageOptions options) { owner.SendMessage(methodName, value, options); }
         public void SendMessage(string methodName, SendMessageOptions options) { owner.SendMessage(methodName, options); }
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            owner.BroadcastMessage(methodName, value, options);
-        }
 
         public Renderer renderer { get { return owner.renderer; } }
         public Collider collider { get { return owner.collider; } }
@@ -337,10 +315,5 @@ namespace UnityEngine
             object[] args = m.GetParameters().Length == 1 ? new object[] { value } : null;
             return Engine.StartCoroutine(this, (IEnumerator)m.Invoke(this, args), methodName);
         }
-        public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, methodName); }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopAllCoroutines() { Engine.StopCoroutines(this, null); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 }

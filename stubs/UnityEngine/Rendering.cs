@@ -204,7 +204,6 @@ namespace UnityEngine
         }
         public void SetFloat(string property, float value) { floats[property] = value; }
         public float GetFloat(string property) { float v; return floats.TryGetValue(property, out v) ? v : 0f; }
-        public bool HasProperty(string property) { return true; }
         internal override Object CloneAsset() { return new Material(this); }
     }
 
@@ -215,7 +214,6 @@ namespace UnityEngine
         public int[] triangles = new int[0];
         public Color[] colors = new Color[0];
         public void MarkDynamic() { }
-        public void RecalculateBounds() { }
         public Bounds bounds
         {
             get

@@ -86,8 +86,6 @@ namespace UnityEngine
         public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
-        public void DetachChildren() { foreach (Transform c in children.ToArray()) c.parent = null; }
-        public bool IsChildOf(Transform t) { for (Transform p = this; p != null; p = p.parentTransform) if (p == t) return true; return false; }
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
         /// <summary>A child by name, or a path of names separated by '/'.</summary>
@@ -103,7 +101,6 @@ namespace UnityEngine
             }
             return current;
         }
-        public Transform FindChild(string name) { return Find(name); }
 
         public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
         public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
