@@ -1,3 +1,4 @@
+// Stand-in for the analytics service, which is not rebuilt: each event is written to the log.
 using System.Collections.Generic;
 using UnityEngine;
 
