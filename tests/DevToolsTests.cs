@@ -5,7 +5,10 @@ public class DevToolsTests : GameTest
 {
     public DevToolsTests()
     {
-        StartCity();
+        // What the title does before the city opens: the purchase module starts (SplashScreen.Awake).
+        ObbeTorIAP.Initialize(IAPCityConnector.GetInstance());
+        host.Start("game");
+        host.Wait(4);
     }
 
     private int Houses() { return log.FindAll(l => l.StartsWith("Log: House: ")).Count; }

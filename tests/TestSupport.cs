@@ -34,15 +34,6 @@ public abstract class GameTest : IDisposable
         try { Directory.Delete(dataPath, true); } catch (IOException) { }
     }
 
-    /// <summary>Opens the city as a player does on a first run: the title, its splash, then play.</summary>
-    protected void StartCity()
-    {
-        host.Start("intro");
-        host.Wait(7);
-        host.Tap(781f, 192f);
-        host.Wait(4);
-    }
-
     /// <summary>Sets a static field of the game's code back, as a fresh start of the program would.</summary>
     protected static void ResetStatic(Type type, string field, object value = null)
     {

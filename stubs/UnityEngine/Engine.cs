@@ -98,6 +98,7 @@ namespace UnityEngine
             pendingLevel = null;
             pendingAsync.Clear();
             quitRequested = false;
+            Object.nextId = 1;
             Time.Reset();
             Input.Reset();
             Application.loadedLevelName = "";

@@ -13,7 +13,7 @@ namespace UnityEngine
 
     public class Object
     {
-        private static int nextId = 1;
+        internal static int nextId = 1;
         private int instanceId = nextId++;
         internal bool destroyed;
         private string objectName = "";
