@@ -6,8 +6,6 @@ public class AnimalTests : GameTest
 {
     public AnimalTests()
     {
-        ResetStatic(typeof(AnimalBoat), "available");
-        ResetStatic(typeof(AnimalVehicle), "available");
         host.Start("game");
         host.Wait(1);
         AnimalsView.GetInstance().ToggleAllowSpawn(false);

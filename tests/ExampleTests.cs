@@ -3,13 +3,6 @@ using Xunit;
 
 public class ExampleTests : GameTest
 {
-    public override void Dispose()
-    {
-        // The swipe example switches this for every detector; a new start has it off.
-        ResetStatic(typeof(UnityInputDetectorBehaviour), "considerOnlyColliderWithScriptAttached", false);
-        base.Dispose();
-    }
-
     [Fact]
     public void EachTapEndsTheCurrentStepAndTheLastTapCompletesTheSequenceOnce()
     {

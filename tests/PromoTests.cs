@@ -25,16 +25,6 @@ public class PromoTests : GameTest
         Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + Port);
     }
 
-    public PromoTests()
-    {
-        ResetStatic(typeof(CsDataManager), "dataManager");
-        ResetStatic(typeof(CsDataPrefsManager), "dataManager");
-        ResetStatic(typeof(CsDataXmlDownloader), "isDownloadStarted", false);
-        ResetStatic(typeof(CsSampleIntro), "firstTime", true);
-        ResetStatic(typeof(CsSampleIntro), "connector");
-        ResetStatic(typeof(CsAudioVolumeControl), "connector");
-    }
-
     public override void Dispose()
     {
         if (server != null) { server.Kill(); server.WaitForExit(); }

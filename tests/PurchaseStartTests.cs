@@ -7,20 +7,6 @@ using Xunit;
 
 public class PurchaseStartTests : GameTest
 {
-    public PurchaseStartTests()
-    {
-        ResetStatic(typeof(PlatformChecker), "platformData");
-        ResetStatic(typeof(ObbeTorIAP), "needsInitializing", true);
-        ResetStatic(typeof(ObbeTorIAP), "initRetries", 3);
-        ResetStatic(typeof(IAPPlatformHandler), "createdInstance", false);
-        ResetStatic(typeof(IAPPlatformHandler), "instance");
-        ResetStatic(typeof(IAPInventory), "instance");
-        ResetStatic(typeof(GoogleIAB), "account", new List<string>());
-        ResetStatic(typeof(GoogleIAB), "approvedPayments", new List<string>());
-        ResetStatic(typeof(IAPUI), "state", IAPUI.State.Hidden);
-        ResetStatic(typeof(IAPDialog), "id2Texture");
-    }
-
     [Fact]
     public void StoreBuildStartsGoogleBillingAndOnlyAPaidPurchaseUnlocksAColour()
     {

@@ -5,32 +5,6 @@ using Xunit;
 
 public class PurchaseTests : GameTest
 {
-    public PurchaseTests()
-    {
-        ResetStatic(typeof(GoogleIAB), "account", new List<string>());
-        ResetStatic(typeof(GoogleIAB), "approvedPayments", new List<string>());
-        Relaunch();
-    }
-
-    /// <summary>A new launch of the program: its statics fresh, the saved data read again from the
-    /// same data folder. The store's account is kept, as it lives on the store's side.</summary>
-    private void Relaunch()
-    {
-        ResetStatic(typeof(PlatformChecker), "platformData");
-        ResetStatic(typeof(SplashScreen), "firstTime", true);
-        ResetStatic(typeof(PlayerPrefs), "values");
-        ResetStatic(typeof(ObbeTorIAP), "needsInitializing", true);
-        ResetStatic(typeof(ObbeTorIAP), "initRetries", 3);
-        ResetStatic(typeof(IAPPlatformHandler), "createdInstance", false);
-        ResetStatic(typeof(IAPPlatformHandler), "instance");
-        ResetStatic(typeof(IAPInventory), "instance");
-        ResetStatic(typeof(IAPCityConnector), "instance");
-        ResetStatic(typeof(IAPUI), "state", IAPUI.State.Hidden);
-        ResetStatic(typeof(IAPDialog), "id2Texture");
-        Engine.Reset();
-        log.Clear();
-    }
-
     [Fact]
     public void AColourBoughtBeforeIsRestoredAtStartAndStaysOwnedAfterARestart()
     {

@@ -4,12 +4,6 @@ using Xunit;
 
 public class RecipeBookTests : GameTest
 {
-    public RecipeBookTests()
-    {
-        ResetStatic(typeof(PlayerPrefs), "values");
-        ResetStatic(typeof(CombinationCard), "OnSelectionChange");
-    }
-
     /// <summary>Starts the city with these buildings built before, taps the ring and returns what
     /// the cameras show once the book is open.</summary>
     private List<string> OpenBook(params BuildingType[] built)

@@ -9,10 +9,6 @@ public class SavegameTests : GameTest
 {
     public SavegameTests()
     {
-        ResetStatic(typeof(PlatformChecker), "platformData");
-        ResetStatic(typeof(SplashScreen), "firstTime", true);
-        ResetStatic(typeof(PlayerPrefs), "values");
-        ResetStatic(typeof(SavegameManager), "currentSavegame", -1);
         DiskData.SetGameEnteredBefore(true);
     }
 

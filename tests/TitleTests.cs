@@ -6,19 +6,6 @@ public class TitleTests : GameTest
     // The intro scene's play button, world (3.5, -2.5) under the orthographic camera, on screen.
     private const float PlayX = 781f, PlayY = 192f;
 
-    public TitleTests() { Relaunch(); }
-
-    /// <summary>What a new launch of the program starts from: its statics fresh, the saved data
-    /// read again from the same data folder.</summary>
-    private void Relaunch()
-    {
-        ResetStatic(typeof(PlatformChecker), "platformData");
-        ResetStatic(typeof(SplashScreen), "firstTime", true);
-        ResetStatic(typeof(PlayerPrefs), "values");
-        Engine.Reset();
-        log.Clear();
-    }
-
     private void StartAndTapPlay()
     {
         host.Start("intro");
