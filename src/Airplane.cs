@@ -53,7 +53,7 @@ public class Airplane : MonoBehaviour {
 
 		state = State.Landing;
 		MapCell cell = airport.GetCurrentCell();
-		Debug.Log("Airplane: " + name + " lands at the airport at (" + cell.xIndex + ", " + cell.yIndex + ")");
+		Debug.Log("Airplane: " + name + " lands at the airport at " + cell);
 
 		airport.AttachAndAnimateLanding(this);
 	}

@@ -8,13 +8,6 @@ public class AnimalPathPlanner : GenericPathPlanner
 {
     private GameAnimal animal;
 
-    private bool goingIntoBuilding;
-    private bool crossingWater;
-    private bool valid;
-    private bool isCrossingWater;
-    private bool isOccupied;
-    private bool ret;
-
     public AnimalPathPlanner(Transform _transform, GameAnimal _animal)
         : base(_transform)
     {
@@ -27,7 +20,7 @@ public class AnimalPathPlanner : GenericPathPlanner
     /// </summary>
     public override bool CheckPathValid()
     {
-        ret = IsOpen(GetCurrentCell());
+        bool ret = IsOpen(GetCurrentCell());
         if (ret && GetTargetCell() != null)
         {
             ret = IsOpen(GetTargetCell());
@@ -42,10 +35,10 @@ public class AnimalPathPlanner : GenericPathPlanner
     protected override bool ValidateCellFunction(MapCell fromCell, MapCell newTargetCell, out bool useAsBackup)
     {
         useAsBackup = false;
-        valid = IsOpen(newTargetCell);
-        isOccupied = newTargetCell.occupants.Count > 0;
+        bool valid = IsOpen(newTargetCell);
+        bool isOccupied = newTargetCell.occupants.Count > 0;
 
-        if (valid && goingIntoBuilding)
+        if (valid && TakesAnimals(newTargetCell))
         {
             valid = newTargetCell.occupants.Count < newTargetCell.buildingMainCell.building.GetLogic().GetAttachPoints().Length;
         }
@@ -63,9 +56,7 @@ public class AnimalPathPlanner : GenericPathPlanner
     /// </summary>
     public bool IsOpen(MapCell cell)
     {
-        House house = cell.buildingMainCell.building;
-        goingIntoBuilding = house != null && house.CanAttachAnimal() && house.GetLogic() != null;
-        if (goingIntoBuilding || cell.buildingID == BuildingType.None)
+        if (TakesAnimals(cell) || cell.buildingID == BuildingType.None)
         {
             return true;
         }
@@ -76,9 +67,16 @@ public class AnimalPathPlanner : GenericPathPlanner
             return true;
         }
 
-        isCrossingWater = data.isWater && cell.trafficType == MapCell.TrafficType.Boat;
-        crossingWater = isCrossingWater && AnimalBoat.IsAvailable() && HasWayOn(cell, MapCell.TrafficType.Boat);
-        return crossingWater;
+        return data.isWater && cell.trafficType == MapCell.TrafficType.Boat && AnimalBoat.IsAvailable() && HasWayOn(cell, MapCell.TrafficType.Boat);
+    }
+
+    /// <summary>
+    /// The cell's building is one that animals go into.
+    /// </summary>
+    public static bool TakesAnimals(MapCell cell)
+    {
+        House house = cell.buildingMainCell.building;
+        return house != null && house.CanAttachAnimal() && house.GetLogic() != null;
     }
 
     /// <summary>

@@ -147,14 +147,6 @@ public class BuildingPainter : MonoBehaviour
 		}
 	}
 
-	Vector2 GetInputPosition(int index)
-	{
-		if(Application.isEditor || Input.mousePresent)
-			return Input.mousePosition;
-		
-		return Input.touches[index].position;
-	}
-
 	void Update()
 	{
 

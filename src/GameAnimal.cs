@@ -89,7 +89,7 @@ public class GameAnimal : MonoBehaviour
 		isPresent = true;
 		ownTransform.localScale = Vector3.one * normalScale;
 		ownTransform.position = cell.center;
-		ownTransform.rotation = Quaternion.LookRotation(cell.transformMatrix.MultiplyVector(Vector3.forward), cell.up);
+		ownTransform.rotation = cell.rotation;
 		pathPlanner.ResetAt(cell);
 		if (walk)
 		{
@@ -195,7 +195,7 @@ public class GameAnimal : MonoBehaviour
 		building = house;
 		state = State.InBuilding;
 		MapCell cell = pathPlanner.GetCurrentCell();
-		Debug.Log("Animal: " + name + " goes into " + house.buildingType + " at (" + cell.xIndex + ", " + cell.yIndex + ")");
+		Debug.Log("Animal: " + name + " goes into " + house.buildingType + " at " + cell);
 		house.GetLogic().AttachAnimal(inHouse);
 	}
 
@@ -294,8 +294,7 @@ public class GameAnimal : MonoBehaviour
 			return;
 		}
 
-		House house = target.buildingMainCell.building;
-		if (house != null && house.CanAttachAnimal() && house.GetLogic() != null)
+		if (AnimalPathPlanner.TakesAnimals(target))
 		{
 			SwitchToState(State.EnterBuilding, target, Vector3.zero);
 			return;
@@ -328,7 +327,7 @@ public class GameAnimal : MonoBehaviour
 		{
 			return;
 		}
-		Debug.Log("Animal: " + name + " rides " + vehicle.name + " from (" + cell.xIndex + ", " + cell.yIndex + ")");
+		Debug.Log("Animal: " + name + " rides " + vehicle.name + " from " + cell);
 		pathPlanner.TakeOffMap();
 		ride = vehicle;
 		rideCells = 0;
@@ -369,7 +368,7 @@ public class GameAnimal : MonoBehaviour
 		}
 
 		Vehicle vehicle = GetOff();
-		Debug.Log("Animal: " + name + " gets off " + vehicle.name + " at (" + land.xIndex + ", " + land.yIndex + ")");
+		Debug.Log("Animal: " + name + " gets off " + vehicle.name + " at " + land);
 		vehicle.Hide();
 		pathPlanner.ResetAt(cell);
 		state = State.Walking;

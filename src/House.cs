@@ -88,7 +88,7 @@ public class House : MonoBehaviour
 	public void AppearAt(MapCell cell)
 	{
 		Place(cell);
-		Debug.Log("House: " + buildingType + "/" + buildingSubID + " at (" + cell.xIndex + ", " + cell.yIndex + ")");
+		Debug.Log("House: " + buildingType + "/" + buildingSubID + " at " + cell);
 		StartTransition(ref cell.transformMatrix, true);
 		RaiseAppear(AppearanceEvent.TransitionStart);
 	}
@@ -119,13 +119,7 @@ public class House : MonoBehaviour
 
 	public void DissappearNow()
 	{
-		transitioning = false;
-		currentCell = null;
-		gameObject.SetActive(false);
-		if (onDissappear != null)
-		{
-			onDissappear(AppearanceEvent.Immediate);
-		}
+		Gone(AppearanceEvent.Immediate);
 	}
 
 	/// <summary>
@@ -144,7 +138,7 @@ public class House : MonoBehaviour
 		shakeTimer = shakeTime;
 		if (currentCell != null)
 		{
-			Debug.Log("House: " + buildingType + "/" + buildingSubID + " at (" + currentCell.xIndex + ", " + currentCell.yIndex + ") shakes");
+			Debug.Log("House: " + buildingType + "/" + buildingSubID + " at " + currentCell + " shakes");
 		}
 	}
 
@@ -211,12 +205,21 @@ public class House : MonoBehaviour
 		}
 		else
 		{
-			currentCell = null;
-			gameObject.SetActive(false);
-			if (onDissappear != null)
-			{
-				onDissappear(AppearanceEvent.TransitionEnd);
-			}
+			Gone(AppearanceEvent.TransitionEnd);
+		}
+	}
+
+	/// <summary>
+	/// Off the map: inactive, then onDissappear.
+	/// </summary>
+	void Gone(AppearanceEvent appearanceEvent)
+	{
+		transitioning = false;
+		currentCell = null;
+		gameObject.SetActive(false);
+		if (onDissappear != null)
+		{
+			onDissappear(appearanceEvent);
 		}
 	}
 

@@ -86,4 +86,12 @@ public partial class MapCell
     // Solver flags
     public bool processed;
     public bool useForButOneMatch;
+
+    /// <summary>
+    /// "(x, y)", as the logs name a cell.
+    /// </summary>
+    public override string ToString()
+    {
+        return "(" + xIndex + ", " + yIndex + ")";
+    }
 }

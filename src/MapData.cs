@@ -316,15 +316,7 @@ public class MapData : MonoBehaviour
         {
             return;
         }
-
-        cell.prevBuildingID = cell.buildingID;
-        cell.buildingID = type;
-        cell.buildingSubID = subID;
-
-        if (onBuildingSet != null)
-        {
-            onBuildingSet(cell, cell.prevBuildingID);
-        }
+        OnWaterUpdate(cell, type, subID);
     }
 
     /// <summary>

@@ -115,8 +115,7 @@ public class TrainCrossingLogic : HouseLogic {
         }
     }
     string CellName() {
-        MapCell cell = GetCurrentCell();
-        return "(" + cell.xIndex + ", " + cell.yIndex + ")";
+        return GetCurrentCell().ToString();
     }
 
     public void OnDissappear( House.AppearanceEvent e ) {

@@ -746,7 +746,7 @@ public class Vehicle : MonoBehaviour
 
     static string CellName(MapCell cell)
     {
-        return cell == null ? "no cell" : "(" + cell.xIndex + ", " + cell.yIndex + ")";
+        return cell == null ? "no cell" : cell.ToString();
     }
 
     protected virtual void OnDestroy()

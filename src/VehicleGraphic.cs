@@ -80,7 +80,7 @@ public class VehicleGraphic : MonoBehaviour
         if (inTunnel != percentage > 0)
         {
             inTunnel = percentage > 0;
-            Debug.Log("VehicleGraphic: " + vehicle.name + (inTunnel ? " dips into the tunnel at (" : " comes up at (") + cell.xIndex + ", " + cell.yIndex + ")");
+            Debug.Log("VehicleGraphic: " + vehicle.name + (inTunnel ? " dips into the tunnel at " : " comes up at ") + cell);
         }
         float scale = HeightPercentageToScale(percentage);
         ownTransform.localScale = new Vector3(scale, scale, scale);

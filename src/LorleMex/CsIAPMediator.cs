@@ -47,15 +47,11 @@ namespace LorleMex
 
 		private static void OnLockUnlocked(CsParentsLockScreen lockScreen)
 		{
-			lockScreen.OnUnlocked -= OnLockUnlocked;
-			lockScreen.OnLocked -= OnLockLocked;
 			if (OnParentLockUnlock != null) OnParentLockUnlock();
 		}
 
 		private static void OnLockLocked(CsParentsLockScreen lockScreen)
 		{
-			lockScreen.OnUnlocked -= OnLockUnlocked;
-			lockScreen.OnLocked -= OnLockLocked;
 			if (OnParentLockUnlockFailed != null) OnParentLockUnlockFailed();
 		}
 

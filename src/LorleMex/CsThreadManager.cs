@@ -49,6 +49,7 @@ namespace LorleMex
 			List<Action> actions;
 			lock (mainThreadActions)
 			{
+				if (mainThreadActions.Count == 0) return;
 				actions = new List<Action>(mainThreadActions);
 				mainThreadActions.Clear();
 			}
