@@ -11,8 +11,6 @@ public class AnimalTests : GameTest
         AnimalsView.GetInstance().ToggleAllowSpawn(false);
     }
 
-    private static MapCell Cell(int x, int y) { return MapData.GetInstance().GetCellAt(x, y); }
-
     private static void Paint(PaintingColor color, int x, int y) { MapData.GetInstance().ApplyColorAt(color, Cell(x, y)); }
 
     /// <summary>Hides every animal but one, which sets off from the cell.</summary>

@@ -13,8 +13,6 @@ public class CityTests : GameTest
         host.Wait(4);
     }
 
-    private static MapCell Cell(int x, int y) { return MapData.GetInstance().GetCellAt(x, y); }
-
     /// <summary>Row 0 as X (a house shown) and . (none), by column.</summary>
     private static string ShownColumns()
     {

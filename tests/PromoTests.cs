@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -40,13 +39,6 @@ public class PromoTests : GameTest
         {
             try { new TcpClient("127.0.0.1", Port).Close(); return; } catch (SocketException) { Thread.Sleep(50); }
         }
-    }
-
-    /// <summary>Frames until the condition holds; worker threads and web answers get real time.</summary>
-    private void WaitFor(Func<bool> condition)
-    {
-        for (int i = 0; i < 600 && !condition(); i++) { host.Frames(1); Thread.Sleep(2); }
-        Assert.True(condition());
     }
 
     private string LookAt(string path)
@@ -117,18 +109,14 @@ public class PromoTests : GameTest
         Assert.Equal("PromoPage", Application.loadedLevelName);
 
         string tile = host.Look().First(l => l.Contains("text \"Zoo Friends\""));
-        for (int attempt = 0; attempt < 2; attempt++)
+        // First a wrong answer, then the right one.
+        foreach (string choice in new[] { "wrong", "right" })
         {
             host.Tap(PositionOf(tile).x, PositionOf(tile).y);
             host.Frames(2);
-            Match sum = Regex.Match(LookAt("CsParentsLockScreen/Question"), @"(\d+) x (\d+)");
-            string right = (int.Parse(sum.Groups[1].Value) * int.Parse(sum.Groups[2].Value)).ToString();
-            List<string> answers = host.Look().Where(l => l.Contains("CsParentsLockScreen/Answer")).ToList();
-            // First a wrong answer, then the right one.
-            string answer = answers.First(l => l.EndsWith("\"" + right + "\"") == (attempt == 1));
-            host.Tap(PositionOf(answer).x, PositionOf(answer).y);
+            TapGate(choice);
             host.Frames(2);
-            Assert.Equal(attempt == 1, log.Any(l => l.Contains("Opening url for a small title Zoo Friends (url: http://rdr.promogames.example/store?gid=101)")));
+            Assert.Equal(choice == "right", log.Any(l => l.Contains("Opening url for a small title Zoo Friends (url: http://rdr.promogames.example/store?gid=101)")));
         }
 
         host.Key(KeyCode.Escape);

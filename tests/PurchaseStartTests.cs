@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Text.RegularExpressions;
 using LorleMex;
 using NSObbeTorIAP;
 using Xunit;
@@ -57,7 +56,7 @@ public class PurchaseStartTests : GameTest
                 Assert.True(CsIAPMediator.ShowParentsLock());
                 host.Frames(1);
                 Assert.True(CsMainScreenOverlay.IsScreenCovering());
-                TapGate(host, choice);
+                TapGate(choice);
                 Assert.False(CsParentsLockScreen.IsShowing());
             }
         }
@@ -89,27 +88,5 @@ public class PurchaseStartTests : GameTest
         Assert.Equal(IAPUI.State.Button, IAPUI.GetStateStatic());
         Assert.False(CsMainScreenOverlay.IsScreenCovering());
         Assert.DoesNotContain(host.Look(), l => l.Contains("IAPDialog/"));
-    }
-
-    /// <summary>Taps the close button, the right answer or a wrong one, as a player reads the screen.</summary>
-    internal static void TapGate(GameHost host, string choice)
-    {
-        int right = 0;
-        foreach (string line in host.Look())
-        {
-            Match q = Regex.Match(line, @"(\d+) x (\d+) = \?");
-            if (q.Success) right = int.Parse(q.Groups[1].Value) * int.Parse(q.Groups[2].Value);
-        }
-        foreach (string line in host.Look())
-        {
-            Match b = Regex.Match(line, @"/(Answer\d|Close) at \((\d+), (\d+)\) text ""(\w+)""");
-            if (!b.Success) continue;
-            string text = b.Groups[4].Value;
-            bool pick = choice == "close" ? text == "X" : text != "X" && (text == right.ToString()) == (choice == "right");
-            if (!pick) continue;
-            host.Tap(float.Parse(b.Groups[2].Value), float.Parse(b.Groups[3].Value));
-            return;
-        }
-        Assert.Fail("no " + choice + " button on screen");
     }
 }

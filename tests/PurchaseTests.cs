@@ -32,9 +32,8 @@ public class PurchaseTests : GameTest
     public void ALockedColourOpensTheShopAndOnlyAPaidPurchaseBehindTheGateUnlocksItForPainting()
     {
         host.Start("intro");
-        host.Wait(7);
-        host.Tap(781, 192);
-        host.Wait(4);
+        TapPlay();
+        host.Wait(2);
         Assert.Contains(host.Look(), l => l.Contains("ColorButtonYellow/Lock"));
 
         host.Tap(512, 707);
@@ -65,14 +64,14 @@ public class PurchaseTests : GameTest
         host.Tap(512, 707);
         host.Tap(547, 279);
         host.Wait(1);
-        Assert.Equal(BuildingType.Flowers, MapData.GetInstance().GetCellAt(0, 2).buildingID);
+        Assert.Equal(BuildingType.Flowers, Cell(0, 2).buildingID);
     }
 
     private void Buy(string answer)
     {
         host.Tap(512, 169);
         host.Frames(2);
-        PurchaseStartTests.TapGate(host, answer);
+        TapGate(answer);
         host.Frames(3);
     }
 }

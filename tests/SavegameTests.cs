@@ -18,14 +18,6 @@ public class SavegameTests : GameTest
             c.topRightCell?.index, c.buildingWidth, c.trafficType, c.isWater, c.isBeach, c.waterType)).ToList();
     }
 
-    /// <summary>The title's play button, after the launch's splash, pans up to the list.</summary>
-    private void PlayToTheList()
-    {
-        host.Wait(7);
-        host.Tap(781, 192);
-        host.Wait(2);
-    }
-
     [Fact]
     public void ACityQuitToTheTitleIsListedAndItsCardBringsItBackAsItWasLeft()
     {
@@ -40,11 +32,11 @@ public class SavegameTests : GameTest
         host.Key(KeyCode.Escape);
         host.Wait(2);
         Assert.Equal(new[] { 0 }, SavegameManager.GetAllSavegames());
-        PlayToTheList();
+        TapPlay();
         SavegameCard card = Object.FindObjectsOfType<SavegameCard>().Single(c => c.GetSavegameID() == 0 && c.transform.localScale == Vector3.one);
         Renderer shot = card.transform.Find("Screenshot").renderer;
         // The screenshot is read in the background, as WWW does.
-        for (int i = 0; i < 100 && shot.sharedMaterial.mainTexture.name != "savegame0"; i++) { host.Frames(1); System.Threading.Thread.Sleep(10); }
+        WaitFor(() => shot.sharedMaterial.mainTexture.name == "savegame0");
         Texture texture = shot.sharedMaterial.mainTexture;
         Assert.Equal(("savegame0", Screen.width, Screen.height), (texture.name, texture.width, texture.height));
 
@@ -68,12 +60,11 @@ public class SavegameTests : GameTest
         host.Key(KeyCode.Escape);
         host.Wait(2);
 
-        ResetStatic(typeof(AirportLogic), "available");
+        Relaunch();
         SavegameManager.SetCurrentSavegame(0);
-        log.Clear();
         host.Execute("scene game");
         host.Wait(1);
-        Assert.Equal(BuildingType.AirportHorizontal, MapData.GetInstance().GetCellAt(35, 3).buildingID);
+        Assert.Equal(BuildingType.AirportHorizontal, Cell(35, 3).buildingID);
         Assert.DoesNotContain(log, l => l.StartsWith("Exception") && l.Contains("at AirportLogic."));
     }
 
@@ -94,7 +85,7 @@ public class SavegameTests : GameTest
         Assert.Equal(4, Directory.GetFiles(folder).Length);
 
         host.Start("intro");
-        PlayToTheList();
+        TapPlay();
         host.Tap(942, 84); // delete mode
         host.Tap(635, 522); // the cross of the first save's card arms...
         host.Tap(635, 522); // ...and deletes it

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Reflection.Emit;
+using System.Text.RegularExpressions;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -11,6 +13,9 @@ using Xunit;
 /// <summary>A fresh launch of the program with its own data folder for each test, and the log it printed.</summary>
 public abstract class GameTest : IDisposable
 {
+    // The intro scene's play button, world (3.5, -2.5) under the orthographic camera, on screen.
+    private const float PlayX = 781f, PlayY = 192f;
+
     protected readonly GameHost host;
     protected readonly List<string> log = new List<string>();
     protected readonly string dataPath;
@@ -67,6 +72,46 @@ public abstract class GameTest : IDisposable
         il.Emit(OpCodes.Call, type.TypeInitializer);
         il.Emit(OpCodes.Ret);
         rerun.Invoke(null, null);
+    }
+
+    protected static MapCell Cell(int x, int y) { return MapData.GetInstance().GetCellAt(x, y); }
+
+    /// <summary>The title's play button, after the launch's splash: a first play loads a new city,
+    /// a later one pans up to the list of saves.</summary>
+    protected void TapPlay()
+    {
+        host.Wait(7);
+        host.Tap(PlayX, PlayY);
+        host.Wait(2);
+    }
+
+    /// <summary>Frames until the condition holds; worker threads and web answers get real time.</summary>
+    protected void WaitFor(Func<bool> condition)
+    {
+        for (int i = 0; i < 600 && !condition(); i++) { host.Frames(1); Thread.Sleep(2); }
+        Assert.True(condition());
+    }
+
+    /// <summary>Taps the parents' gate's close button, the right answer or a wrong one, as a player reads the screen.</summary>
+    protected void TapGate(string choice)
+    {
+        int right = 0;
+        foreach (string line in host.Look())
+        {
+            Match q = Regex.Match(line, @"(\d+) x (\d+) = \?");
+            if (q.Success) right = int.Parse(q.Groups[1].Value) * int.Parse(q.Groups[2].Value);
+        }
+        foreach (string line in host.Look())
+        {
+            Match b = Regex.Match(line, @"/(Answer\d|Close) at \((\d+), (\d+)\) text ""(\w+)""");
+            if (!b.Success) continue;
+            string text = b.Groups[4].Value;
+            bool pick = choice == "close" ? text == "X" : text != "X" && (text == right.ToString()) == (choice == "right");
+            if (!pick) continue;
+            host.Tap(float.Parse(b.Groups[2].Value), float.Parse(b.Groups[3].Value));
+            return;
+        }
+        Assert.Fail("no " + choice + " button on screen");
     }
 
     /// <summary>Sets a static field of the game's code back, as a fresh start of the program would.</summary>

@@ -3,26 +3,17 @@ using Xunit;
 
 public class TitleTests : GameTest
 {
-    // The intro scene's play button, world (3.5, -2.5) under the orthographic camera, on screen.
-    private const float PlayX = 781f, PlayY = 192f;
-
-    private void StartAndTapPlay()
-    {
-        host.Start("intro");
-        host.Wait(7);
-        host.Tap(PlayX, PlayY);
-        host.Wait(2);
-    }
-
     [Fact]
     public void FirstPlayLoadsANewCityAndLaterLaunchesPanToTheSaves()
     {
-        StartAndTapPlay();
+        host.Start("intro");
+        TapPlay();
         Assert.Contains("Log: Current savegame: new city", log);
         Assert.Contains("Log: Loader: loading scene game", log);
 
         Relaunch();
-        StartAndTapPlay();
+        host.Start("intro");
+        TapPlay();
         Assert.DoesNotContain("Log: Loader: loading scene game", log);
         Assert.Equal(10f, Camera.main.transform.position.y, 3);
     }

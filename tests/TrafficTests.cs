@@ -12,8 +12,6 @@ public class TrafficTests : GameTest
         host.Wait(4);
     }
 
-    private static MapCell Cell(int x, int y) { return MapData.GetInstance().GetCellAt(x, y); }
-
     /// <summary>Paints the cells (column, row pairs) with the colour, as the painter applies it.</summary>
     private void Paint(PaintingColor color, params int[] cells)
     {

@@ -4,8 +4,6 @@ using Xunit;
 
 public class VersionCheckTests : GameTest
 {
-    public VersionCheckTests() { ResetStatic(typeof(PlatformChecker), "platformData"); }
-
     [Fact]
     public void ShippedVersionFileIsTheAndroidStoreBuildWithPurchases()
     {
