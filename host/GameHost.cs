@@ -28,15 +28,18 @@ public class GameHost
     /// with the list of registered scenes.</summary>
     public bool Start(string scene)
     {
-        if (!Engine.HasScene(scene))
-        {
-            output.WriteLine("Unknown scene '" + scene + "'. Registered scenes: " + string.Join(", ", Engine.SceneNames));
-            return false;
-        }
+        if (!KnownScene(scene)) return false;
         Scenes.BeforeFirstScene();
         Engine.LoadScene(scene);
         Engine.Frame();
         return true;
+    }
+
+    private bool KnownScene(string scene)
+    {
+        if (Engine.HasScene(scene)) return true;
+        output.WriteLine("Unknown scene '" + scene + "'. Registered scenes: " + string.Join(", ", Engine.SceneNames));
+        return false;
     }
 
     public void Frames(int count)
@@ -87,12 +90,15 @@ public class GameHost
         List<string> lines = new List<string>();
         List<Camera> cameras = new List<Camera>(Camera.allCameras);
         cameras.Sort((a, b) => a.depth.CompareTo(b.depth));
+        Renderer[] renderers = UnityEngine.Object.FindObjectsOfType<Renderer>();
         foreach (Camera cam in cameras)
         {
-            foreach (Renderer r in UnityEngine.Object.FindObjectsOfType<Renderer>())
+            foreach (Renderer r in renderers)
             {
-                if (!r.enabled || (cam.cullingMask & (1 << r.gameObject.layer)) == 0 || r.bounds.extents == Vector3.zero || !cam.Sees(r.bounds)) continue;
-                Vector3 p = cam.WorldToScreenPoint(r.bounds.center);
+                if (!r.enabled || (cam.cullingMask & (1 << r.gameObject.layer)) == 0) continue;
+                Bounds b = r.bounds;
+                if (b.extents == Vector3.zero || !cam.Sees(b)) continue;
+                Vector3 p = cam.WorldToScreenPoint(b.center);
                 lines.Add(string.Format(CultureInfo.InvariantCulture, "[{0}] {1} at ({2:F0}, {3:F0}) {4}", cam.name, PathOf(r.transform), p.x, p.y, ContentOf(r)));
             }
         }
@@ -106,11 +112,8 @@ public class GameHost
 
     private static string ContentOf(Renderer r)
     {
-        foreach (Component c in r.GetComponents<Component>())
-        {
-            ILookContent content = c as ILookContent;
-            if (content != null) return content.LookContent;
-        }
+        ILookContent content = r.GetComponent<ILookContent>();
+        if (content != null) return content.LookContent;
         TextMesh text = r.GetComponent<TextMesh>();
         if (text != null) return "text \"" + text.text + "\"";
         Material m = r.sharedMaterial;
@@ -138,8 +141,7 @@ public class GameHost
                 case "wait": Wait(F(w[1])); break;
                 case "look": foreach (string l in Look()) output.WriteLine(l); break;
                 case "scene":
-                    if (Engine.HasScene(w[1])) { Engine.LoadScene(w[1]); Frames(1); }
-                    else output.WriteLine("Unknown scene '" + w[1] + "'. Registered scenes: " + string.Join(", ", Engine.SceneNames));
+                    if (KnownScene(w[1])) { Engine.LoadScene(w[1]); Frames(1); }
                     break;
                 case "quit": return false;
                 default: output.WriteLine("Unknown command '" + w[0] + "': tap X Y, drag X1 Y1 X2 Y2 [SECONDS], key NAME, wait SECONDS, look, scene NAME, quit"); break;
