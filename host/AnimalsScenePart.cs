@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using UnityEngine;
 
 public static partial class Scenes
@@ -47,8 +46,7 @@ public static partial class Scenes
                 .Set("animalAnimationType", GameAnimalAnimator.AnimationType.Ride).Set("requiredBuildingType", required);
         }
 
-        House[] houses = (House[])typeof(HousePool).GetField("prefabs", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(UnityEngine.Object.FindObjectOfType<HousePool>());
-        foreach (House house in houses)
+        foreach (House house in HousePoolPrefabs())
         {
             Transform prefab = house.transform;
             if (Array.IndexOf(AnimalShops, house.buildingType) >= 0)

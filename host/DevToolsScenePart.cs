@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using UnityEngine;
 
 public static partial class Scenes
@@ -11,11 +10,9 @@ public static partial class Scenes
     [ScenePart("game")]
     private static void DevToolsPart()
     {
-        GameObject test = Child("TestSequence", GameObject.Find("HUD").transform, new Vector3(-6.2f, 0f, 0f));
+        GameObject test = Text("TestSequence", GameObject.Find("HUD").transform, new Vector3(-6.2f, 0f, 0f), "soak test");
         test.layer = HudLayer;
         test.transform.localScale = new Vector3(0.8f, 0.8f, 1f);
-        test.AddComponent<MeshRenderer>();
-        test.AddComponent<TextMesh>().text = "soak test";
         test.AddComponent<BoxCollider>().size = new Vector3(1f, 1f, 0.2f);
         test.AddComponent<UnityInputDetectorBehaviour>();
         test.AddComponent<TestSequence>();
@@ -30,9 +27,7 @@ public static partial class Scenes
         gameCamera.AddComponent<UnityInputDetectorBehaviour>().detectMove = true;
         gameCamera.AddComponent<DragCamera>();
 
-        House[] prefabs = (House[])typeof(HousePool).GetField("prefabs", BindingFlags.Instance | BindingFlags.NonPublic)
-            .GetValue(GameObject.Find("HousePool").GetComponent<HousePool>());
-        GameObject house = Array.Find(prefabs, h => h.buildingType == BuildingType.House).gameObject;
+        GameObject house = Array.Find(HousePoolPrefabs(), h => h.buildingType == BuildingType.House).gameObject;
         house.AddComponent<TestAnimationLogic>();
         Animated(house, Clip("test", 1f, WrapMode.Once, null, Event(0.5f, "TestEvent", "test")));
         house.GetComponent<Animation>().playAutomatically = true;

@@ -13,7 +13,7 @@ public static partial class Scenes
         GameStepInfo[] steps = new GameStepInfo[3];
         for (int i = 0; i < steps.Length; i++)
         {
-            GameObject step = Label("Step" + i, new Vector3(-3f + 3f * i, 1f, 0f), "step " + i);
+            GameObject step = Text("Step" + i, null, new Vector3(-3f + 3f * i, 1f, 0f), "step " + i);
             steps[i] = step.AddComponent<GameStepInfo>();
             steps[i].id = i;
             step.AddComponent<StepExampleStep>();
@@ -21,7 +21,7 @@ public static partial class Scenes
         GameObject manager = new GameObject("StepManager");
         manager.AddComponent<GameStepManager>().Set("steps", steps);
         manager.AddComponent<GameStepManagerExample>();
-        GameObject button = Label("NextButton", new Vector3(0f, -2f, 0f), "next step");
+        GameObject button = Text("NextButton", null, new Vector3(0f, -2f, 0f), "next step");
         button.AddComponent<BoxCollider>().size = new Vector3(2f, 1f, 0.2f);
         button.AddComponent<UnityInputDetectorBehaviour>();
         button.AddComponent<StepExampleButton>();
@@ -33,10 +33,9 @@ public static partial class Scenes
     [Scene("pagedswipeexample")]
     private static void PagedSwipeExample()
     {
-        GameObject camera = new GameObject("Camera");
+        GameObject camera = Child("Camera", null, new Vector3(0f, 2f, 6f));
         camera.tag = "MainCamera";
         camera.AddComponent<Camera>();
-        camera.transform.position = new Vector3(0f, 2f, 6f);
         camera.transform.rotation = Quaternion.Euler(45f, 0f, 0f);
 
         Box("Table", null, new Vector3(0f, -7.25f, 14f), new Vector3(20f, 0.5f, 16f));
@@ -134,17 +133,7 @@ public static partial class Scenes
 
     private static void OrthoCamera()
     {
-        GameObject camera = Child("Camera", null, new Vector3(0f, 0f, -10f));
-        camera.tag = "MainCamera";
-        camera.AddComponent<Camera>().orthographic = true;
-    }
-
-    private static GameObject Label(string name, Vector3 position, string text)
-    {
-        GameObject go = Child(name, null, position);
-        go.AddComponent<MeshRenderer>();
-        go.AddComponent<TextMesh>().text = text;
-        return go;
+        CsCamera("Camera", null, new Vector3(0f, 0f, -10f), 5f);
     }
 
     private static GameObject Box(string name, Transform parent, Vector3 localPosition, Vector3 size)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 
 public static partial class Scenes
@@ -81,13 +82,18 @@ public static partial class Scenes
                 house.buildingSubID = subID;
                 GameObject model = Child("Model", prefab.transform, new Vector3(size.x / 2f, height / 2f, size.y / 2f));
                 model.transform.localScale = new Vector3(size.x * 0.9f, height, size.y * 0.9f);
-                Material art = new Material(Shader.Find("Diffuse"));
-                art.mainTexture = new Texture2D(2, 2) { name = type + "/" + subID };
+                Material art = Art(type + "/" + subID);
                 model.AddComponent<MeshRenderer>().sharedMaterial = art;
                 houses.Add(house);
             }
         }
         new GameObject("HousePool").AddComponent<HousePool>().Set("prefabs", houses.ToArray());
+    }
+
+    /// <summary>The house prefabs, found through the pool that holds them (their holder is inactive).</summary>
+    private static House[] HousePoolPrefabs()
+    {
+        return (House[])typeof(HousePool).GetField("prefabs", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(UnityEngine.Object.FindObjectOfType<HousePool>());
     }
 
     private static void Effects()
@@ -123,8 +129,7 @@ public static partial class Scenes
 
     private static void Hud()
     {
-        GameObject hud = new GameObject("HUD");
-        hud.transform.position = new Vector3(100f, 0f, 0f);
+        GameObject hud = Child("HUD", null, new Vector3(100f, 0f, 0f));
         Camera hudCamera = Child("HudCamera", hud.transform, new Vector3(0f, 0f, -10f)).AddComponent<Camera>();
         hudCamera.orthographic = true;
         hudCamera.orthographicSize = 5f;

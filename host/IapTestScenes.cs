@@ -35,9 +35,8 @@ public static partial class Scenes
 
     private static GameObject SampleScene()
     {
-        GameObject cam = new GameObject("Main Camera");
+        GameObject cam = Child("Main Camera", null, new Vector3(0f, 0f, -10f));
         cam.tag = "MainCamera";
-        cam.transform.position = new Vector3(0f, 0f, -10f);
         cam.AddComponent<Camera>().orthographic = true;
         GameObject test = new GameObject("Sample");
         foreach (IAPTestID id in new[] { IAPTestID.Hat1, IAPTestID.Hat2, IAPTestID.Hat3 })
@@ -53,13 +52,5 @@ public static partial class Scenes
         GameObject button = Text(name, parent, new Vector3(x, -3.5f, 0f), text);
         button.AddComponent<BoxCollider>().size = new Vector3(2.5f, 1f, 1f);
         return button.AddComponent(detector);
-    }
-
-    private static GameObject Text(string name, Transform parent, Vector3 localPosition, string text)
-    {
-        GameObject go = Child(name, parent, localPosition);
-        go.AddComponent<MeshRenderer>();
-        go.AddComponent<TextMesh>().text = text;
-        return go;
     }
 }

@@ -13,12 +13,8 @@ public static partial class Scenes
         Material atlas = new Material(Shader.Find("Unlit/Transparent"));
         atlas.name = "splash";
         atlas.mainTexture = new Texture2D(2, 2) { name = "splashatlas" };
-        GameObject sprites = new GameObject("SplashSpriteCollection");
-        sprites.SetActive(false);
-        tk2dSpriteCollectionData collection = sprites.AddComponent<tk2dSpriteCollectionData>();
-        collection.spriteCollectionName = "splash";
-        collection.materials = new[] { atlas };
-        collection.spriteNames = new[] { "letter1", "letter2", "letter3", "letter4", "city", "hippo", "star", "playbutton" };
+        tk2dSpriteCollectionData collection = Collection("splash", atlas, new[] { "letter1", "letter2", "letter3", "letter4", "city", "hippo", "star", "playbutton" },
+            "SplashSpriteCollection");
 
         GameObject splash = new GameObject("Splash");
         GameObject camera = Child("Camera", splash.transform, new Vector3(0f, 0f, -10f));

@@ -23,7 +23,7 @@ public static partial class Scenes
             .AddComponent<CsLiquidTexture>().Set("speed", new Vector2(0.02f, 0f));
         new GameObject("PromoMusic", typeof(AudioSource)).AddComponent<CsAudioVolumeControl>();
 
-        GameObject headline = CsLabel("Headline", page.transform, new Vector3(0f, 3.5f, 0f), "");
+        GameObject headline = Text("Headline", page.transform, new Vector3(0f, 3.5f, 0f), "");
         CsPromoPageHeadline pageHeadline = headline.AddComponent<CsPromoPageHeadline>();
         pageHeadline.Set("headlineTextMesh", new List<TextMesh> { headline.GetComponent<TextMesh>() });
 
@@ -32,12 +32,12 @@ public static partial class Scenes
         CsPromoPageCloseButton closeButton = close.AddComponent<CsPromoPageCloseButton>();
 
         GameObject subscribe = CsButton("SubscribeButton", page.transform, new Vector3(0f, -3.55f, 0f), new Vector3(3f, 0.7f, 1f), "SubscribeButton");
-        GameObject subscribeLabel = CsLabel("Label", subscribe.transform, new Vector3(0f, 0f, -0.1f), "Subscribe");
+        GameObject subscribeLabel = Text("Label", subscribe.transform, new Vector3(0f, 0f, -0.1f), "Subscribe");
         CsPromoPageSubscribeButton subscribeButton = subscribe.AddComponent<CsPromoPageSubscribeButton>();
         subscribeButton.Set("subscribeTexts", new List<TextMesh> { subscribeLabel.GetComponent<TextMesh>() });
 
-        GameObject swipe = new GameObject("SwipeArea", typeof(BoxCollider));
-        swipe.transform.position = new Vector3(0f, 0f, 2f);
+        GameObject swipe = Child("SwipeArea", null, new Vector3(0f, 0f, 2f));
+        swipe.AddComponent<BoxCollider>();
         CsSwipeContainer swipeContainer = swipe.AddComponent<CsSwipeContainer>();
 
         GameObject content = new GameObject("Content");
@@ -66,23 +66,12 @@ public static partial class Scenes
     /// <summary>One promoted title: its picture and name; the whole tile is the button.</summary>
     private static CsPromoPageSmallTitle CsSmallTitlePrefab()
     {
-        GameObject prefab = Child("SmallTitle", CsPrefabHolder(), Vector3.zero);
+        GameObject prefab = Child("SmallTitle", PrefabHolder(), Vector3.zero);
         prefab.AddComponent<BoxCollider>().size = new Vector3(3.4f, 1.4f, 0.1f);
         prefab.AddComponent<CsUnityInputDetectorBehaviour>();
         CsLoadableImage image = CsQuad("Image", prefab.transform, new Vector3(-1f, 0f, 0f), new Vector3(1.2f, 1.2f, 1f), "TitlePlaceholder").AddComponent<CsLoadableImage>();
-        TextMesh name = CsLabel("Name", prefab.transform, new Vector3(0.7f, 0f, 0f), "").GetComponent<TextMesh>();
+        TextMesh name = Text("Name", prefab.transform, new Vector3(0.7f, 0f, 0f), "").GetComponent<TextMesh>();
         return prefab.AddComponent<CsPromoPageSmallTitle>().Set("loadableImage", image).Set("titleText", name);
-    }
-
-    /// <summary>An inactive holder for a scene's prefabs: they are neither seen nor woken, and
-    /// their clones are active.</summary>
-    private static Transform CsPrefabHolder()
-    {
-        GameObject holder = GameObject.Find("Prefabs");
-        if (holder != null) return holder.transform;
-        holder = new GameObject("Prefabs");
-        holder.SetActive(false);
-        return holder.transform;
     }
 
     private static Camera CsCamera(string name, Transform parent, Vector3 position, float size)
@@ -108,14 +97,6 @@ public static partial class Scenes
         GameObject go = CsQuad(name, parent, position, scale, material);
         go.AddComponent<BoxCollider>().size = new Vector3(1f, 1f, 0.1f);
         go.AddComponent<CsUnityInputDetectorBehaviour>();
-        return go;
-    }
-
-    private static GameObject CsLabel(string name, Transform parent, Vector3 position, string text)
-    {
-        GameObject go = Child(name, parent, position);
-        go.AddComponent<MeshRenderer>();
-        go.AddComponent<TextMesh>().text = text;
         return go;
     }
 }

@@ -128,17 +128,6 @@ public static partial class Scenes
             .Set("ring", ring.AddComponent<CombinationPanelRing>()).Set("container", container);
     }
 
-    private static tk2dSpriteCollectionData Collection(string name, Material material, string[] spriteNames)
-    {
-        GameObject go = new GameObject(name);
-        go.SetActive(false);
-        tk2dSpriteCollectionData collection = go.AddComponent<tk2dSpriteCollectionData>();
-        collection.spriteCollectionName = name;
-        collection.materials = new[] { material };
-        collection.spriteNames = spriteNames;
-        return collection;
-    }
-
     private static AlignToNeighbour Aligned(GameObject go, float width, float height, AlignToNeighbour neighbour)
     {
         return go.AddComponent<AlignToNeighbour>().Set("bounds", new Bounds(Vector3.zero, new Vector3(width, height, 0f))).Set("neighbour", neighbour);

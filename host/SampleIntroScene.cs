@@ -11,9 +11,9 @@ public static partial class Scenes
         GameObject intro = new GameObject("SampleIntro");
         intro.AddComponent<CsSampleBackButton>();
         GameObject show = CsButton("ShowOverlayButton", intro.transform, new Vector3(-2f, -3f, 0f), new Vector3(3f, 0.8f, 1f), "ShowButton");
-        CsLabel("Label", show.transform, new Vector3(0f, 0f, -0.1f), "Show overlay");
+        Text("Label", show.transform, new Vector3(0f, 0f, -0.1f), "Show overlay");
         GameObject hide = CsButton("HideOverlayButton", intro.transform, new Vector3(2f, -3f, 0f), new Vector3(3f, 0.8f, 1f), "HideButton");
-        CsLabel("Label", hide.transform, new Vector3(0f, 0f, -0.1f), "Hide overlay");
+        Text("Label", hide.transform, new Vector3(0f, 0f, -0.1f), "Hide overlay");
         intro.AddComponent<CsSampleIntro>().Set("showButton", show.GetComponent<CsUnityInputDetectorBehaviour>())
             .Set("hideButton", hide.GetComponent<CsUnityInputDetectorBehaviour>());
     }

@@ -13,12 +13,8 @@ public static partial class Scenes
         Material atlas = new Material(Shader.Find("Unlit/Transparent"));
         atlas.name = "savegames";
         atlas.mainTexture = new Texture2D(2, 2) { name = "savegamesatlas" };
-        GameObject sprites = new GameObject("SavegameSpriteCollection");
-        sprites.SetActive(false);
-        tk2dSpriteCollectionData collection = sprites.AddComponent<tk2dSpriteCollectionData>();
-        collection.spriteCollectionName = "savegames";
-        collection.materials = new[] { atlas };
-        collection.spriteNames = new[] { "frame", "framenew", "loading", "delete", "deletearmed", "dot", "dotselected", "arrowleft", "arrowright", "arrowdown", "trash" };
+        tk2dSpriteCollectionData collection = Collection("savegames", atlas,
+            new[] { "frame", "framenew", "loading", "delete", "deletearmed", "dot", "dotselected", "arrowleft", "arrowright", "arrowdown", "trash" }, "SavegameSpriteCollection");
         Material screenshot = new Material(Shader.Find("Unlit/Transparent"));
         screenshot.name = "SavegameScreenshot";
         screenshot.mainTexture = new Texture2D(2, 2) { name = "noscreenshot" };

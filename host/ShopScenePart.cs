@@ -26,8 +26,7 @@ public static partial class Scenes
     /// paged item list, description and buy button, seen by a camera of its own over the scene.</summary>
     private static void Shop()
     {
-        GameObject ui = new GameObject("IAPUI");
-        ui.transform.position = ShopPosition;
+        GameObject ui = Child("IAPUI", null, ShopPosition);
         Camera camera = Child("Camera", ui.transform, new Vector3(0f, 0f, -10f)).AddComponent<Camera>();
         camera.orthographic = true;
         camera.orthographicSize = 5f;
@@ -65,9 +64,7 @@ public static partial class Scenes
     /// <summary>One product card, kept out of the scene (under an inactive holder) as a prefab.</summary>
     private static GameObject ShopItemPrefab()
     {
-        GameObject holder = new GameObject("Prefabs");
-        holder.SetActive(false);
-        GameObject item = Child("IAPDialogItem", holder.transform, Vector3.zero);
+        GameObject item = Child("IAPDialogItem", PrefabHolder(), Vector3.zero);
         BoxCollider box = item.AddComponent<BoxCollider>();
         box.size = new Vector3(4f, 4f, 0.1f);
         box.center = new Vector3(0f, 0f, -0.05f);

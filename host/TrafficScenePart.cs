@@ -1,4 +1,3 @@
-using System.Reflection;
 using UnityEngine;
 
 public static partial class Scenes
@@ -85,8 +84,7 @@ public static partial class Scenes
     {
         GameObject box = Child(name, parent, new Vector3(0f, size.y / 2f, 0f));
         box.transform.localScale = size;
-        Material material = new Material(Shader.Find("Diffuse"));
-        material.mainTexture = new Texture2D(2, 2) { name = art };
+        Material material = Art(art);
         box.AddComponent<MeshRenderer>().sharedMaterial = material;
         return box;
     }
@@ -94,8 +92,7 @@ public static partial class Scenes
     /// <summary>The logic components of the house prefabs of the traffic and service buildings.</summary>
     private static void TrafficHouseLogic()
     {
-        // The prefabs' holder is inactive, so they are found through the pool that holds them.
-        House[] houses = (House[])typeof(HousePool).GetField("prefabs", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(UnityEngine.Object.FindObjectOfType<HousePool>());
+        House[] houses = HousePoolPrefabs();
         Transform prefabs = houses[0].transform.parent;
         tk2dSpriteCollectionData poleSprites = Child("CrossingSprites", prefabs, Vector3.zero).AddComponent<tk2dSpriteCollectionData>();
         poleSprites.spriteCollectionName = "crossing";

@@ -22,7 +22,7 @@ public static partial class Scenes
         // The icon pops up on the dial, stops at OnAnimatedIn while it rains, then shrinks away.
         GameObject icon = Child("WeatherIcon", GameObject.Find("ScrollButton").transform, new Vector3(0f, 0f, -0.3f));
         icon.layer = HudLayer;
-        icon.AddComponent<MeshRenderer>().sharedMaterial = WeatherArt("icon_rain");
+        icon.AddComponent<MeshRenderer>().sharedMaterial = Art("icon_rain");
         Animated(icon, Clip("weathericon", 1f, WrapMode.Once, (go, t) => go.transform.localScale = Vector3.one * Mathf.Sin(Mathf.PI * t), Event(0.5f, "OnAnimatedIn")));
         icon.AddComponent<ScrollButtonWeatherIcon>();
 
@@ -38,7 +38,7 @@ public static partial class Scenes
         {
             GameObject cloud = Child("Cloud" + i, skyCamera.transform, new Vector3(0f, 3.8f - 3.6f * i, 10f));
             cloud.layer = SkyLayer;
-            cloud.AddComponent<MeshRenderer>().sharedMaterial = WeatherArt("cloud");
+            cloud.AddComponent<MeshRenderer>().sharedMaterial = Art("cloud");
             cloud.AddComponent<BoxCollider>().size = new Vector3(3f, 1.5f, 0.2f);
             MovingCloud moving = cloud.AddComponent<MovingCloud>().Set("cameraToUse", skyCamera);
             moving.speed = 0.4f + 0.2f * i;
@@ -67,14 +67,7 @@ public static partial class Scenes
         system.playOnAwake = false;
         system.loop = loop;
         system.duration = 2f;
-        go.AddComponent<ParticleSystemRenderer>().sharedMaterial = WeatherArt(art);
+        go.AddComponent<ParticleSystemRenderer>().sharedMaterial = Art(art);
         return system;
-    }
-
-    private static Material WeatherArt(string texture)
-    {
-        Material material = new Material(Shader.Find("Diffuse"));
-        material.mainTexture = new Texture2D(2, 2) { name = texture };
-        return material;
     }
 }
