@@ -2,8 +2,9 @@ using UnityEngine;
 
 public static partial class Scenes
 {
-    /// <summary>The sky's own layer: only the sky camera draws it.</summary>
-    private const int SkyLayer = 9;
+    /// <summary>The sky's own layer (the HUD has 8, the recipe book's content 9): only the sky
+    /// camera draws it.</summary>
+    private const int SkyLayer = 10;
 
     /// <summary>Weather and ambience in the city: the weather, rain in front of the game camera with
     /// its sound, the rain icon on the sun dial, clouds on a sky camera behind the map, and the
@@ -34,6 +35,7 @@ public static partial class Scenes
         skyCamera.orthographicSize = 5.5f;
         skyCamera.depth = -1f;
         skyCamera.cullingMask = 1 << SkyLayer;
+        foreach (Camera other in Camera.allCameras) if (other != skyCamera) other.cullingMask &= ~(1 << SkyLayer);
         for (int i = 0; i < 3; i++)
         {
             GameObject cloud = Child("Cloud" + i, skyCamera.transform, new Vector3(0f, 3.8f - 3.6f * i, 10f));
