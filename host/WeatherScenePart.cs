@@ -2,8 +2,9 @@ using UnityEngine;
 
 public static partial class Scenes
 {
-    /// <summary>The sky's own layer: only the sky camera draws it.</summary>
-    private const int SkyLayer = 9;
+    /// <summary>The sky's own layer (the HUD has 8, the recipe book's content 9): only the sky
+    /// camera draws it.</summary>
+    private const int SkyLayer = 10;
 
     /// <summary>Weather and ambience in the city: the weather, rain in front of the game camera with
     /// its sound, the rain icon on the sun dial, clouds on a sky camera behind the map, and the
@@ -22,7 +23,7 @@ public static partial class Scenes
         // The icon pops up on the dial, stops at OnAnimatedIn while it rains, then shrinks away.
         GameObject icon = Child("WeatherIcon", GameObject.Find("ScrollButton").transform, new Vector3(0f, 0f, -0.3f));
         icon.layer = HudLayer;
-        icon.AddComponent<MeshRenderer>().sharedMaterial = WeatherArt("icon_rain");
+        icon.AddComponent<MeshRenderer>().sharedMaterial = Art("icon_rain");
         Animated(icon, Clip("weathericon", 1f, WrapMode.Once, (go, t) => go.transform.localScale = Vector3.one * Mathf.Sin(Mathf.PI * t), Event(0.5f, "OnAnimatedIn")));
         icon.AddComponent<ScrollButtonWeatherIcon>();
 
@@ -34,11 +35,12 @@ public static partial class Scenes
         skyCamera.orthographicSize = 5.5f;
         skyCamera.depth = -1f;
         skyCamera.cullingMask = 1 << SkyLayer;
+        foreach (Camera other in Camera.allCameras) if (other != skyCamera) other.cullingMask &= ~(1 << SkyLayer);
         for (int i = 0; i < 3; i++)
         {
             GameObject cloud = Child("Cloud" + i, skyCamera.transform, new Vector3(0f, 3.8f - 3.6f * i, 10f));
             cloud.layer = SkyLayer;
-            cloud.AddComponent<MeshRenderer>().sharedMaterial = WeatherArt("cloud");
+            cloud.AddComponent<MeshRenderer>().sharedMaterial = Art("cloud");
             cloud.AddComponent<BoxCollider>().size = new Vector3(3f, 1.5f, 0.2f);
             MovingCloud moving = cloud.AddComponent<MovingCloud>().Set("cameraToUse", skyCamera);
             moving.speed = 0.4f + 0.2f * i;
@@ -67,14 +69,7 @@ public static partial class Scenes
         system.playOnAwake = false;
         system.loop = loop;
         system.duration = 2f;
-        go.AddComponent<ParticleSystemRenderer>().sharedMaterial = WeatherArt(art);
+        go.AddComponent<ParticleSystemRenderer>().sharedMaterial = Art(art);
         return system;
-    }
-
-    private static Material WeatherArt(string texture)
-    {
-        Material material = new Material(Shader.Find("Diffuse"));
-        material.mainTexture = new Texture2D(2, 2) { name = texture };
-        return material;
     }
 }
