@@ -20,7 +20,6 @@ namespace UnityEngine
         public float floatParameter;
         public int intParameter;
         public Object objectReferenceParameter;
-        public AnimationState animationState { get; internal set; }
     }
 
     public class AnimationClip : Object
@@ -36,11 +35,9 @@ namespace UnityEngine
     public class AnimationState
     {
         public AnimationClip clip { get; internal set; }
-        public string name { get; internal set; }
         public float time;
         public float speed = 1f;
         public bool enabled;
-        public float weight = 1f;
         public WrapMode wrapMode;
         public float length { get { return clip.length; } }
         public float normalizedTime
@@ -55,7 +52,6 @@ namespace UnityEngine
     {
         public AnimationClip clip;
         public bool playAutomatically = true;
-        public WrapMode wrapMode;
         public AnimationCullingType cullingType;
         public List<AnimationClip> clips = new List<AnimationClip>();
         private readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
@@ -75,7 +71,7 @@ namespace UnityEngine
             if (states.TryGetValue(name, out s)) return s;
             AnimationClip c = GetClip(name);
             if (c == null) return null;
-            s = new AnimationState { clip = c, name = name, wrapMode = c.wrapMode != WrapMode.Default ? c.wrapMode : wrapMode };
+            s = new AnimationState { clip = c, wrapMode = c.wrapMode };
             states[name] = s;
             return s;
         }
@@ -88,10 +84,8 @@ namespace UnityEngine
         }
 
         public bool isPlaying { get { foreach (AnimationState s in states.Values) if (s.enabled) return true; return false; } }
-        public bool IsPlaying(string name) { AnimationState s = State(name); return s != null && s.enabled; }
 
         public bool Play() { return clip != null && Play(clip.name, PlayMode.StopSameLayer); }
-        public bool Play(PlayMode mode) { return clip != null && Play(clip.name, mode); }
         public bool Play(AnimationPlayMode mode) { return Play(); }
         public bool Play(string name) { return Play(name, PlayMode.StopSameLayer); }
         public bool Play(string name, PlayMode mode)
@@ -114,9 +108,7 @@ namespace UnityEngine
         }
         public void CrossFade(string name) { Play(name); }
         public void Stop() { foreach (AnimationState s in states.Values) { s.enabled = false; s.time = 0f; } }
-        public void Stop(string name) { AnimationState s = State(name); if (s != null) { s.enabled = false; s.time = 0f; } }
         public void Rewind() { foreach (AnimationState s in states.Values) s.time = 0f; }
-        public void Rewind(string name) { AnimationState s = State(name); if (s != null) s.time = 0f; }
         /// <summary>Applies the pose of every enabled state (or of the default clip) at its time.</summary>
         public void Sample()
         {
@@ -200,7 +192,6 @@ namespace UnityEngine
                     ? (e.time > from || includeStart && e.time == from) && e.time <= to
                     : (e.time < from || includeStart && e.time == from) && e.time >= to;
                 if (!hit) continue;
-                e.animationState = s;
                 object arg = e;
                 bool received = false;
                 foreach (Component c in gameObject.GetComponents<MonoBehaviour>())
@@ -217,7 +208,7 @@ namespace UnityEngine
                             : pt == typeof(float) ? (object)e.floatParameter : pt == typeof(int) ? (object)e.intParameter
                             : e.objectReferenceParameter;
                     }
-                    Engine.CallByName(c, e.functionName, arg, true);
+                    Engine.Invoke(m, c, arg);
                 }
                 if (!received) Debug.LogError("AnimationEvent '" + e.functionName + "' has no receiver! Are you missing a component?");
             }
@@ -228,10 +219,6 @@ namespace UnityEngine
     {
         public float time, value, inTangent, outTangent;
         public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = outTangent = 0f; }
-        public Keyframe(float time, float value, float inTangent, float outTangent)
-        {
-            this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent;
-        }
     }
 
     /// <summary>Hermite curve through its keys, as Unity evaluates it; clamped outside.</summary>
@@ -240,7 +227,6 @@ namespace UnityEngine
     {
         public Keyframe[] keys;
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-        public int length { get { return keys.Length; } }
         public float Evaluate(float t)
         {
             if (keys == null || keys.Length == 0) return 0f;
@@ -279,7 +265,6 @@ namespace UnityEngine
         public float volume = 1f;
         public float pitch = 1f;
         public bool loop;
-        public bool mute;
         public bool playOnAwake = true;
         public float time;
         private bool playing;
@@ -289,7 +274,6 @@ namespace UnityEngine
         public void Play() { playing = clip != null; delay = 0f; time = 0f; }
         public void PlayDelayed(float seconds) { playing = clip != null; delay = seconds; time = 0f; }
         public void Stop() { playing = false; time = 0f; }
-        public void Pause() { playing = false; }
 
         private void Awake() { if (playOnAwake && clip != null) Play(); }
 
@@ -322,7 +306,6 @@ namespace UnityEngine
         private bool awoken;
 
         public bool isPlaying { get { return playing && !paused; } }
-        public bool isStopped { get { return !playing && !paused; } }
         public int particleCount { get { return particles.Count; } }
         public void Play() { if (!playing) time = 0f; playing = true; paused = false; }
         public void Stop() { playing = false; paused = false; }

@@ -15,8 +15,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0;
-        public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+        public RequireComponent(Type requiredComponent) { }
     }
 
     public static class Time
@@ -24,19 +23,15 @@ namespace UnityEngine
         /// <summary>The fixed step of every frame.</summary>
         public const float FrameStep = 1f / 60f;
         public static float time { get; private set; }
-        public static float deltaTime { get { return FrameStep * timeScale; } }
+        public static float deltaTime { get { return FrameStep; } }
         public static float smoothDeltaTime { get { return deltaTime; } }
-        public static float fixedDeltaTime { get { return FrameStep; } }
         public static float realtimeSinceStartup { get; private set; }
-        public static float timeScale { get; set; } = 1f;
-        public static int frameCount { get; private set; }
         internal static void Advance()
         {
             time += deltaTime;
             realtimeSinceStartup += FrameStep;
-            frameCount++;
         }
-        internal static void Reset() { time = 0f; realtimeSinceStartup = 0f; frameCount = 0; timeScale = 1f; }
+        internal static void Reset() { time = 0f; realtimeSinceStartup = 0f; }
     }
 
     public static class Debug
@@ -50,14 +45,10 @@ namespace UnityEngine
             if (OnLog != null) OnLog(level, text);
         }
         public static void Log(object message) { Write("Log", message); }
-        public static void Log(object message, Object context) { Write("Log", message); }
         public static void LogWarning(object message) { Write("Warning", message); }
-        public static void LogWarning(object message, Object context) { Write("Warning", message); }
         public static void LogError(object message) { Write("Error", message); }
-        public static void LogError(object message, Object context) { Write("Error", message); }
         public static void LogException(Exception e) { Write("Exception", e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace); }
         public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration, bool depthTest) { }
     }
@@ -117,7 +108,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction, IYieldWait
     {
         public bool isDone { get; private set; }
-        public float progress { get { return isDone ? 1f : 0f; } }
         bool IYieldWait.keepWaiting { get { return !isDone; } }
         internal void Complete() { isDone = true; }
     }
@@ -176,7 +166,6 @@ namespace UnityEngine
             string v;
             return Values.TryGetValue(key, out v) && v.StartsWith("i:") ? int.Parse(v.Substring(2), CultureInfo.InvariantCulture) : defaultValue;
         }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
         public static float GetFloat(string key, float defaultValue)
         {
             string v;
@@ -208,17 +197,12 @@ namespace UnityEngine
             {
                 if (Path.GetFileNameWithoutExtension(candidate) != file) continue;
                 string ext = Path.GetExtension(candidate).ToLowerInvariant();
-                Object loaded = ext == ".png" || ext == ".jpg" ? Texture2D.FromFile(candidate)
+                Object loaded = ext == ".png" || ext == ".jpg" ? Texture2D.FromBytes(File.ReadAllBytes(candidate))
                     : ext == ".wav" ? AudioClip.FromWav(File.ReadAllBytes(candidate)) : (Object)new TextAsset(File.ReadAllBytes(candidate));
                 loaded.name = file;
                 return loaded;
             }
             return null;
-        }
-        public static Object Load(string path, Type type)
-        {
-            Object o = Load(path);
-            return o != null && type.IsInstanceOfType(o) ? o : null;
         }
     }
 }

@@ -13,19 +13,16 @@ namespace UnityEngine
         private static readonly List<GameObject> objects = new List<GameObject>();
         private static readonly List<Behaviour> pendingAwake = new List<Behaviour>();
         private static readonly List<Object> destroyQueue = new List<Object>();
-        private static readonly List<KeyValuePair<Object, float>> timedDestroys = new List<KeyValuePair<Object, float>>();
         private static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
         private static readonly List<Coroutine> coroutines = new List<Coroutine>();
         private static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
-        private static readonly Dictionary<string, MethodInfo> methodCache = new Dictionary<string, MethodInfo>();
+        private static readonly Dictionary<(Type, string, Type), MethodInfo> methodCache = new Dictionary<(Type, string, Type), MethodInfo>();
         private static int deferAwake;
         private static string pendingLevel;
         private static readonly List<AsyncOperation> pendingAsync = new List<AsyncOperation>();
 
         /// <summary>Ticked once a frame after the coroutines: animations, particles, tweens.</summary>
         public static event Action OnAnimate;
-        /// <summary>Ticked once a frame before Update: input systems of the plug-ins.</summary>
-        public static event Action OnFrameStart;
         /// <summary>Set by Application.Quit; the host's loop ends.</summary>
         public static bool quitRequested;
 
@@ -92,7 +89,6 @@ namespace UnityEngine
             objects.Clear();
             pendingAwake.Clear();
             destroyQueue.Clear();
-            timedDestroys.Clear();
             invokes.Clear();
             coroutines.Clear();
             pendingLevel = null;
@@ -152,10 +148,9 @@ namespace UnityEngine
             }
         }
 
-        internal static void ScheduleDestroy(Object obj, float t)
+        internal static void ScheduleDestroy(Object obj)
         {
-            if (t > 0f) timedDestroys.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
-            else if (!destroyQueue.Contains(obj)) destroyQueue.Add(obj);
+            if (!destroyQueue.Contains(obj)) destroyQueue.Add(obj);
         }
 
         internal static void DestroyNow(Object obj)
@@ -202,7 +197,6 @@ namespace UnityEngine
         /// objects go and a requested scene loads.</summary>
         public static void Frame()
         {
-            if (OnFrameStart != null) OnFrameStart();
             List<Behaviour> all = LiveBehaviours();
             foreach (Behaviour b in all)
             {
@@ -217,13 +211,12 @@ namespace UnityEngine
             ForEachRunning(all, "FixedUpdate");
             ForEachRunning(all, "Update");
             RunInvokes();
-            StepCoroutines(false);
+            StepCoroutines();
             Animation.TickAll(Time.deltaTime);
             AudioSource.TickAll(Time.deltaTime);
             ParticleSystem.TickAll(Time.deltaTime);
             if (OnAnimate != null) OnAnimate();
             ForEachRunning(LiveBehaviours(), "LateUpdate");
-            StepCoroutines(true);
             ForEachRunning(LiveBehaviours(), "OnGUI");
             foreach (Camera cam in Camera.allCameras)
             {
@@ -233,15 +226,6 @@ namespace UnityEngine
                 }
             }
             Input.EndFrame();
-            for (int i = timedDestroys.Count - 1; i >= 0; i--)
-            {
-                if (timedDestroys[i].Value <= Time.time)
-                {
-                    Object o = timedDestroys[i].Key;
-                    timedDestroys.RemoveAt(i);
-                    if (!destroyQueue.Contains(o)) destroyQueue.Add(o);
-                }
-            }
             while (destroyQueue.Count > 0)
             {
                 Object o = destroyQueue[0];
@@ -286,7 +270,7 @@ namespace UnityEngine
         // ---- messages by name ----
         internal static MethodInfo FindMethod(Type type, string name, object arg)
         {
-            string key = type.FullName + ":" + name + ":" + (arg == null ? "-" : arg.GetType().Name);
+            (Type, string, Type) key = (type, name, arg == null ? null : arg.GetType());
             MethodInfo found;
             if (methodCache.TryGetValue(key, out found)) return found;
             for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
@@ -308,32 +292,40 @@ namespace UnityEngine
             return found;
         }
 
-        /// <summary>Calls a message method (any access, inherited too); exceptions are logged as
-        /// Unity does. Returns whether the receiver has the method.</summary>
-        internal static bool CallByName(object target, string name, object arg, bool passArg)
+        /// <summary>Calls a message method (any access, inherited too). Returns whether the receiver
+        /// has the method.</summary>
+        internal static bool CallByName(object target, string name, object arg)
         {
             MethodInfo m = FindMethod(target.GetType(), name, arg);
             if (m == null) return false;
+            Invoke(m, target, arg);
+            return true;
+        }
+
+        /// <summary>Calls a found message method with the argument (a value type's default for none)
+        /// and starts the coroutine it returns; exceptions are logged as Unity does.</summary>
+        internal static void Invoke(MethodInfo m, object target, object arg)
+        {
             try
             {
                 object[] args = null;
-                if (m.GetParameters().Length == 1)
+                ParameterInfo[] ps = m.GetParameters();
+                if (ps.Length == 1)
                 {
-                    Type pt = m.GetParameters()[0].ParameterType;
+                    Type pt = ps[0].ParameterType;
                     args = new object[] { arg ?? (pt.IsValueType ? Activator.CreateInstance(pt) : null) };
                 }
                 object result = m.Invoke(target, args);
                 IEnumerator routine = result as IEnumerator;
-                if (routine != null && target is MonoBehaviour) StartCoroutine((MonoBehaviour)target, routine, name);
+                if (routine != null && target is MonoBehaviour) StartCoroutine((MonoBehaviour)target, routine);
             }
             catch (TargetInvocationException e)
             {
                 Debug.LogException(e.InnerException ?? e);
             }
-            return true;
         }
 
-        internal static void Call(object target, string name) { CallByName(target, name, null, false); }
+        internal static void Call(object target, string name) { CallByName(target, name, null); }
 
 
         // ---- Invoke ----
@@ -347,7 +339,7 @@ namespace UnityEngine
         }
         internal static bool IsInvoking(MonoBehaviour target, string method)
         {
-            return invokes.Exists(e => e.target == target && (method == null || e.method == method));
+            return invokes.Exists(e => e.target == target && e.method == method);
         }
         private static void RunInvokes()
         {
@@ -357,7 +349,7 @@ namespace UnityEngine
                 if (e.target.destroyed) { invokes.Remove(e); continue; }
                 if (e.repeat > 0f) e.time += e.repeat;
                 else invokes.Remove(e);
-                if (!CallByName(e.target, e.method, null, false))
+                if (!CallByName(e.target, e.method, null))
                 {
                     Debug.LogError("Trying to Invoke method: " + e.target.GetType().Name + "." + e.method + " couldn't be called.");
                 }
@@ -365,9 +357,9 @@ namespace UnityEngine
         }
 
         // ---- coroutines ----
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string name)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            Coroutine co = new Coroutine { owner = owner, methodName = name };
+            Coroutine co = new Coroutine { owner = owner };
             if (routine == null) { co.done = true; return co; }
             co.stack.Push(routine);
             coroutines.Add(co);
@@ -376,11 +368,9 @@ namespace UnityEngine
         }
 
 
-        private static bool Ready(Coroutine co, bool endOfFrame)
+        private static bool Ready(Coroutine co)
         {
             object w = co.waitingFor;
-            if (w is WaitForEndOfFrame) return endOfFrame;
-            if (endOfFrame) return false;
             if (w == null) return true;
             if (w is WaitForSeconds) return Time.time + 1e-4f >= co.waitUntil;
             if (w is Coroutine) return ((Coroutine)w).done;
@@ -388,13 +378,13 @@ namespace UnityEngine
             return true;
         }
 
-        private static void StepCoroutines(bool endOfFrame)
+        private static void StepCoroutines()
         {
             foreach (Coroutine co in coroutines.ToArray())
             {
                 if (co.done) continue;
                 if (co.owner == null || co.owner.destroyed || !co.owner.gameObject.activeInHierarchy) { co.done = true; continue; }
-                if (Ready(co, endOfFrame)) Step(co);
+                if (Ready(co)) Step(co);
             }
             coroutines.RemoveAll(c => c.done);
         }
@@ -419,10 +409,10 @@ namespace UnityEngine
         }
 
         // ---- Instantiate ----
-        internal static Object Clone(Object original, Action<Transform> place)
+        internal static Object Clone(Object original)
         {
             if (ReferenceEquals(original, null)) throw new ArgumentException("The Object you want to instantiate is null.");
-            GameObject srcGo = original as GameObject ?? (original is Component ? ((Component)original).gameObject : null);
+            GameObject srcGo = Object.GameObjectOf(original);
             if (srcGo == null) return original.CloneAsset();
 
             Dictionary<Object, Object> map = new Dictionary<Object, Object>();
@@ -436,7 +426,6 @@ namespace UnityEngine
                     if (pair.Key is Component && !(pair.Key is Transform)) CopyFields(pair.Key, pair.Value, map);
                 }
                 root.name = srcGo.name + "(Clone)";
-                if (place != null) place(root.transform);
             }
             finally { deferAwake--; }
             FlushAwake();
@@ -445,9 +434,7 @@ namespace UnityEngine
 
         private static GameObject CloneHierarchy(GameObject src, Transform parent, Dictionary<Object, Object> map)
         {
-            deferAwake++;
             GameObject go = new GameObject(src.name);
-            deferAwake--;
             map[src] = go;
             map[src.transform] = go.transform;
             go.tag = src.tag;
@@ -470,7 +457,7 @@ namespace UnityEngine
             return go;
         }
 
-        private static readonly HashSet<string> engineInternals = new HashSet<string> { "owner", "destroyed", "instanceId", "awoken", "started", "enabledFlag" };
+        private static readonly HashSet<string> engineInternals = new HashSet<string> { "owner", "awoken", "started", "enabledFlag" };
 
         private static void CopyFields(object src, object dst, Dictionary<Object, Object> map)
         {
@@ -479,7 +466,7 @@ namespace UnityEngine
                 bool engineType = t.Assembly == typeof(Engine).Assembly;
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (engineInternals.Contains(f.Name) && t.Namespace == "UnityEngine" && (t == typeof(Component) || t == typeof(Behaviour))) continue;
+                    if (engineInternals.Contains(f.Name) && (t == typeof(Component) || t == typeof(Behaviour))) continue;
                     if (!engineType && !IsSerialized(f)) continue;
                     f.SetValue(dst, CopyValue(f.GetValue(src), map, engineType));
                 }

@@ -12,9 +12,6 @@ namespace UnityEngine
     {
         public int fingerId { get; internal set; }
         public Vector2 position { get; internal set; }
-        public Vector2 deltaPosition { get; internal set; }
-        public float deltaTime { get { return Time.deltaTime; } }
-        public int tapCount { get; internal set; }
         public TouchPhase phase { get; internal set; }
     }
 
@@ -43,8 +40,6 @@ namespace UnityEngine
                 Touch t = new Touch();
                 t.fingerId = 0;
                 t.position = fingerPos;
-                t.deltaPosition = fingerWasDown ? fingerPos - lastFingerPos : Vector2.zero;
-                t.tapCount = 1;
                 t.phase = phase;
                 return new Touch[] { t };
             }

@@ -4,7 +4,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -42,26 +41,28 @@ namespace UnityEngine
         public override int GetHashCode() { return instanceId; }
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
-        public static void Destroy(Object obj) { Destroy(obj, 0f); }
-        public static void Destroy(Object obj, float t)
-        {
-            if (ReferenceEquals(obj, null)) return;
-            Engine.ScheduleDestroy(obj, t);
-        }
-        public static void DestroyImmediate(Object obj) { if (!ReferenceEquals(obj, null)) Engine.DestroyNow(obj); }
+        public static void Destroy(Object obj) { if (!ReferenceEquals(obj, null)) Engine.ScheduleDestroy(obj); }
         public static void DontDestroyOnLoad(Object obj)
         {
-            GameObject go = obj as GameObject ?? (obj is Component ? ((Component)obj).gameObject : null);
+            GameObject go = GameObjectOf(obj);
             if (go != null) go.transform.root.gameObject.keepOnLoad = true;
         }
 
-        public static Object Instantiate(Object original) { return Engine.Clone(original, null); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+        public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original); }
+
+        /// <summary>The object itself if a GameObject, a component's object, else null (an asset).</summary>
+        internal static GameObject GameObjectOf(Object obj)
         {
-            Object clone = Engine.Clone(original, (Transform t) => { t.position = position; t.rotation = rotation; });
-            return clone;
+            return obj as GameObject ?? (obj is Component ? ((Component)obj).gameObject : null);
         }
-        public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original, null); }
+
+        /// <summary>The found objects as an array of the type asked for, so that it casts to T[].</summary>
+        internal static Array TypedArray<TItem>(List<TItem> found, Type type)
+        {
+            Array typed = Array.CreateInstance(type, found.Count);
+            for (int i = 0; i < found.Count; i++) typed.SetValue(found[i], i);
+            return typed;
+        }
 
         public static Object FindObjectOfType(Type type)
         {
@@ -82,9 +83,7 @@ namespace UnityEngine
                     if (!c.destroyed && type.IsInstanceOfType(c)) found.Add(c);
                 }
             }
-            Array typed = Array.CreateInstance(type, found.Count);
-            for (int i = 0; i < found.Count; i++) typed.SetValue(found[i], i);
-            return (Object[])typed;
+            return (Object[])TypedArray(found, type);
         }
         public static T[] FindObjectsOfType<T>() where T : Object { return (T[])FindObjectsOfType(typeof(T)); }
     }
@@ -119,7 +118,6 @@ namespace UnityEngine
         {
             get { return activeSelfFlag && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
         }
-        public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
         public void SetActive(bool value)
         {
             if (value == activeSelfFlag) return;
@@ -153,9 +151,7 @@ namespace UnityEngine
         {
             List<Component> found = new List<Component>();
             foreach (Component c in components) if (!c.destroyed && type.IsInstanceOfType(c)) found.Add(c);
-            Array typed = Array.CreateInstance(type, found.Count);
-            for (int i = 0; i < found.Count; i++) typed.SetValue(found[i], i);
-            return (Component[])typed;
+            return (Component[])TypedArray(found, type);
         }
         public T[] GetComponents<T>() where T : Component { return (T[])GetComponents(typeof(T)); }
         public Component GetComponentInChildren(Type type)
@@ -175,9 +171,7 @@ namespace UnityEngine
         {
             List<Component> found = new List<Component>();
             CollectInChildren(type, includeInactive, found);
-            Array typed = Array.CreateInstance(type, found.Count);
-            for (int i = 0; i < found.Count; i++) typed.SetValue(found[i], i);
-            return (Component[])typed;
+            return (Component[])TypedArray(found, type);
         }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : Component
         {
@@ -190,7 +184,6 @@ namespace UnityEngine
             foreach (Transform child in transform) child.gameObject.CollectInChildren(type, includeInactive, found);
         }
 
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
         public void SendMessage(string methodName, object value, SendMessageOptions options)
@@ -198,7 +191,7 @@ namespace UnityEngine
             bool received = false;
             foreach (Component c in components.ToArray())
             {
-                if (c is MonoBehaviour && !c.destroyed && Engine.CallByName(c, methodName, value, true)) received = true;
+                if (c is MonoBehaviour && !c.destroyed && Engine.CallByName(c, methodName, value)) received = true;
             }
             if (!received && options == SendMessageOptions.RequireReceiver)
             {
@@ -235,17 +228,10 @@ namespace UnityEngine
         public override string name { get { return owner != null ? owner.name : base.name; } set { if (owner != null) owner.name = value; } }
         public string tag { get { return owner.tag; } set { owner.tag = value; } }
 
-        public Component GetComponent(Type type) { return owner.GetComponent(type); }
         public T GetComponent<T>() where T : class { return owner.GetComponent<T>(); }
-        public Component[] GetComponents(Type type) { return owner.GetComponents(type); }
         public T[] GetComponents<T>() where T : Component { return owner.GetComponents<T>(); }
-        public Component GetComponentInChildren(Type type) { return owner.GetComponentInChildren(type); }
         public T GetComponentInChildren<T>() where T : Component { return owner.GetComponentInChildren<T>(); }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return owner.GetComponentsInChildren(type, includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : Component { return owner.GetComponentsInChildren<T>(includeInactive); }
-        public void SendMessage(string methodName) { owner.SendMessage(methodName); }
-        public void SendMessage(string methodName, object value) { owner.SendMessage(methodName, value); }
-        public void SendMessage(string methodName, object value, SendMessageOptions options) { owner.SendMessage(methodName, value, options); }
         public void SendMessage(string methodName, SendMessageOptions options) { owner.SendMessage(methodName, options); }
 
         public Renderer renderer { get { return owner.renderer; } }
@@ -281,7 +267,6 @@ namespace UnityEngine
         internal Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waitingFor;
         internal float waitUntil;
-        internal string methodName;
     }
 
     public class YieldInstruction { }
@@ -292,28 +277,14 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-
     public class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout { get; set; }
-
         public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1f); }
         public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
         public void CancelInvoke() { Engine.CancelInvoke(this, null); }
         public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
-        public bool IsInvoking() { return Engine.IsInvoking(this, null); }
         public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
 
-        public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
-        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            MethodInfo m = Engine.FindMethod(GetType(), methodName, value);
-            if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-            object[] args = m.GetParameters().Length == 1 ? new object[] { value } : null;
-            return Engine.StartCoroutine(this, (IEnumerator)m.Invoke(this, args), methodName);
-        }
+        public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
     }
 }

@@ -10,10 +10,8 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled = true;
-        public bool isTrigger;
         protected virtual Bounds LocalBounds { get { return new Bounds(Vector3.zero, Vector3.one); } }
         public Bounds bounds { get { return Physics.TransformBounds(transform.localToWorldMatrix, LocalBounds); } }
-        public Rigidbody attachedRigidbody { get { return GetComponent<Rigidbody>(); } }
     }
 
     public class BoxCollider : Collider
@@ -34,11 +32,9 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point { get; internal set; }
-        public Vector3 normal { get; internal set; }
         public float distance { get; internal set; }
         public Collider collider { get; internal set; }
         public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
     }
 
     public class Rigidbody : Component
@@ -109,12 +105,8 @@ namespace UnityEngine
 
         internal static Bounds TransformBounds(Matrix4x4 m, Bounds local)
         {
-            Vector3 mn = local.min, mx = local.max;
-            Bounds b = new Bounds(m.MultiplyPoint3x4(mn), Vector3.zero);
-            for (int i = 1; i < 8; i++)
-            {
-                b.Encapsulate(m.MultiplyPoint3x4(new Vector3((i & 1) == 0 ? mn.x : mx.x, (i & 2) == 0 ? mn.y : mx.y, (i & 4) == 0 ? mn.z : mx.z)));
-            }
+            Bounds b = new Bounds(m.MultiplyPoint3x4(local.min), Vector3.zero);
+            for (int i = 1; i < 8; i++) b.Encapsulate(m.MultiplyPoint3x4(local.Corner(i)));
             return b;
         }
 
@@ -138,7 +130,6 @@ namespace UnityEngine
                     hit.collider = c;
                     hit.distance = d;
                     hit.point = ray.GetPoint(d);
-                    hit.normal = -ray.direction;
                     hits.Add(hit);
                 }
             }

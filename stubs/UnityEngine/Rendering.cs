@@ -13,11 +13,9 @@ namespace UnityEngine
         public float orthographicSize = 5f;
         public float fieldOfView = 60f;
         public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
         public float depth;
         public int cullingMask = -1;
         public Rect rect = new Rect(0, 0, 1, 1);
-        public Color backgroundColor = Color.black;
 
         public bool isOrthoGraphic { get { return orthographic; } set { orthographic = value; } }
         public int pixelWidth { get { return Mathf.RoundToInt(Screen.width * rect.width); } }
@@ -85,12 +83,10 @@ namespace UnityEngine
         /// <summary>Whether a world box lies (partly) inside this camera's view.</summary>
         public bool Sees(Bounds b)
         {
-            Vector3 mn = b.min, mx = b.max;
             float minX = float.MaxValue, minY = float.MaxValue, maxX = float.MinValue, maxY = float.MinValue, maxZ = float.MinValue;
             for (int i = 0; i < 8; i++)
             {
-                Vector3 corner = new Vector3((i & 1) == 0 ? mn.x : mx.x, (i & 2) == 0 ? mn.y : mx.y, (i & 4) == 0 ? mn.z : mx.z);
-                Vector3 v = WorldToViewportPoint(corner);
+                Vector3 v = WorldToViewportPoint(b.Corner(i));
                 if (v.z <= 0f && !orthographic) continue;
                 minX = Mathf.Min(minX, v.x); maxX = Mathf.Max(maxX, v.x);
                 minY = Mathf.Min(minY, v.y); maxY = Mathf.Max(maxY, v.y);
@@ -110,22 +106,18 @@ namespace UnityEngine
         public virtual int width { get; set; }
         public virtual int height { get; set; }
         public FilterMode filterMode { get; set; }
-        public TextureWrapMode wrapMode { get; set; }
     }
 
     public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp }
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
     public class Texture2D : Texture
     {
-        public TextureFormat format { get; private set; }
         public Texture2D(int width, int height) : this(width, height, TextureFormat.ARGB32, false) { }
         public Texture2D(int width, int height, TextureFormat format, bool mipmap)
         {
             this.width = width;
             this.height = height;
-            this.format = format;
         }
         /// <summary>Reads the size from a PNG header (a JPEG keeps the current size).</summary>
         public bool LoadImage(byte[] data)
@@ -175,10 +167,11 @@ namespace UnityEngine
             PutInt(b, b.Length - 4, (int)~crc);
             png.Write(b, 0, b.Length);
         }
-        internal static Texture2D FromFile(string path)
+        /// <summary>A texture made for image data, as the engine does: 2 x 2, then the data loaded.</summary>
+        internal static Texture2D FromBytes(byte[] data)
         {
             Texture2D t = new Texture2D(2, 2);
-            t.LoadImage(File.ReadAllBytes(path));
+            t.LoadImage(data);
             return t;
         }
     }
@@ -186,15 +179,13 @@ namespace UnityEngine
     public class Material : Object
     {
         private readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-        public Shader shader { get; set; }
         public Color color { get; set; } = Color.white;
         public Texture mainTexture { get; set; }
         public Vector2 mainTextureOffset { get; set; }
         public Vector2 mainTextureScale { get; set; } = Vector2.one;
-        public Material(Shader shader) { this.shader = shader; }
+        public Material(Shader shader) { }
         public Material(Material source)
         {
-            shader = source.shader;
             color = source.color;
             mainTexture = source.mainTexture;
             mainTextureOffset = source.mainTextureOffset;
@@ -203,7 +194,6 @@ namespace UnityEngine
             foreach (KeyValuePair<string, float> kv in source.floats) floats[kv.Key] = kv.Value;
         }
         public void SetFloat(string property, float value) { floats[property] = value; }
-        public float GetFloat(string property) { float v; return floats.TryGetValue(property, out v) ? v : 0f; }
         internal override Object CloneAsset() { return new Material(this); }
     }
 
@@ -212,7 +202,6 @@ namespace UnityEngine
         public Vector3[] vertices = new Vector3[0];
         public Vector2[] uv = new Vector2[0];
         public int[] triangles = new int[0];
-        public Color[] colors = new Color[0];
         public void MarkDynamic() { }
         public Bounds bounds
         {
@@ -229,7 +218,6 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         public Mesh sharedMesh;
-        public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } }
     }
 
     public class Renderer : Component
@@ -247,8 +235,6 @@ namespace UnityEngine
             }
             set { sharedMaterial = value; ownMaterial = true; }
         }
-        public Material[] sharedMaterials { get { return new Material[] { sharedMaterial }; } set { sharedMaterial = value.Length > 0 ? value[0] : null; } }
-        public Material[] materials { get { return new Material[] { material }; } set { sharedMaterials = value; } }
         /// <summary>Local extent of what is drawn; a unit box without a mesh.</summary>
         protected virtual Bounds LocalBounds
         {
@@ -259,15 +245,6 @@ namespace UnityEngine
             }
         }
         public Bounds bounds { get { return Physics.TransformBounds(transform.localToWorldMatrix, LocalBounds); } }
-        public bool isVisible
-        {
-            get
-            {
-                if (!enabled || !gameObject.activeInHierarchy) return false;
-                foreach (Camera c in Camera.allCameras) if ((c.cullingMask & (1 << gameObject.layer)) != 0 && c.Sees(bounds)) return true;
-                return false;
-            }
-        }
     }
 
     public class MeshRenderer : Renderer { }
@@ -304,9 +281,6 @@ namespace UnityEngine
     public class TextMesh : Component
     {
         public string text = "";
-        public Font font;
-        public Color color = Color.white;
-        public float characterSize = 1f;
     }
 }
 

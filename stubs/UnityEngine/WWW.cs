@@ -58,15 +58,7 @@ namespace UnityEngine
         public byte[] bytes { get { return isDone && error == null ? request.Result : new byte[0]; } }
         public int size { get { return bytes.Length; } }
         public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
-        public Texture2D texture
-        {
-            get
-            {
-                Texture2D t = new Texture2D(2, 2);
-                t.LoadImage(bytes);
-                return t;
-            }
-        }
+        public Texture2D texture { get { return Texture2D.FromBytes(bytes); } }
         public void LoadImageIntoTexture(Texture2D tex) { tex.LoadImage(bytes); }
         public void Dispose() { disposed = true; }
 
