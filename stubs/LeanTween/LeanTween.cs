@@ -20,7 +20,6 @@ public static class LeanTween
 		public Hashtable options;
 		public Action begin;
 		public Action<float> apply;
-		public float value;
 	}
 
 	private static readonly List<Tween> tweens = new List<Tween>();
@@ -54,8 +53,12 @@ public static class LeanTween
 	}
 
 	public static int value(GameObject gameObject, Action<float> callback, float from, float to, float time) { return value(gameObject, callback, from, to, time, null); }
+	/// <summary>As LeanTween, the callback is the tween's "onUpdate": a method named there is not sent
+	/// the eased value as well.</summary>
 	public static int value(GameObject gameObject, Action<float> callback, float from, float to, float time, Hashtable options)
 	{
+		if (options == null) options = new Hashtable();
+		options["onUpdate"] = callback;
 		return Add(gameObject, time, options, null, e => callback(from + (to - from) * e));
 	}
 

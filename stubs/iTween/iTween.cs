@@ -12,6 +12,9 @@ public class iTween
 
     private class Tween
     {
+        // The first tween, made by the first MoveTo, hooks the tick.
+        static Tween() { Engine.OnAnimate += Tick; }
+
         public GameObject target;
         public bool isLocal;
         public Vector3 from, to;
@@ -24,7 +27,6 @@ public class iTween
     }
 
     private static readonly List<Tween> tweens = new List<Tween>();
-    private static bool hooked;
 
     public static void MoveTo(GameObject target, Hashtable args)
     {
@@ -40,11 +42,6 @@ public class iTween
         t.onCompleteTarget = (a["oncompletetarget"] as GameObject) ?? target;
         t.onCompleteParams = a["oncompleteparams"];
         tweens.Add(t);
-        if (!hooked)
-        {
-            hooked = true;
-            Engine.OnAnimate += Tick;
-        }
     }
 
     public static void Stop(GameObject target)
