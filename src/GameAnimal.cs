@@ -233,6 +233,7 @@ public class GameAnimal : MonoBehaviour
 			if (point.animal == this)
 			{
 				point.animal = null;
+				point.animation.Stop();
 			}
 		}
 	}

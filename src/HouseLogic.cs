@@ -90,6 +90,7 @@ public class HouseLogic : MonoBehaviour
 			{
 				GameAnimal animal = point.animal;
 				point.animal = null;
+				point.animation.Stop();
 				animal.GetComponent<InHouseAnimalBehaviour>().ExitBuilding(hide);
 			}
 		}

@@ -76,6 +76,21 @@ public class AnimalTests : GameTest
     }
 
     [Fact]
+    public void AShopDeletedWhileItsAnimalIsSeatedPlaysNoAnimalEvent()
+    {
+        Paint(PaintingColor.Red, 0, 2);
+        Paint(PaintingColor.Yellow, 0, 2);
+        WaitFor(() => Cell(0, 2).building.GetLogic().GetNumAttachedAnimals() == 1);
+
+        // The seat's wave event is half a second into its clip.
+        log.Clear();
+        MapData.GetInstance().DeleteAt(0, 2);
+        host.Wait(3);
+        Assert.Contains(log, l => l.Contains(" leaves Shop and goes away"));
+        Assert.DoesNotContain(log, l => l.StartsWith("Exception"));
+    }
+
+    [Fact]
     public void AnAnimalWaitingAtTheAirportLeavesWithAPlane()
     {
         for (int x = 0; x < 3; x++) for (int y = 2; y < 4; y++) Paint(PaintingColor.Grey, x, y);

@@ -468,6 +468,8 @@ namespace UnityEngine
                 {
                     if (engineInternals.Contains(f.Name) && (t == typeof(Component) || t == typeof(Behaviour))) continue;
                     if (!engineType && !IsSerialized(f)) continue;
+                    // An engine component's readonly collections are its own state (an animation's states): a clone starts with fresh ones.
+                    if (f.IsInitOnly) continue;
                     f.SetValue(dst, CopyValue(f.GetValue(src), map, engineType));
                 }
             }
