@@ -40,6 +40,10 @@ public static partial class Scenes
 
         Box("Table", null, new Vector3(0f, -7.25f, 14f), new Vector3(20f, 0.5f, 16f));
         Transform dragArea = Child("DragArea", null, new Vector3(0f, -7f, 14f)).transform;
+        // The ground under the whole view, its top on the drag plane: a drag finds a collider wherever it goes.
+        BoxCollider ground = dragArea.gameObject.AddComponent<BoxCollider>();
+        ground.center = new Vector3(0f, -0.25f, 0f);
+        ground.size = new Vector3(200f, 0.5f, 200f);
         GameObject sphere = Child("TargetSphere", null, new Vector3(3f, -6f, 13f));
         sphere.transform.localScale = new Vector3(2f, 2f, 2f);
         sphere.AddComponent<MeshRenderer>();

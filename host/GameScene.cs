@@ -104,6 +104,7 @@ public static partial class Scenes
         {
             sources[i] = Child("Source" + i, audioPool.transform, Vector3.zero).AddComponent<AudioSource>();
             sources[i].playOnAwake = false;
+            sources[i].gameObject.AddComponent<AudioVolumeControl>();
         }
         AudioPool pool = audioPool.AddComponent<AudioPool>().Set("sources", sources);
 
@@ -121,6 +122,7 @@ public static partial class Scenes
         buildingPoof.AddComponent<BuildingPoofAwayParticles>().Set("particles", buildingPoof.AddComponent<ParticleSystem>());
         AudioSource poofSound = Child("Sound", buildingPoof.transform, Vector3.zero).AddComponent<AudioSource>();
         poofSound.playOnAwake = false;
+        poofSound.gameObject.AddComponent<AudioVolumeControl>();
         poofSound.clip = Sound("poofaway");
 
         GameObject poof = Child("PoofAwayParticles", particles.transform, Vector3.zero);
@@ -212,6 +214,7 @@ public static partial class Scenes
         AudioSource source = Child("Sound_" + clip, parent, Vector3.zero).AddComponent<AudioSource>();
         source.playOnAwake = false;
         source.clip = Sound(clip);
+        source.gameObject.AddComponent<AudioVolumeControl>();
         return source;
     }
 }

@@ -30,6 +30,10 @@ public class DragCamera : MonoBehaviour {
 
     void OnTouchMove(UnityInputDetectorTouch touch)
     {
+        if (touch.fingerId != fingerId)
+        {
+            return;
+        }
         Vector2 diff = touch.position - lastPosition;
         diff.y = 0;
         // Pans sideways against the drag: 100 units right moves the camera 3 left.

@@ -31,6 +31,21 @@ public class DevToolsTests : GameTest
     }
 
     [Fact]
+    public void TheDragCameraPansOnlyForTheFingerItTook()
+    {
+        Transform camera = GameCameraRig.GetInstance().GetCamera().transform;
+        Vector3 start = camera.localPosition;
+        host.Drag(990f, 400f, 1010f, 400f, 0.5f);
+        Assert.Equal(start.x - 0.6f, camera.localPosition.x, 3);
+
+        // A dial drag that ends over the drag camera's box.
+        start = camera.localPosition;
+        host.Drag(820f, 130f, 940f, 130f, 0.5f);
+        host.Drag(940f, 130f, 990f, 400f, 0.5f);
+        Assert.Equal(start, camera.localPosition);
+    }
+
+    [Fact]
     public void TheTrailerButtonsZoomEveryCameraAndThreeTimesOnlyFromUnzoomed()
     {
         Camera game = GameCameraRig.GetInstance().GetCamera();

@@ -24,15 +24,16 @@ public class ExampleTests : GameTest
         Transform content = item.parent;
         Vector3 home = item.localPosition;
 
-        // A tap takes the item out onto the table; dragged off and dropped beside the sphere, it
+        // A tap takes the item out onto the table; dragged off and dropped beyond the table, it
         // goes home.
         host.Tap(358, 231);
         host.Wait(0.5f);
         Assert.Null(item.parent);
-        host.Drag(518, 328, 300, 420, 0.5f);
+        host.Drag(518, 328, 512, 600, 0.5f);
         host.Wait(1.2f);
         Assert.Equal(content, item.parent);
         Assert.Equal(home, item.localPosition);
+        Assert.DoesNotContain(log, l => l.StartsWith("Exception"));
 
         // Now straight from the container onto the sphere: it stays there.
         host.Drag(358, 231, 700, 400, 0.5f);

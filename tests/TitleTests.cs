@@ -19,7 +19,7 @@ public class TitleTests : GameTest
     }
 
     [Fact]
-    public void ParentsSoundSettingOffSilencesTheTitleAfterARestart()
+    public void ParentsSoundSettingOffSilencesTheTitleAndTheCityAfterARestart()
     {
         DiskData.SetParentSetting(DiskData.ParentOption.SoundEnabled, false);
         Relaunch();
@@ -28,6 +28,10 @@ public class TitleTests : GameTest
 
         Assert.Equal(0f, GameObject.Find("Sounds").GetComponent<AudioSource>().volume);
         Assert.Equal(0.4f, GameObject.Find("Music").GetComponent<AudioSource>().volume, 3);
+
+        TapPlay();
+        host.Wait(1);
+        Assert.Equal(0f, GameObject.Find("Source0").GetComponent<AudioSource>().volume);
     }
 
     [Fact]
