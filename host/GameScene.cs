@@ -120,10 +120,7 @@ public static partial class Scenes
 
         GameObject buildingPoof = Child("BuildingPoofAwayParticles", particles.transform, Vector3.zero);
         buildingPoof.AddComponent<BuildingPoofAwayParticles>().Set("particles", buildingPoof.AddComponent<ParticleSystem>());
-        AudioSource poofSound = Child("Sound", buildingPoof.transform, Vector3.zero).AddComponent<AudioSource>();
-        poofSound.playOnAwake = false;
-        poofSound.gameObject.AddComponent<AudioVolumeControl>();
-        poofSound.clip = Sound("poofaway");
+        SoundSource(buildingPoof.transform, "poofaway");
 
         GameObject poof = Child("PoofAwayParticles", particles.transform, Vector3.zero);
         poof.AddComponent<PoofAwayParticles>().Set("particles", poof.AddComponent<ParticleSystem>());
