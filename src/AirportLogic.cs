@@ -256,16 +256,13 @@ public class AirportLogic : HouseLogic
 	
 
 	/// <summary>
-	/// Returns the airport to the pool only if it held a plane and is still present.
+	/// Returns the airport to the pool, once, while it is still present. Takeoff has already
+	/// cleared plane when the leaving plane calls this.
 	/// </summary>
 	public void Release() 
 	{
-		if (plane == null)
-		{
-			return;
-		}
 		plane = null;
-		if (present)
+		if (present && !available.Contains(this))
 		{
 			available.Add(this);
 		}

@@ -38,12 +38,14 @@ public class BusStopLogic : HouseLogic
 	
 	void CallBus()
 	{
-		Bus bus = Bus.GetAvailable();
-		if (bus != null)
+		// Kept from the call on, so animals that come before the bus arrives call no other.
+		presentBus = Bus.GetAvailable();
+		if (presentBus != null)
 		{
 			// When AppearAt reports false, the animals are sent away.
-			if (!bus.AppearAt(this))
+			if (!presentBus.AppearAt(this))
 			{
+				presentBus = null;
 				DetachAllAnimals(false);
 			}
 		}
@@ -57,11 +59,12 @@ public class BusStopLogic : HouseLogic
 	
 	void CallBusAgain()
 	{
-		Bus bus = Bus.GetAvailable();
-		if (bus != null)
+		presentBus = Bus.GetAvailable();
+		if (presentBus != null)
 		{
-			if (!bus.AppearAt(this))
+			if (!presentBus.AppearAt(this))
 			{
+				presentBus = null;
 				DetachAllAnimals(false);
 			}
 		}

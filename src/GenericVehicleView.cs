@@ -238,6 +238,7 @@ public class GenericVehicleView : MonoBehaviour
     protected virtual void OnDestroy()
     {
         MapData.GetInstance().onBuildingSet -= OnBuildingSet;
+        MapView.GetInstance().onUpdate -= OnMapViewUpdate;
     }
 
 }

@@ -79,7 +79,13 @@ public class StopForTrainCrossing: MonoBehaviour
         
         if (crossing != null && crossing.IsOpen()) {
             crossing = null;
-            vehicle.Resume();
+            // Opened during the turn back: the stop at its end is not made at all.
+            if (stopOnSteerEnd) {
+                stopOnSteerEnd = false;
+            }
+            else {
+                vehicle.Resume();
+            }
         }
     }
 

@@ -90,4 +90,9 @@ public class TestAnimal : MonoBehaviour
 
         return ret;
     }
+
+    void OnDestroy()
+    {
+        instances.Remove(this);
+    }
 }

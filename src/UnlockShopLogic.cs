@@ -64,7 +64,10 @@ public class UnlockShopLogic : HouseLogic {
             firstAttach = false;
             base.AttachAnimal( behaviour );
         } else {
-            //animal stays in the shop area waiting until we animate
+            //animal stays in the shop area waiting until we animate; one still waiting is let out
+            //first
+            CancelInvoke( "ReleaseAnimal" );
+            ReleaseAnimal();
             this.animal = behaviour;
             behaviour.GetAnimal().GetTransform().localScale = Vector3.zero;
             Invoke( "ReleaseAnimal" , 3 );

@@ -378,12 +378,17 @@ public class Vehicle : MonoBehaviour
         ownTransform.parent = rotatingPivot;
 
         state = State.Turning;
-        // Takes the first rotation step in the same tick.
-        TurningUpdate();
 
         if (onSteerStart != null)
         {
             onSteerStart(is180);
+        }
+
+        // Takes the first rotation step in the same tick, after onSteerStart, so a turn that ends
+        // at once raises onSteerEnd after it. A listener that drove on instead is left alone.
+        if (state == State.Turning)
+        {
+            TurningUpdate();
         }
     }
 
@@ -654,9 +659,11 @@ public class Vehicle : MonoBehaviour
 
     public void Stop()
     {
-        // Calling Stop twice records Stopped as the earlier state, so one Resume leaves the
-        // vehicle stopped.
-        stateBeforeStop = state;
+        // A second Stop keeps the state from before the first, so one Resume drives on.
+        if (state != State.Stopped)
+        {
+            stateBeforeStop = state;
+        }
         state = State.Stopped;
         Debug.Log("Vehicle: " + name + " stops at " + CellName(GetCurrentCell()));
         if (onStop != null)
@@ -754,6 +761,11 @@ public class Vehicle : MonoBehaviour
         if (presentList.ContainsKey(trafficType))
         {
             presentList[trafficType].Remove(this);
+        }
+        MapView.GetInstance().onUpdate -= OnMapViewUpdate;
+        if (rotatingPivot != null)
+        {
+            Destroy(rotatingPivot.gameObject);
         }
     }
 

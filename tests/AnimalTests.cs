@@ -108,6 +108,68 @@ public class AnimalTests : GameTest
         Assert.Contains(log, l => l.Contains("takes off"));
     }
 
+    /// <summary>A straight road on row 3 with a bus stop at column 0, and no animal but the one
+    /// put into it.</summary>
+    private void WaitingAtABusStop()
+    {
+        for (int x = 34; x < 39; x++) Paint(PaintingColor.Grey, x % 36, 3);
+        Paint(PaintingColor.Red, 0, 3);
+        host.Wait(1);
+        Assert.Equal(BuildingType.BusStop, Cell(0, 3).buildingID);
+        foreach (GameAnimal other in GameAnimal.GetAllAnimals()) other.Hide();
+        log.Clear();
+        GameAnimal.GetAllAnimals()[0].ImmediateAppearAtBuilding(Cell(0, 3).building);
+    }
+
+    [Fact]
+    public void AnAnimalComingWhileTheBusIsOnItsWayCallsNoOtherBus()
+    {
+        WaitingAtABusStop();
+        BusStopLogic stop = (BusStopLogic)Cell(0, 3).building.GetLogic();
+        // The called bus comes from the west.
+        WaitFor(() => log.Exists(l => System.Text.RegularExpressions.Regex.IsMatch(l, @"Bus\d appears at \(35, 3\)")));
+        GameAnimal.GetAllAnimals()[1].ImmediateAppearAtBuilding(Cell(0, 3).building);
+        Assert.False(stop.IsInvoking("CallBus"));
+        host.Wait(5);
+        Assert.Contains("Log: Animal: " + GameAnimal.GetAllAnimals()[1].name + " leaves BusStop and goes away", log);
+    }
+
+    [Fact]
+    public void AStationDeletedWhileItsAnimalWaitsCallsNoTrain()
+    {
+        for (int x = 34; x < 39; x++) Paint(PaintingColor.Grey, x % 36, 4);
+        for (int x = 34; x < 39; x++) Paint(PaintingColor.Grey, x % 36, 4);
+        Paint(PaintingColor.Red, 0, 4);
+        host.Wait(1);
+        Assert.Equal(BuildingType.TrainStation, Cell(0, 4).buildingID);
+        HouseLogic station = Cell(0, 4).building.GetLogic();
+        GameAnimal.GetAllAnimals()[0].ImmediateAppearAtBuilding(Cell(0, 4).building);
+        Assert.True(station.IsInvoking("CallBus"));
+
+        MapData.GetInstance().DeleteAt(0, 4);
+        Assert.False(station.IsInvoking("CallBus"));
+    }
+
+    [Fact]
+    public void TwoCustomersInAShopBothComeOut()
+    {
+        Paint(PaintingColor.Red, 0, 2);
+        Paint(PaintingColor.Yellow, 0, 2);
+        WaitFor(() => Cell(0, 2).building.GetLogic().GetNumAttachedAnimals() == 1);
+        host.Wait(3);
+        foreach (GameAnimal other in GameAnimal.GetAllAnimals()) other.Hide();
+        log.Clear();
+
+        GameAnimal first = GameAnimal.GetAllAnimals()[0], second = GameAnimal.GetAllAnimals()[1];
+        first.ImmediateAppearAtBuilding(Cell(0, 2).building);
+        host.Wait(1);
+        second.ImmediateAppearAtBuilding(Cell(0, 2).building);
+        host.Wait(4);
+        Assert.Contains("Log: Animal: " + first.name + " leaves Shop on foot", log);
+        Assert.Contains("Log: Animal: " + second.name + " leaves Shop on foot", log);
+        Assert.Equal(Vector3.one * first.normalScale, first.GetTransform().localScale);
+    }
+
     [Fact]
     public void AnAnimalCrossesWaterOnABoat()
     {

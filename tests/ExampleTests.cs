@@ -17,6 +17,16 @@ public class ExampleTests : GameTest
     }
 
     [Fact]
+    public void TheTestAnimalsCloseByAreThoseOfTheSceneLoaded()
+    {
+        host.Start("testanimal");
+        host.Wait(1);
+        host.Execute("scene testanimal");
+        host.Wait(1);
+        Assert.Equal(3, TestAnimal.GetCloseTo(0f, 0f).Count);
+    }
+
+    [Fact]
     public void ADraggedItemGoesBackToItsContainerUnlessDroppedOnTheSphere()
     {
         host.Start("pagedswipeexample");

@@ -114,6 +114,54 @@ public class TrafficTests : GameTest
     }
 
     [Fact]
+    public void AnAirportClaimedByAPlaneIsFreeAgainAfterTheVisit()
+    {
+        Paint(PaintingColor.Grey, 35, 3, 0, 3, 1, 3, 35, 4, 0, 4, 1, 4);
+        Paint(PaintingColor.Blue, 0, 3);
+        host.Wait(8);
+        Assert.Equal(1, AirportLogic.GetAvailableAmount());
+
+        log.Clear();
+        Airplane plane = Airplane.TryClaim();
+        plane.LandAt(AirportLogic.TryClaim(plane));
+        Assert.Equal(0, AirportLogic.GetAvailableAmount());
+        WaitFor(() => log.Contains("Log: Airplane: " + plane.name + " has taken off"));
+        Assert.Equal(1, AirportLogic.GetAvailableAmount());
+    }
+
+    /// <summary>The loop of the README round column 0, row 4, and its first car.</summary>
+    private Vehicle CarOnALoop()
+    {
+        Paint(PaintingColor.Grey, 35, 3, 0, 3, 1, 3, 1, 4, 1, 5, 0, 5, 35, 5, 35, 4);
+        host.Wait(3);
+        return GameObject.Find("PlainCar1").GetComponent<Vehicle>();
+    }
+
+    [Fact]
+    public void ACarStoppedTwiceDrivesOnWhenResumed()
+    {
+        Vehicle car = CarOnALoop();
+        car.Stop();
+        car.Stop();
+        car.Resume();
+        log.Clear();
+        host.Wait(3);
+        Assert.Contains(log, l => l.StartsWith("Log: Vehicle: PlainCar1 enters"));
+    }
+
+    [Fact]
+    public void EachSteerEndFollowsItsSteerStart()
+    {
+        Vehicle car = CarOnALoop();
+        List<string> steps = new List<string>();
+        car.onSteerStart += is180 => steps.Add("start");
+        car.onSteerEnd += () => steps.Add("end");
+        host.Wait(10);
+        Assert.Contains("end", steps);
+        for (int i = 0; i < steps.Count; i++) Assert.Equal(i % 2 == 0 ? "start" : "end", steps[i]);
+    }
+
+    [Fact]
     public void AServiceVehicleComesOnlyForAStationInView()
     {
         Paint(PaintingColor.Red, 0, 4);
