@@ -4,6 +4,8 @@ public class BusStopLogic : HouseLogic
 {
 	private bool present;
 	private Bus presentBus;
+	// A called bus is on its way, so animals that come before it arrives call no other.
+	private bool busCalled;
 	private float animationLength;
 
 
@@ -24,7 +26,7 @@ public class BusStopLogic : HouseLogic
 			RewindAnimations();
 		}
 		animal.GetAnimal().GetAnimator().Play(GameAnimalAnimator.AnimationType.IdleSit);
-		if (presentBus == null && !IsInvoking("CallBus") && !IsInvoking("CallBusAgain"))
+		if (presentBus == null && !busCalled && !IsInvoking("CallBus") && !IsInvoking("CallBusAgain"))
 		{
 			Invoke("CallBus", Random.Range(2f, 5f));
 		}
@@ -38,15 +40,17 @@ public class BusStopLogic : HouseLogic
 	
 	void CallBus()
 	{
-		// Kept from the call on, so animals that come before the bus arrives call no other.
-		presentBus = Bus.GetAvailable();
-		if (presentBus != null)
+		Bus bus = Bus.GetAvailable();
+		if (bus != null)
 		{
 			// When AppearAt reports false, the animals are sent away.
-			if (!presentBus.AppearAt(this))
+			if (!bus.AppearAt(this))
 			{
-				presentBus = null;
 				DetachAllAnimals(false);
+			}
+			else
+			{
+				busCalled = true;
 			}
 		}
 		else
@@ -59,13 +63,16 @@ public class BusStopLogic : HouseLogic
 	
 	void CallBusAgain()
 	{
-		presentBus = Bus.GetAvailable();
-		if (presentBus != null)
+		Bus bus = Bus.GetAvailable();
+		if (bus != null)
 		{
-			if (!presentBus.AppearAt(this))
+			if (!bus.AppearAt(this))
 			{
-				presentBus = null;
 				DetachAllAnimals(false);
+			}
+			else
+			{
+				busCalled = true;
 			}
 		}
 		else
@@ -77,6 +84,13 @@ public class BusStopLogic : HouseLogic
 
 	public void NotifyArrived(Bus bus)
 	{
+		busCalled = false;
+		// One bus waits at a time; another that comes meanwhile drives on.
+		if (presentBus != null)
+		{
+			bus.Leave();
+			return;
+		}
 		presentBus = bus;
 		House house = GetHouse();
 		// Sub ID 0 compares z and sub ID 1 compares x. Animations play only when the bus is below
@@ -145,6 +159,7 @@ public class BusStopLogic : HouseLogic
 			// Also cancels a pending BusLeave, so it never runs after presentBus is cleared.
 			CancelInvoke();
 			presentBus = null;
+			busCalled = false;
 			break;
 		}
 	}

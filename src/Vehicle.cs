@@ -385,11 +385,8 @@ public class Vehicle : MonoBehaviour
         }
 
         // Takes the first rotation step in the same tick, after onSteerStart, so a turn that ends
-        // at once raises onSteerEnd after it. A listener that drove on instead is left alone.
-        if (state == State.Turning)
-        {
-            TurningUpdate();
-        }
+        // at once raises onSteerEnd after it.
+        TurningUpdate();
     }
 
     /// <summary>

@@ -135,6 +135,21 @@ public class AnimalTests : GameTest
     }
 
     [Fact]
+    public void ASecondBusAtAStopWhereOneWaitsDrivesOnAndBothLeave()
+    {
+        WaitingAtABusStop();
+        WaitFor(() => log.Exists(l => l.Contains(" stops at (0, 3)")));
+        string waiting = System.Text.RegularExpressions.Regex.Match(log.Find(l => l.Contains(" stops at (0, 3)")), @"Bus\d").Value;
+        Bus other = GameObject.Find(waiting == "Bus1" ? "Bus2" : "Bus1").GetComponent<Bus>();
+        other.GetComponent<Vehicle>().Hide();
+        other.AppearAt((BusStopLogic)Cell(0, 3).building.GetLogic());
+        host.Wait(3);
+        Assert.Contains("Log: Vehicle: " + waiting + " drives on", log);
+        Assert.Contains("Log: Vehicle: " + other.name + " drives on", log);
+        Assert.DoesNotContain(log, l => l.StartsWith("Exception"));
+    }
+
+    [Fact]
     public void AStationDeletedWhileItsAnimalWaitsCallsNoTrain()
     {
         for (int x = 34; x < 39; x++) Paint(PaintingColor.Grey, x % 36, 4);
