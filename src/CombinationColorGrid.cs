@@ -105,8 +105,8 @@ public class CombinationColorGrid : MonoBehaviour
 	private void ResizeBounds(int height)
 	{
 		// Now the index of the last shown row, and height * 2 is that row's first sprite. A height
-		// of 0 gives zero-height bounds at the top.
-		height--;
+		// of 0 gives zero-height bounds at the top; a larger one is clipped to the rows there are.
+		height = Mathf.Min(height, CombinationColorGrid.SpritesPerColumn) - 1;
 		
 		float top = sprites[0].GetComponent<AlignToNeighbour>().GetBounds().max.y + sprites[0].transform.localPosition.y;
 		float bottom;

@@ -182,5 +182,6 @@ public class ScrollButton : MonoBehaviour
 	void OnDestroy()
 	{
 		instance = null;
+		UnityInputDetectorBehaviour.OnTouchAnywhere -= OnTouchAnywhere;
 	}
 }

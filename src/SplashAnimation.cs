@@ -41,7 +41,7 @@ public class SplashAnimation : MonoBehaviour {
 
 	/// <summary>
 	/// Cancels any pending Invoke first, so a launch timer never fires after switching to another
-	/// occasion. Each call adds OnClick again, and only OnClick removes it.
+	/// occasion. Each call leaves OnClick subscribed once, and only OnClick removes it.
 	/// </summary>
 	public void TryPlay(PlayOccasion occasion) {
 		CancelInvoke();
@@ -85,6 +85,7 @@ public class SplashAnimation : MonoBehaviour {
 			break;
 		}
 
+		playButton.OnClick -= OnClick;
 		playButton.OnClick += OnClick;
 	}
 

@@ -26,7 +26,7 @@ public class SplashScreen : MonoBehaviour
             // Input stays off while a load animation is running, and is turned back on only when
             // it finishes.
             UnityInputDetectorBehaviour.ToggleInputHandling(false);
-            // A static event, so this handler is never removed here.
+            // A static event, so OnDestroy removes this handler.
             Loader.OnLoadAnimationOutComplete += OnLoadAnimationOutComplete;
         }
     }
@@ -95,5 +95,6 @@ public class SplashScreen : MonoBehaviour
     {
         splashAnimation.OnPlayButtonClicked -= OnPlayButtonClicked;
         splashAnimation.OnPannedDown -= OnBackToSplash;
+        Loader.OnLoadAnimationOutComplete -= OnLoadAnimationOutComplete;
     }
 }

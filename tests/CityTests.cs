@@ -1,3 +1,5 @@
+using System;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -86,5 +88,14 @@ public class CityTests : GameTest
         host.Tap(547f, 279f);
         host.Wait(1);
         Assert.Equal(BuildingType.Trees, Cell(0, 2).buildingID);
+    }
+
+    [Fact]
+    public void TheDialLetsGoOfTheScreensTouchesOnceTheCityIsLeft()
+    {
+        host.Key(KeyCode.Escape);
+        host.Wait(2);
+        Delegate touches = (Delegate)typeof(UnityInputDetectorBehaviour).GetField("OnTouchAnywhere", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        Assert.DoesNotContain(touches == null ? new Delegate[0] : touches.GetInvocationList(), d => d.Target is ScrollButton);
     }
 }
