@@ -8,7 +8,7 @@ using UnityEngine;
 /// </summary>
 public class UnityInputDetectorBehaviour : MonoBehaviour
 {
-	private static UnityInputDetectorBehaviour lastTouchedDetector = null;
+	private static Dictionary<int, UnityInputDetectorBehaviour> lastTouchedDetectors = new Dictionary<int, UnityInputDetectorBehaviour>();
 	
 	public delegate void TouchHandler(UnityInputDetectorTouch touch);
 	public event TouchHandler OnTouch;
@@ -20,7 +20,7 @@ public class UnityInputDetectorBehaviour : MonoBehaviour
 	public bool detectMove;
 	public static event TouchHandler OnTouchMoveAnywhere;
 	
-	private static List<Camera> exclusiveCameras;
+	private static List<Camera> exclusiveCameras = new List<Camera>();
 
 	public static float maxRayCastDistance = 99999f;
 	public static bool considerOnlyColliderWithScriptAttached = false;
@@ -218,7 +218,7 @@ public class UnityInputDetectorBehaviour : MonoBehaviour
 				{
 					// Hits are sorted nearest first, and the nearest collider carrying a detector
 					// is taken, even behind other colliders.
-					RaycastHit[] origHits = Physics.RaycastAll(ray, float.MaxValue, maskForCamera);
+					RaycastHit[] origHits = Physics.RaycastAll(ray, maxRayCastDistance, maskForCamera);
 					List<RaycastHit> hits = new List<RaycastHit>(origHits);
 					hits.Sort(SortHits);
 					foreach (RaycastHit aHit in hits)
@@ -232,7 +232,7 @@ public class UnityInputDetectorBehaviour : MonoBehaviour
 						}
 					}
 				}
-				else if (Physics.Raycast(ray, out hit, float.MaxValue, maskForCamera))
+				else if (Physics.Raycast(ray, out hit, maxRayCastDistance, maskForCamera))
 				{
 						info = hit;
 						hitCamera = cam;
@@ -296,6 +296,15 @@ public class UnityInputDetectorBehaviour : MonoBehaviour
 			detector = go.GetComponent<UnityInputDetectorBehaviour>();
 		}
 
+		// Each finger remembers the detector its press hit; any press or release of that finger ends
+		// its last gesture, on a detector or not.
+		UnityInputDetectorBehaviour pressedDetector;
+		lastTouchedDetectors.TryGetValue(index, out pressedDetector);
+		if (mouseDown || mouseUp)
+		{
+			lastTouchedDetectors.Remove(index);
+		}
+
 		UnityInputDetectorTouch touch = new UnityInputDetectorTouch();
 
 		if (detector == null)
@@ -318,9 +327,9 @@ public class UnityInputDetectorBehaviour : MonoBehaviour
 					bool releaseAndTouch = false;
 					if (mouseDown)
 					{
-						// Remembers the pressed detector so a release on the same one also fires
-						// OnTouchAndRelease.
-						lastTouchedDetector = detector;
+						// Remembers the pressed detector so a release of the same finger on the same
+						// one also fires OnTouchAndRelease.
+						lastTouchedDetectors[index] = detector;
 						if (detector.OnTouch != null)
 						{
 							detector.OnTouch(touch);
@@ -328,13 +337,10 @@ public class UnityInputDetectorBehaviour : MonoBehaviour
 					}
 					else if (mouseUp)
 					{
-						// Any release over a detector clears the pressed detector, even when it is
-						// a different one.
-						if (lastTouchedDetector == detector)
+						if (pressedDetector == detector)
 						{
 							releaseAndTouch = true;
 						}
-						lastTouchedDetector = null;
 
 						if (detector.OnTouchRelease != null)
 						{

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using LorleMex;
 using NSObbeTorIAP;
 using UnityEngine;
 using Xunit;
@@ -65,6 +66,23 @@ public class PurchaseTests : GameTest
         host.Tap(547, 279);
         host.Wait(1);
         Assert.Equal(BuildingType.Flowers, Cell(0, 2).buildingID);
+    }
+
+    [Fact]
+    public void TheGateTakesAButtonOnlyFromAPressThatBeganOnIt()
+    {
+        host.Start("iaptest");
+        host.Wait(0.5f);
+        host.Tap(282, 115);
+        host.Wait(1);
+        host.Tap(512, 169);
+        host.Frames(2);
+        // The close button pressed and left; then a press beside it slides onto it.
+        host.Drag(934, 691, 512, 600, 0.1f);
+        host.Drag(512, 600, 934, 691, 0.1f);
+        Assert.True(CsParentsLockScreen.IsShowing());
+        host.Tap(934, 691);
+        Assert.False(CsParentsLockScreen.IsShowing());
     }
 
     private void Buy(string answer)

@@ -50,17 +50,15 @@ namespace LorleMex
 		private static bool processed = false;
 		
 		private static List<CsUnityInputDetectorBehaviour> instances = new List<CsUnityInputDetectorBehaviour>();
-		private static CsUnityInputDetectorBehaviour lastTouchedDetector;
+		private static Dictionary<int, CsUnityInputDetectorBehaviour> lastTouchedDetectors = new Dictionary<int, CsUnityInputDetectorBehaviour>();
 		
 		private static Vector3 lastMousePosition = new Vector3();
 		private static bool mouseDown = false;
 
-		private static List<Camera> exclusiveCameras;
+		private static List<Camera> exclusiveCameras = new List<Camera>();
 
 		void Awake ()
 		{
-			// The list is created in the first Awake. The camera methods throw if they are called
-			// before any detector has woken.
 			if (exclusiveCameras == null)
 			{
 				exclusiveCameras = new List <Camera>();
@@ -206,7 +204,7 @@ namespace LorleMex
 					// the nearest collider returns the hit, even if it has no detector.
 					if (considerOnlyColliderWithScriptAttached)
 					{
-						RaycastHit[] hits = Physics.RaycastAll (ray, float.MaxValue, usedMask);
+						RaycastHit[] hits = Physics.RaycastAll (ray, maxRayCastDistance, usedMask);
 						List <RaycastHit> sortedHits = new List <RaycastHit> (hits);
 						sortedHits.Sort(SortHits);
 						foreach (RaycastHit h in sortedHits)
@@ -221,7 +219,7 @@ namespace LorleMex
 						}
 
 					}
-					else if (Physics.Raycast (ray, out hit, float.MaxValue, usedMask))
+					else if (Physics.Raycast (ray, out hit, maxRayCastDistance, usedMask))
 					{
 						info = hit;
 						hitCamera = c;
@@ -274,6 +272,14 @@ namespace LorleMex
 				GameObject go = c.gameObject;
 				tracker = go.GetComponent<CsUnityInputDetectorBehaviour> ();
 			}
+
+			// Each finger remembers the detector its press hit; any press or release of that finger
+			// ends its last gesture, on a detector or not.
+			CsUnityInputDetectorBehaviour pressedDetector;
+			lastTouchedDetectors.TryGetValue(index, out pressedDetector);
+			if (press || pressRelease)
+				lastTouchedDetectors.Remove(index);
+
 			CsUnityInputDetectorTouch touch = new CsUnityInputDetectorTouch ();
 
 			if (tracker != null && (tracker.detectMove || pressRelease || press))
@@ -291,7 +297,7 @@ namespace LorleMex
 
 					if (press)
 					{
-						lastTouchedDetector = tracker;
+						lastTouchedDetectors[index] = tracker;
 
 						if (tracker.OnTouch != null)
 						{
@@ -301,13 +307,12 @@ namespace LorleMex
 					}
 					else if (pressRelease)
 					{
-						// OnTouchAndRelease fires only when the press and the release hit the same
-						// detector.
-						if (lastTouchedDetector == tracker)
+						// OnTouchAndRelease fires only when the same finger's press and release hit
+						// the same detector.
+						if (pressedDetector == tracker)
 						{
 							invokeOnAndRelease = true;
 						}
-						lastTouchedDetector = null;
 
 						if (tracker.OnTouchRelease != null)
 						{

@@ -24,13 +24,13 @@ namespace NSObbeTorIAP
 
         private static List<IAPUnityInputDetectorBehaviour> instances = new List<IAPUnityInputDetectorBehaviour>();
 
-        private static IAPUnityInputDetectorBehaviour lastTouchedDetector;
+        private static Dictionary<int, IAPUnityInputDetectorBehaviour> lastTouchedDetectors = new Dictionary<int, IAPUnityInputDetectorBehaviour>();
 
         public bool detectMove = false;
 
         public static float maxRayCastDistance = 99999;
         public static bool considerOnlyColliderWithScriptAttached = false;
-        private static List<Camera> exclusiveCameras;
+        private static List<Camera> exclusiveCameras = new List<Camera>();
         /// <summary>
         /// Shared by all instances, so only the first Update in a frame does the work; LateUpdate
         /// clears it for the next frame.
@@ -47,8 +47,6 @@ namespace NSObbeTorIAP
 
         void Awake()
         {
-            // The static camera methods use this list, so call them only after at least one
-            // detector has run Awake.
             if (exclusiveCameras == null) exclusiveCameras = new List<Camera>();
             instances.Add(this);
         }
@@ -177,13 +175,11 @@ namespace NSObbeTorIAP
                 if (camera.enabled)
                 {
                     r = camera.ScreenPointToRay(position);
-                    // maxRayCastDistance only sets the length of this debug line; the casts
-                    // themselves use float.MaxValue.
                     Debug.DrawLine(r.origin, r.origin + r.direction * maxRayCastDistance);
                     int maskl = mask == -1 ? camera.cullingMask : mask;
                     if (!considerOnlyColliderWithScriptAttached)
                     {
-                        if (Physics.Raycast(r, out c, float.MaxValue, maskl))
+                        if (Physics.Raycast(r, out c, maxRayCastDistance, maskl))
                         {
                             info = c;
                             hitCamera = camera;
@@ -192,7 +188,7 @@ namespace NSObbeTorIAP
                         }
                     }
                     else {
-                        RaycastHit[] full = Physics.RaycastAll(r, float.MaxValue, maskl);
+                        RaycastHit[] full = Physics.RaycastAll(r, maxRayCastDistance, maskl);
                         List<RaycastHit> fullL = new List<RaycastHit>(full);
                         // Hits are ordered nearest first, so the closest collider that has a
                         // detector wins.
@@ -250,6 +246,12 @@ namespace NSObbeTorIAP
                 source = collObj.GetComponent<IAPUnityInputDetectorBehaviour>();
             }
 
+            // Each finger remembers the detector its press hit; any press or release of that finger
+            // ends its last gesture, on a detector or not.
+            IAPUnityInputDetectorBehaviour pressedDetector;
+            lastTouchedDetectors.TryGetValue(index, out pressedDetector);
+            if (isTouchStart || isTouchRelease) lastTouchedDetectors.Remove(index);
+
             IAPUnityInputDetectorTouch mouseEvent = new IAPUnityInputDetectorTouch();
             if (source != null)
             {
@@ -267,22 +269,19 @@ namespace NSObbeTorIAP
 
                     if (isTouchStart)
                     {
-                        // A single static slot is shared by all fingers and the mouse, so a later
-                        // press replaces the detector recorded for an earlier one.
-                        lastTouchedDetector = source;
+                        lastTouchedDetectors[index] = source;
                         if (source.OnTouch != null) source.OnTouch.Invoke(mouseEvent);
                     }
                     else if (isTouchRelease)
                     {
-                        if (lastTouchedDetector == source) sameUnit = true;
-                        lastTouchedDetector = null;
+                        if (pressedDetector == source) sameUnit = true;
                         if (source.OnTouchRelease != null) source.OnTouchRelease.Invoke(mouseEvent);
                     }
                     else
                     {
                         if (source.OnTouchMove != null) source.OnTouchMove.Invoke(mouseEvent);
                     }
-                    // Fires only when the release lands on the same detector that took the last
+                    // Fires only when the release lands on the detector that took the same finger's
                     // press, e.g. a press on A and a release on B gives no tap.
                     if (sameUnit && source.OnTouchAndRelease != null) source.OnTouchAndRelease.Invoke(mouseEvent);
                 }
