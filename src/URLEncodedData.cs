@@ -28,8 +28,12 @@ public class URLEncodedData
 
     public bool Load(string data)
     {
-        // Empty text gives one empty pair, which fails the check below, so an empty string is not
-        // valid data.
+        // Empty text, as ToString writes for no pairs, holds no pairs.
+        if (data.Length == 0)
+        {
+            return true;
+        }
+
         string[] valuePairs = data.Split(KeyValueSeparator);
 
         foreach (string valuePair in valuePairs)
@@ -47,7 +51,8 @@ public class URLEncodedData
                 return false;
             }
 
-            if (values[0].Length == 0)
+            // A repeated key, in the text or from pairs already held, fails as well.
+            if (values[0].Length == 0 || dictionary.ContainsKey(values[0]))
             {
                 Debug.LogError("Url encoded data malformed @ " + valuePair);
 
@@ -60,8 +65,6 @@ public class URLEncodedData
             // by ToString.
             values[1] = WWW.UnEscapeURL(values[1]);
 
-            // A repeated key throws from Dictionary.Add instead of returning false, and pairs read
-            // so far stay in the dictionary.
             dictionary.Add(values[0], values[1]);
         }
 

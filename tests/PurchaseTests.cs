@@ -69,6 +69,19 @@ public class PurchaseTests : GameTest
     }
 
     [Fact]
+    public void SavedPurchaseDataWithARepeatedKeyIsResetAndTheStoreRestoresIt()
+    {
+        GoogleIAB.TestApprovePayment("element_blue");
+        GoogleIAB.purchaseProduct("element_blue");
+        CryptoPlayerPrefs.SetString("IAPData", "WasRestored=1&Ownedelement_blue=1&Ownedelement_blue=1");
+        Relaunch();
+        host.Start("intro");
+        host.Wait(1);
+        Assert.Contains("Error: Url encoded data malformed @ Ownedelement_blue=1", log);
+        Assert.True(IAPCityConnector.GetInstance().CheckColorUnlocked(PaintingColor.Blue));
+    }
+
+    [Fact]
     public void TheGateTakesAButtonOnlyFromAPressThatBeganOnIt()
     {
         host.Start("iaptest");

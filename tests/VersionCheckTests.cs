@@ -27,4 +27,17 @@ public class VersionCheckTests : GameTest
         Assert.True(host.QuitRequested);
         Assert.False(host.Execute("wait 1"));
     }
+
+    [Fact]
+    public void VersionFileWithARepeatedKeyQuitsAndEndsTheLoop()
+    {
+        Resources.root = dataPath;
+        File.WriteAllText(Path.Combine(dataPath, "version.txt"),
+            "VersionFileVersion=2&SVNVersion=1&UnityVersion=4&BundleVersion=1&Platform=Android&IAPEnabled=True&Platform=Android");
+
+        PlatformChecker.GetData();
+
+        Assert.Contains("Error: Url encoded data malformed @ Platform=Android", log);
+        Assert.True(host.QuitRequested);
+    }
 }

@@ -31,8 +31,11 @@ namespace NSObbeTorIAP
 
         public bool Load(string data)
         {
-            // An empty string yields one empty segment, which fails the check below, so Load("")
-            // returns false.
+            // Empty text, as ToString writes for no pairs, holds no pairs.
+            if (data.Length == 0)
+            {
+                return true;
+            }
             string[] keysValuePairs = data.Split(new char[] { '&' });
             string[] keyValuePair;
             foreach (string keysValuePair in keysValuePairs)
@@ -48,14 +51,14 @@ namespace NSObbeTorIAP
                     dictionary.Clear();
                     return false;
                 }
-                if (keyValuePair[0].Length == 0)
+                // A repeated key, in the text or from pairs already held, fails as well.
+                if (keyValuePair[0].Length == 0 || dictionary.ContainsKey(keyValuePair[0]))
                 {
                     Debug.LogError("Url encoded data malformed @ " + keysValuePair);
                     dictionary.Clear();
                     return false;
                 }
                 keyValuePair[1] = WWW.UnEscapeURL(keyValuePair[1]);
-                // Add throws when a key repeats, either in the text or from pairs already held.
                 dictionary.Add(keyValuePair[0], keyValuePair[1]);
             }
 
