@@ -43,11 +43,11 @@ namespace LorleMex
                     CsLogger.Log("CrossPromotion -> Attempting to write to " + fileCachePath);
                     // File.Create overwrites any file already cached for a URL that maps to the
                     // same name.
-                    FileStream fileStream = System.IO.File.Create(fileCachePath);
-                    fileStream.Write(fileBytes, 0, fileBytes.Length);
-                    // The stream is closed only on success. If Write throws, the catch below logs
-                    // the failure and the handle is left to the finalizer.
-                    fileStream.Close();
+                    // The stream is closed also when Write throws; the catch below logs the failure.
+                    using (FileStream fileStream = System.IO.File.Create(fileCachePath))
+                    {
+                        fileStream.Write(fileBytes, 0, fileBytes.Length);
+                    }
 
                     hasWritten = true;
 
@@ -76,8 +76,9 @@ namespace LorleMex
         public void ReadFromCache(string fileUrl, CsDataCacheReadTask.CsDataCacheFileHandler fileHandler)
         {
             string filePath = GetFilePathInCache(fileUrl);
-            FileInfo fileInfo = new FileInfo(filePath);
-            if (fileInfo.Exists)
+            // An empty path (a null or empty URL) counts as not cached.
+            FileInfo fileInfo = string.IsNullOrEmpty(filePath) ? null : new FileInfo(filePath);
+            if (fileInfo != null && fileInfo.Exists)
             {
                 CsLogger.Log("CrossPromotion -> Reading a file from cache. File url: " + fileUrl);
 

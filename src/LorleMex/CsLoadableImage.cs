@@ -132,6 +132,7 @@ namespace LorleMex
 			}
 
 			OnImageRequestDone(imageRequest);	
+			imageRequest.Dispose();
 		}
 
 		private void OnImageRequestDone(WWW imageRequest)

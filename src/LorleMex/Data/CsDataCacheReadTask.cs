@@ -68,6 +68,7 @@ namespace LorleMex.Data
                 CsLogger.Log("CrossPromotion -> Error occurred while reading a cached file located under " + fileWww.url
                         + ". Error returned: " + fileWww.error);
             }
+            fileWww.Dispose();
         }
     }
 }
