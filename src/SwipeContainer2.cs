@@ -460,6 +460,8 @@ public class SwipeContainer2 : MonoBehaviour
 		i.onCompleteTarget = gameObject;
 		
 		iTween.Stop(container.gameObject);
+		iTween.MoveTo(container.gameObject, i.ToHash());
+		state = State.RollingOut;
 	}
 	public void RollToPage(int targetPage, bool immediate){
 		RollToPage(targetPage, immediate, true);
@@ -488,10 +490,10 @@ public class SwipeContainer2 : MonoBehaviour
 			count = (int)(containerBounds.size.x / maskSize);
 		}
 
-		targetPage = Mathf.Max(0, targetPage);
-		// When the content is shorter than the mask, count is 0 and the page becomes -1 after this
-		// clamp.
+		// When the content is shorter than the mask, count is 0: the lower clamp comes last, so the
+		// page stays 0.
 		targetPage = Mathf.Min(count - 1, targetPage);
+		targetPage = Mathf.Max(0, targetPage);
 
 
 		float cellStart = -targetPage * maskSize;

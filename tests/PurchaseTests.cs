@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Reflection;
 using NSObbeTorIAP;
 using UnityEngine;
 using Xunit;
@@ -65,6 +67,33 @@ public class PurchaseTests : GameTest
         host.Tap(547, 279);
         host.Wait(1);
         Assert.Equal(BuildingType.Flowers, Cell(0, 2).buildingID);
+    }
+
+    [Fact]
+    public void ASwipeTooSlantedToCountTurnsNoPageEvenIfReleasedQuickly()
+    {
+        host.Start("iaptest");
+        host.Wait(1);
+        host.Tap(282, 115);
+        host.Wait(1);
+        host.Drag(700, 400, 300, 400, 0.3f);
+        // While the page still rolls in, a slanted gesture is given up and the page settles.
+        host.Wait(0.1f);
+        host.Drag(600, 400, 450, 250, 0.1f);
+        host.Wait(1);
+        Assert.Contains(host.Look(), l => l.Contains("/Id at (512, 553) text \"hat1\""));
+    }
+
+    [Fact]
+    public void TheShopsItemsLeaveTheTouchEventsWithTheirScene()
+    {
+        host.Start("iaptest");
+        host.Wait(1);
+        host.Tap(742, 115);
+        host.Wait(1);
+        Delegate handlers = (Delegate)typeof(IAPUnityInputDetectorBehaviour)
+            .GetField("OnTouchReleaseAnywhere", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        Assert.DoesNotContain(handlers.GetInvocationList(), h => h.Target is IAPPagedSwipeContainerItem item && item == null);
     }
 
     private void Buy(string answer)

@@ -513,8 +513,8 @@ namespace NSObbeTorIAP
 			switch(state)
 			{
 			case State.InActive:
-				break;
 			case State.RollingOut:
+				break;
 			case State.Dragging:
 				// Calculate the duration of the drag
 				// if be a potential flick, do some checking.
@@ -686,8 +686,9 @@ namespace NSObbeTorIAP
 			container.transform.localPosition = newPosition;
 			
 			// If out of bounds, coast proportinally to members out of bounds.
-			// If in bounds, decelerate to zero, no more extra speed on the drag.
-			if(coastSpeed.magnitude <= 0) {
+			// If in bounds, decelerate until a frame moves less than RollToPage's in-place distance,
+			// no more extra speed on the drag.
+			if(coastSpeed.magnitude * Time.deltaTime < 0.00001f) {
 				if(IsOutOfBounds()) {
 					RollToPage(currentPage, false);
 				} else {
@@ -727,8 +728,8 @@ namespace NSObbeTorIAP
 				totalPages = (int)(cBounds.size.x / cameraMax);
 			}
 			
-			targetPage = Mathf.Max(0, targetPage);
 			targetPage = Mathf.Min(totalPages-1, targetPage);
+			targetPage = Mathf.Max(0, targetPage);
 			
 			// Page n puts the container's minimum edge n page-lengths past this collider's; e.g.
 			// page 2 of size 10 puts it 20 below.

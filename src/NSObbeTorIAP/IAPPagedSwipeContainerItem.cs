@@ -125,6 +125,14 @@ namespace NSObbeTorIAP
 		public IAPPagedSwipeContainer GetContainer() {
 			return container;
 		}
+		
+		void OnDestroy() {
+			// Static and container events would otherwise keep calling this destroyed object.
+			IAPUnityInputDetectorBehaviour.OnTouchReleaseAnywhere -= OnTouchReleaseAnywhere;
+			if(container != null) {
+				container.OnSwipeCancel -= OnSwipeCancel;
+			}
+		}
 
 		// Update is called once per frame
 		void Update ()
