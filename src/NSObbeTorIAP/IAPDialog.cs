@@ -108,12 +108,12 @@ namespace NSObbeTorIAP {
 					// and decoded at runtime. An id with no asset gets no texture, and so no
 					// dialog item.
 					TextAsset  textAsset = Resources.Load("IAPImages/" + id) as TextAsset;
-					Texture2D texture = new Texture2D (1, 1, TextureFormat.ARGB32, false);
 					
 					if (textAsset == null) {
 						Debug.LogError("Image missing for IAP " + id);
 						continue;
 					}
+					Texture2D texture = new Texture2D (1, 1, TextureFormat.ARGB32, false);
 					texture.LoadImage (textAsset.bytes);
 					// The second argument makes the texture non-readable, which frees its CPU-side
 					// copy after upload.
@@ -172,8 +172,8 @@ namespace NSObbeTorIAP {
 
 		void OnUIStateChange(IAPUI.State state) {
 			// Fullscreen opens the dialog only on the first call from Start. Later fullscreen
-			// changes take the close branch.
-			if (state == IAPUI.State.Open || (state == IAPUI.State.OpenFullscreen && !started)) {
+			// changes, and a dialog whose Start built no items, take the close branch.
+			if (items != null && (state == IAPUI.State.Open || (state == IAPUI.State.OpenFullscreen && !started))) {
 				ToggleColliders(true);
 				swipeContainer.AllowInteraction(true);
 				foreach (IAPDialogItem item in items) {
@@ -487,7 +487,8 @@ namespace NSObbeTorIAP {
 			IAPInventory inventory = IAPInventory.GetInstance();
 			IAPDialogItem item;
 			//Move owned items to last and bundle items to the top, then re-position items
-			for (int i = items.Count - 1; i >= 0; i--) {
+			int movedBundles = 0;
+			for (int i = items.Count - 1; i >= movedBundles; i--) {
 				item = items[i];
 				if (inventory.GetOwned(item.GetIAPId())) {
 					items.RemoveAt(i);
@@ -496,6 +497,9 @@ namespace NSObbeTorIAP {
 				} else if (bundleId2Bundle.ContainsKey(item.GetIAPId())) {
 					items.RemoveAt(i);
 					items.Insert(0, item);
+					// The items before it moved up one place, so this index is looked at again.
+					movedBundles++;
+					i++;
 				}
 			}
 

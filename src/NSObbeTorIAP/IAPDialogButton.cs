@@ -32,7 +32,9 @@ namespace NSObbeTorIAP {
 			IAPUI.OnStateChangeStatic += OnUIStateChange;
 			detector = GetComponent<IAPUnityInputDetectorBehaviour>();
 			detector.OnTouch -= OnDetectorTouch;
-			detector.OnTouch += OnDetectorTouch;
+			if (on) {
+				detector.OnTouch += OnDetectorTouch;
+			}
 		}
 
 		/// <summary>

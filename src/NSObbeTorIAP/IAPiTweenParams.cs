@@ -47,6 +47,10 @@ namespace NSObbeTorIAP
 				hash.Add("oncompleteparams", onCompleteParams);
 			}
 			
+			if (onUpdateParams != null) {
+				hash.Add("onupdateparams", onUpdateParams);
+			}
+			
 			// from and to are added only as a pair, so setting just one leaves both out.
 			if (from != null && to != null) {
 				hash.Add ("from", from);
