@@ -1,7 +1,8 @@
 // Stand-in for the LeanTween plug-in, its old Hashtable API: tweens of scale, position and a float
 // value, eased, ticked once a frame through Engine.OnAnimate; callbacks by method name on a target.
 // Options (from the game's LeanTweenParams.ToHash): "ease" (a LeanTweenType or an AnimationCurve),
-// "delay", "onComplete"/"onCompleteTarget", "onUpdate"/"onUpdateTarget".
+// "delay", "onComplete"/"onCompleteTarget", "onUpdate"/"onUpdateTarget". As in LeanTween, a punch
+// takes its end as an amount added to the start, and swings out by it and back.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -35,21 +36,21 @@ public static class LeanTween
 	{
 		Vector3 from = Vector3.zero;
 		Transform t = gameObject.transform;
-		return Add(gameObject, time, options, () => from = t.localScale, e => t.localScale = from + (to - from) * e);
+		return Add(gameObject, time, options, () => { from = t.localScale; if (IsPunch(options)) to += from; }, e => t.localScale = from + (to - from) * e);
 	}
 
 	public static int move(GameObject gameObject, Vector3 to, float time, Hashtable options)
 	{
 		Vector3 from = Vector3.zero;
 		Transform t = gameObject.transform;
-		return Add(gameObject, time, options, () => from = t.position, e => t.position = from + (to - from) * e);
+		return Add(gameObject, time, options, () => { from = t.position; if (IsPunch(options)) to += from; }, e => t.position = from + (to - from) * e);
 	}
 
 	public static int moveLocal(GameObject gameObject, Vector3 to, float time, Hashtable options)
 	{
 		Vector3 from = Vector3.zero;
 		Transform t = gameObject.transform;
-		return Add(gameObject, time, options, () => from = t.localPosition, e => t.localPosition = from + (to - from) * e);
+		return Add(gameObject, time, options, () => { from = t.localPosition; if (IsPunch(options)) to += from; }, e => t.localPosition = from + (to - from) * e);
 	}
 
 	public static int value(GameObject gameObject, Action<float> callback, float from, float to, float time) { return value(gameObject, callback, from, to, time, null); }
@@ -58,6 +59,7 @@ public static class LeanTween
 	public static int value(GameObject gameObject, Action<float> callback, float from, float to, float time, Hashtable options)
 	{
 		if (options == null) options = new Hashtable();
+		if (IsPunch(options)) to += from;
 		options["onUpdate"] = callback;
 		return Add(gameObject, time, options, null, e => callback(from + (to - from) * e));
 	}
@@ -126,6 +128,11 @@ public static class LeanTween
 		if (method == null) return;
 		GameObject target = tween.options[key + "Target"] as GameObject ?? tween.target;
 		if (target != null) target.SendMessage(method, arg);
+	}
+
+	private static bool IsPunch(Hashtable options)
+	{
+		return options != null && options["ease"] is LeanTweenType && (LeanTweenType)options["ease"] == LeanTweenType.punch;
 	}
 
 	private static float Ease(LeanTweenType type, float t)
