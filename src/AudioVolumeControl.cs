@@ -56,7 +56,7 @@ public class AudioVolumeControl : MonoBehaviour
 			{
 				fading = false;
 				// If we're fading out, this is how we destroy the sound.
-				if (fadeSpeed < 0 && destroyAfterFade)
+				if (fadeTarget == 0 && destroyAfterFade)
 				{
 					// Only a finished fade-out destroys the object; a fade-in never does.
 					GameObject.Destroy(gameObject);

@@ -179,6 +179,8 @@ public class ColorButton : MonoBehaviour
 		// Unsubscribe so the connector does not call back into a destroyed button.
 		IAPCityConnector.GetInstance().OnColorUnlocked -= OnUnlock;
 		
-		instances.Remove(paintingColor);
+		// Only the registered button clears its colour; the delete button and replaced ones are not in it.
+		if(instances.ContainsKey(paintingColor) && instances[paintingColor] == this)
+			instances.Remove(paintingColor);
 	}
 }

@@ -16,7 +16,7 @@ public class CustomEaseExample : MonoBehaviour {
 			Vector3 pos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 			// Keep the object's own depth so the tween only moves it in x and y, not to the camera
 			// plane.
-			pos.z = transform.localPosition.z;
+			pos.z = transform.position.z;
 
 			// create custom tween params holder
 			LeanTweenParams tweenParams = new LeanTweenParams();

@@ -14,6 +14,11 @@ public class EditorAnimalEntryForce : MonoBehaviour {
 		MapView.GetInstance().onUpdate += OnMapViewUpdate;
 	}
 	
+	void OnDestroy ()
+	{
+		MapView.GetInstance().onUpdate -= OnMapViewUpdate;
+	}
+	
 	private void OnMapViewUpdate(int newStartColumn, int newEndColumn, int changedStart, int changedEnd, MapView.MapViewEventType eventType)
 	{
 		if (Application.isEditor && Input.GetMouseButtonDown(1)) 

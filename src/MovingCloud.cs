@@ -75,14 +75,14 @@ public class MovingCloud : MonoBehaviour {
 		transform.localPosition = Vector3Helper.ModifyX(this.transform.localPosition, newX);
 		
 		// topX and bottomX are the collider's right and left edges in camera space.
-		float topX = ownCollider.center.x + ownCollider.size.x / 2 + transform.localPosition.x;
-		float bottomX = ownCollider.center.x - ownCollider.size.x / 2 + transform.localPosition.x;
+		float topX = (ownCollider.center.x + ownCollider.size.x / 2) * transform.localScale.x + transform.localPosition.x;
+		float bottomX = (ownCollider.center.x - ownCollider.size.x / 2) * transform.localScale.x + transform.localPosition.x;
 		
 		if (topX < camBounds.min.x)
 		{
 			// Fully off the left edge: place it just beyond the right edge so it re-enters from
 			// there.
-			newX = camBounds.max.x + ownCollider.size.x / 2 - ownCollider.center.x;
+			newX = camBounds.max.x + (ownCollider.size.x / 2 - ownCollider.center.x) * transform.localScale.x;
 			transform.localPosition = Vector3Helper.ModifyX(this.transform.localPosition, newX);
 			
 			ChangeHeightAndScale();
@@ -93,7 +93,7 @@ public class MovingCloud : MonoBehaviour {
 		{
 			// Past the right edge, which only camera rotation can cause: place it just beyond the
 			// left edge.
-			newX = camBounds.min.x - ownCollider.size.x / 2 + ownCollider.center.x;
+			newX = camBounds.min.x - (ownCollider.size.x / 2 + ownCollider.center.x) * transform.localScale.x;
 			transform.localPosition = Vector3Helper.ModifyX(this.transform.localPosition, newX);
 			
 			ChangeHeightAndScale();

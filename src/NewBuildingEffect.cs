@@ -72,7 +72,9 @@ public class NewBuildingEffect : MonoBehaviour
 	
 	private void Complete()
 	{
-		particleSystem.Stop();
+		// Only the last pending burst stops the system, so a burst restarted since runs its full time.
+		if (callbacks.Count == 1)
+			particleSystem.Stop();
 		// Callbacks complete in the order ShowAt was called, since each Invoke uses the same
 		// two-second delay.
 		System.Action callback = callbacks.Dequeue();

@@ -32,8 +32,10 @@ public class PlatformChecker
     public static DeploymentPlatform GetPlatform()
     {
         Determine();
-		// The cached platform field is refreshed from the loaded data on every call.
-		platform = platformData.deploymentPlatform;
+		// The cached platform field is refreshed from the loaded data on every call; without data
+		// (after a quit request) it keeps its last value.
+		if (platformData != null)
+			platform = platformData.deploymentPlatform;
         return platform;
     }
     
@@ -58,7 +60,7 @@ public class PlatformChecker
                 Debug.LogError("PlatformChecker.Determine: You have deployed using old deploy scripts!, update them to version " + Version + ", quiting now...");
                 
                 // Application.Quit does not stop this call, and platformData can stay null, so
-                // GetData may return null and GetPlatform will throw.
+                // GetData may return null and GetPlatform keeps the cached platform.
                 Application.Quit();
                 
                 return;

@@ -55,6 +55,7 @@ public class PlayButton : MonoBehaviour
         if (present == true)
         {
             present = false;
+            detector.OnTouch -= OnTouch;
 
 
             LeanTweenParams par = new LeanTweenParams();

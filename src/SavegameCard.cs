@@ -173,6 +173,7 @@ public class SavegameCard : MonoBehaviour {
 
 	public void UnloadImage() {
 		loadState = LoadState.Unloaded;
+		LeanTween.cancel(gameObject, fadeTweenId);
 		screenshotRenderer.sharedMaterial.mainTexture = defaultTexture;
 		shotAlpha = 0f;
 		UpdateColor();

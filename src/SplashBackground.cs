@@ -58,6 +58,9 @@ public class SplashBackground : MonoBehaviour {
 	}
 	
 	private void Reset(){
+		// The editor also calls Reset in edit mode, where nothing was loaded.
+		if(material == null)
+			return;
 		renderer.sharedMaterial = material;
 		Camera camera = Camera.main;
 		
