@@ -33,11 +33,6 @@ public class UnityInputDetectorBehaviour : MonoBehaviour
 	/// </summary>
 	private void Awake()
 	{
-		if (exclusiveCameras == null)
-		{
-			exclusiveCameras = new List<Camera>();
-		}
-
 		UnityInputDetectorBehaviour.instances.Add(this);
 	}
 

@@ -59,11 +59,6 @@ namespace LorleMex
 
 		void Awake ()
 		{
-			if (exclusiveCameras == null)
-			{
-				exclusiveCameras = new List <Camera>();
-			}
-			
 			instances.Add (this);
 		}
 		

@@ -47,7 +47,6 @@ namespace NSObbeTorIAP
 
         void Awake()
         {
-            if (exclusiveCameras == null) exclusiveCameras = new List<Camera>();
             instances.Add(this);
         }
 
