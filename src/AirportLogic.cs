@@ -105,7 +105,7 @@ public class AirportLogic : HouseLogic
 		if (GetNumAttachedAnimals() > 0 && plane == null && !IsInvoking("CallPlane") && !IsInvoking("CallPlaneAgain"))
 		{
 			CancelInvoke("LongCallPlane");
-			Invoke("CallPlane", (float)Random.Range(2, 5));
+			Invoke("CallPlane", Random.Range(2, 5));
 		}
 	}
 	
@@ -120,7 +120,7 @@ public class AirportLogic : HouseLogic
 		else
 		{
 			// Retry once. CallPlaneAgain sends the animals away if it also fails.
-			Invoke("CallPlaneAgain", (float)Random.Range(2, 5));
+			Invoke("CallPlaneAgain", Random.Range(2, 5));
 		}
 	}
 

@@ -32,9 +32,8 @@ public class AnimalAttachPoint : MonoBehaviour {
 	/// </summary>
 	void PlayAnimalAnimation(AnimationEvent e)
 	{
-		string animationString = e.stringParameter;
-		GameAnimalAnimator.AnimationType animation = (GameAnimalAnimator.AnimationType) System.Enum.Parse(typeof(GameAnimalAnimator.AnimationType), animationString, true);
-		animal.GetAnimator().Play(animation);
+		GameAnimalAnimator.AnimationType animationType = (GameAnimalAnimator.AnimationType) System.Enum.Parse(typeof(GameAnimalAnimator.AnimationType), e.stringParameter, true);
+		animal.GetAnimator().Play(animationType);
 	}
 	
 	void OnDrawGizmos()

@@ -150,12 +150,12 @@ public class AnimalsView : MonoBehaviour
         this.NotifyOnCell(cell.e, cell);
 
         //Animal not yet at the cell
-        ReadOnlyCollection<GameAnimal> _animals = GameAnimal.GetAllAnimals();
+        ReadOnlyCollection<GameAnimal> allAnimals = GameAnimal.GetAllAnimals();
         // Animals within 2.5 units may be walking toward the cell without being registered on it
         // yet, so they are told too; one already told as an occupant can be told twice.
-        for (int i = 0; i < _animals.Count; i++)
+        for (int i = 0; i < allAnimals.Count; i++)
         {
-            this.animal = _animals[i];
+            this.animal = allAnimals[i];
             if (Vector3.Distance(animal.GetTransform().position, cell.position) < 2.5f)
             {
                 this.animal.NotifyBuildingChanged(cell);

@@ -62,14 +62,14 @@ public class AnimatedSpriteTest : MonoBehaviour
 		
 		
 	}
-	private bool bla = false;
+	private bool flip = false;
 	private Vector2[] temp;
 	void Update()
 	{
 		Vector2 uv;
 		Vector2 add = new Vector2(0.00999f, 0.00999f);
-		Color c = bla?Color.red:Color.blue;
-		bla =  !bla;
+		Color c = flip?Color.red:Color.blue;
+		flip =  !flip;
 		for (int i = 0; i < numMeshes; i++)
 		{
 			
@@ -77,7 +77,7 @@ public class AnimatedSpriteTest : MonoBehaviour
 			
 			// Writing through temp edits uvs[i] itself, so no new array is made each frame.
 			temp = uvs[i];
-			if (bla)
+			if (flip)
 			{
 				temp[0] = new Vector2(0.0f,0.0f);
 				temp[1] = new Vector2(0.1f,0.0f);

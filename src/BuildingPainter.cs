@@ -174,27 +174,27 @@ public class BuildingPainter : MonoBehaviour
 		if (fingerID > -1)
 		{
 			Vector2 mapPosition;
-			Vector2 window;
+			Vector2 position;
 		
 			// The release position, already cast at the release.
 			mapPosition = prevPosition;
 				
-			System.Collections.Generic.List<Vector2> ctrPositions = new System.Collections.Generic.List<Vector2>();
-			ctrPositions.Add(mapPosition);
+			System.Collections.Generic.List<Vector2> cellPositions = new System.Collections.Generic.List<Vector2>();
+			cellPositions.Add(mapPosition);
 			fingerID = -1;
 	
-			MapCell ctr;
-			for (int j = 0; j < ctrPositions.Count; j++)
+			MapCell cell;
+			for (int j = 0; j < cellPositions.Count; j++)
 			{
-				window = ctrPositions[j];
+				position = cellPositions[j];
 				// Rows outside 0 to height-1 are skipped.
-				if (Mathf2.Between(window.y, 0, mapLogic.GetHeight() - 1))
+				if (Mathf2.Between(position.y, 0, mapLogic.GetHeight() - 1))
 				{
-					ctr = MapData.GetInstance().GetCellAt((int)window.x, (int)window.y);
+					cell = MapData.GetInstance().GetCellAt((int)position.x, (int)position.y);
 
 					// A cell that is transitioning or already has a colour pending is skipped, so
 					// a colour is never queued twice.
-					if (ctr.buildingMainCell.building.IsTransitioning() || paintedPositions.ContainsKey(ctr.index))
+					if (cell.buildingMainCell.building.IsTransitioning() || paintedPositions.ContainsKey(cell.index))
 					{
 						continue;
 					}
@@ -202,33 +202,33 @@ public class BuildingPainter : MonoBehaviour
 					if (delete)
 					{
 						// Deleting an empty cell only shakes it.
-						if (ctr.buildingID == BuildingType.None)
+						if (cell.buildingID == BuildingType.None)
 						{
-							if (!ctr.building.IsTransitioning())
+							if (!cell.building.IsTransitioning())
 							{
-								ctr.building.Shake();
+								cell.building.Shake();
 							}
 						}
 						else
 						{
-							mapLogic.DeleteAt(ctr.xIndex, ctr.yIndex);
+							mapLogic.DeleteAt(cell.xIndex, cell.yIndex);
 						}
 					}
 					else
 					{
 						// Stored before either branch, because ApplyColorAtIndex reads the colour
 						// from this dictionary.
-						paintedPositions[ctr.index] = color;
+						paintedPositions[cell.index] = color;
 						
-						if(!MapData.GetInstance().WillCombine(color, ctr))
+						if(!MapData.GetInstance().WillCombine(color, cell))
 						{
-							ApplyColorAtIndex(ctr.index);
+							ApplyColorAtIndex(cell.index);
 						}
 						else
 						{
 							// When the building will combine, the colour is applied only when the
 							// effect finishes. The cell index comes back as its parameter.
-							PlacementParticles.EmitAbove(color, ctr, OnEffectComplete, ctr.index);
+							PlacementParticles.EmitAbove(color, cell, OnEffectComplete, cell.index);
 						}					
 					}
 				}

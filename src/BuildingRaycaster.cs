@@ -5,13 +5,13 @@ public partial class BuildingRaycaster
 	public const float ErrorMargin = 0.05f;
 	MapView mapView;
 	MapData mapData;
-    Camera cameraRig;
+    Camera gameCamera;
 
 	public BuildingRaycaster()
 	{
 		mapData = MapData.GetInstance();
 		mapView = MapView.GetInstance();
-        cameraRig = GameCameraRig.GetInstance().GetCamera();
+        gameCamera = GameCameraRig.GetInstance().GetCamera();
     }
 
 	Plane plane = new Plane((Vector3.up), Vector3.zero);
@@ -26,14 +26,14 @@ public partial class BuildingRaycaster
 
 	public bool GetMapPositionUnderScreenPosition(Vector2 screenPosition, out Vector2 mapPosition)
 	{
-		Ray ray = cameraRig.ScreenPointToRay((Vector3)screenPosition);
+		Ray ray = gameCamera.ScreenPointToRay(screenPosition);
 
-		int column1, column2;
-		mapView.GetColumnsInView(out column1, out column2);
+		int startColumn, endColumn;
+		mapView.GetColumnsInView(out startColumn, out endColumn);
 		
 		// For visible columns 3 to 9, the search starts at column 6. The modulo keeps the index
 		// below the map width.
-		int centerColumn = (column2 + column1) / 2;
+		int centerColumn = (endColumn + startColumn) / 2;
 		
 		MapCell column = mapData.data[centerColumn % mapData.GetWidth()];
 
@@ -41,9 +41,9 @@ public partial class BuildingRaycaster
 		
 		// Columns are searched outward from the centre toward the side of the screen the point is
 		// on: west for the left half, east for the right.
-		if (cameraRig.ScreenToViewportPoint(screenPosition).x < 0.5f)
+		if (gameCamera.ScreenToViewportPoint(screenPosition).x < 0.5f)
 		{
-			for (int xIndex = centerColumn; xIndex >= column1; xIndex--)
+			for (int xIndex = centerColumn; xIndex >= startColumn; xIndex--)
 			{
 				if(CheckColumn(column, out mapPos, ray))
 				{
@@ -56,7 +56,7 @@ public partial class BuildingRaycaster
 		}
 		else
 		{
-			for (int xIndex = centerColumn; xIndex <= column2; xIndex++)
+			for (int xIndex = centerColumn; xIndex <= endColumn; xIndex++)
 			{
 				if(CheckColumn(column, out mapPos, ray))
 				{

@@ -94,14 +94,14 @@ public class ButtonWindForce : MonoBehaviour
 	
 	public void Hit() 
 	{
-		float dir;
+		float force;
 		// Pushes along the current horizontal motion; at rest or moving left it pushes left.
 		if(rigidbody.velocity.x > 0) 
-			dir = maxHitForce;
+			force = maxHitForce;
 		else 
-			dir = -maxHitForce;
+			force = -maxHitForce;
 	
-		rigidbody.AddForce(new Vector3(dir, 0, 0), ForceMode.Force);
+		rigidbody.AddForce(new Vector3(force, 0, 0), ForceMode.Force);
 	}
 	
 	// Update is called once per frame

@@ -45,8 +45,7 @@ public class CarView : GenericVehicleView
         ServiceVehicle serviceVehicle = vehicle as ServiceVehicle;
         if (serviceVehicle != null)
         {
-            bool visible = ServiceBuildingLogic.TypePresentOnScreen(serviceVehicle.GetServiceType());
-            return visible;
+            return ServiceBuildingLogic.TypePresentOnScreen(serviceVehicle.GetServiceType());
         }
         
         // Vehicles that are not service vehicles may always spawn.
@@ -70,12 +69,12 @@ public class CarView : GenericVehicleView
             {
                 // Set before the search, since IsRoad reads it.
                 this.baseCell = house.GetCurrentCell();
-                var placeholder = MapCellHelper.FindValidCellAround(this.baseCell, 
+                var connectedRoad = MapCellHelper.FindValidCellAround(this.baseCell, 
                                                                    this.IsRoad, 
                                                                    false);
                 // The found cell only proves a connected road exists; the first plain vehicle
                 // appears on the new road cell itself.
-                if (placeholder != null)
+                if (connectedRoad != null)
                 {
                     List<Vehicle> vehicles = GetVehicles();
                     foreach (Vehicle ve in vehicles)

@@ -104,7 +104,7 @@ public class CombinationColorGrid : MonoBehaviour
 
 	private void ResizeBounds(int height)
 	{
-		// Now the index of the last shown row, and height * 2 is that row's first sprite. A height
+		// Now the index of the last shown row, and height * SpritesPerRow is that row's first sprite. A height
 		// of 0 gives zero-height bounds at the top; a larger one is clipped to the rows there are.
 		height = Mathf.Min(height, CombinationColorGrid.SpritesPerColumn) - 1;
 		
@@ -112,7 +112,7 @@ public class CombinationColorGrid : MonoBehaviour
 		float bottom;
 		if (height >= 0)
 		{
-			bottom = sprites[height * 2].GetComponent<AlignToNeighbour>().GetBounds().min.y + sprites[height * 2].transform.localPosition.y;
+			bottom = sprites[height * CombinationColorGrid.SpritesPerRow].GetComponent<AlignToNeighbour>().GetBounds().min.y + sprites[height * CombinationColorGrid.SpritesPerRow].transform.localPosition.y;
 		}
 		else
 		{

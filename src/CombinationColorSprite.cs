@@ -18,7 +18,7 @@ public class CombinationColorSprite : MonoBehaviour {
 	private bool started;
 	private bool on = true;
 
-	private int unknownBuildingId;
+	private int unknownSpriteId;
 	private tk2dSprite elementSprite;
 
 	private float delay;
@@ -33,7 +33,7 @@ public class CombinationColorSprite : MonoBehaviour {
 		}
 		// The sprite set on this object in the scene becomes the unknown image, so it must be the
 		// unknown sprite when Start runs.
-		unknownBuildingId = elementSprite.spriteId;
+		unknownSpriteId = elementSprite.spriteId;
 		started = true;
 
 		ToggleVisible(on);
@@ -46,7 +46,7 @@ public class CombinationColorSprite : MonoBehaviour {
 		transform.localScale = Vector3.one;
 		buildingSprite.renderer.enabled = false;
 		elementSprite.renderer.enabled = true;
-		elementSprite.spriteId = unknownBuildingId;
+		elementSprite.spriteId = unknownSpriteId;
 	}
 
 	public void SetColor (PaintingColor _color, float _delay) {
@@ -59,8 +59,7 @@ public class CombinationColorSprite : MonoBehaviour {
 		// Sprite names are "color_" plus the lowercased enum name, so a value Red looks up
 		// "color_red".
 		string spriteName = "color_" + color.ToString().ToLower();
-		int spriteId = elementSprite.GetSpriteIdByName(spriteName);
-		elementSprite.spriteId = spriteId;
+		elementSprite.spriteId = elementSprite.GetSpriteIdByName(spriteName);
 		buildingSprite.renderer.enabled = false;
 		elementSprite.renderer.enabled = true;
 
@@ -75,9 +74,7 @@ public class CombinationColorSprite : MonoBehaviour {
 
 		if (!started) return;
 
-		string buildingTypeString = buildingType.ToString();
-		int spriteId = buildingSprite.GetSpriteIdByName(buildingTypeString);
-		buildingSprite.spriteId = spriteId;
+		buildingSprite.spriteId = buildingSprite.GetSpriteIdByName(buildingType.ToString());
 		buildingSprite.renderer.enabled = true;
 		elementSprite.renderer.enabled = false;
 

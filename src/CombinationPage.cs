@@ -63,8 +63,8 @@ public class CombinationPage : MonoBehaviour {
 		BoxCollider boxCollider = swipeContainer.GetComponent<BoxCollider>();
 		const float CardsPerColumn = 4f;
 		// The swipe container's box is split into 3 columns and 4 rows of equal cells.
-		float cardWidth = boxCollider.extents.x * 2f / (float)CardsPerRow;
-		float cardHeight = boxCollider.extents.y * 2f / (float)CardsPerColumn;
+		float cardWidth = boxCollider.extents.x * 2f / CardsPerRow;
+		float cardHeight = boxCollider.extents.y * 2f / CardsPerColumn;
 
 		Vector3 startForeAdjust = Vector3.zero;
 		startForeAdjust.x = -boxCollider.extents.x;
@@ -76,7 +76,7 @@ public class CombinationPage : MonoBehaviour {
 		cards = new List<CombinationCard>();
 		cards.Add(firstCard);
 
-		int rows = Mathf.CeilToInt((float)CombinationPage.CardsPerPage / (float)CombinationPage.CardsPerRow);
+		int rows = Mathf.CeilToInt((float)CombinationPage.CardsPerPage / CombinationPage.CardsPerRow);
 
 		for (int y = 0; y < rows; y++) {
 			for (int x = 0; x < CombinationPage.CardsPerRow; x++) {

@@ -77,11 +77,7 @@ public class CombinationReadout : MonoBehaviour {
 		if (card != null) {
 			data = card.GetMatchData();
 
-			bool builtBefore;
-
-
-			BuildingType type = data.buildingData.buildingID;
-			builtBefore = CheckBuildingBuiltBefore(type);
+			bool builtBefore = CheckBuildingBuiltBefore(data.buildingData.buildingID);
 			BuildingData dataForSource = null;
 			// A match with a source building extends another match, so its colors come from that
 			// chain.
@@ -101,17 +97,17 @@ public class CombinationReadout : MonoBehaviour {
 						colorA = dataForSource.matchData.color;
 						colorB = data.color;
 
-						MatchSolver.MatchData dataAA = dataForSource.matchData;
+						MatchSolver.MatchData sourceMatchData = dataForSource.matchData;
 
-						if (dataAA.sourceBuilding != BuildingType.None) {
-							BuildingData dataFor2 = MatchSolver.GetInstance().GetDataForType(dataAA.sourceBuilding);
+						if (sourceMatchData.sourceBuilding != BuildingType.None) {
+							BuildingData dataForSourceOfSource = MatchSolver.GetInstance().GetDataForType(sourceMatchData.sourceBuilding);
 
 							// For a two-level chain the colors shift right: A is the color of the
 							// source's source, B is the source's color, and C is this match's
 							// color.
 							colorC = colorB;
 							colorB = colorA;
-							colorA = dataFor2.matchData.color;
+							colorA = dataForSourceOfSource.matchData.color;
 						}
 						else {
 	

@@ -26,14 +26,14 @@ public class CombinationReadoutAlign : MonoBehaviour {
 	/// starting position.
 	/// </summary>
 	private void Align () {
-		float topY = lastAlign.GetBounds().min.y + lastAlign.transform.localPosition.y;
-		AlignToNeighbour bottomAlign = lastAlign;
-		while(bottomAlign.GetNeighbour() != null) {
-			bottomAlign = bottomAlign.GetNeighbour();
+		float bottomY = lastAlign.GetBounds().min.y + lastAlign.transform.localPosition.y;
+		AlignToNeighbour topAlign = lastAlign;
+		while(topAlign.GetNeighbour() != null) {
+			topAlign = topAlign.GetNeighbour();
 		}
-		float bottomY = bottomAlign.GetBounds().max.y + bottomAlign.transform.localPosition.y;
+		float topY = topAlign.GetBounds().max.y + topAlign.transform.localPosition.y;
 
-		float meanY = (topY + bottomY) / 2f;
+		float meanY = (bottomY + topY) / 2f;
 
 		transform.localPosition = Vector3Helper.ModifyY(center, center.y - meanY);
 	}

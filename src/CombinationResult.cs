@@ -54,9 +54,7 @@ public class CombinationResult : MonoBehaviour {
 
 		if (!started) return;
 
-		string buildingTypeString = type.ToString();
-		int spriteId = sprite.GetSpriteIdByName(buildingTypeString);
-		sprite.spriteId = spriteId;
+		sprite.spriteId = sprite.GetSpriteIdByName(type.ToString());
 		sprite.renderer.enabled = true;
 		questionMarkSprite.renderer.enabled = false;
 
@@ -97,9 +95,7 @@ public class CombinationResult : MonoBehaviour {
 		if (!started) return;
 
 		LeanTween.cancel(sprite.gameObject);
-		string buildingTypeString = type.ToString();
-		int spriteId = sprite.GetSpriteIdByName(buildingTypeString);
-		sprite.spriteId = spriteId;
+		sprite.spriteId = sprite.GetSpriteIdByName(type.ToString());
 		sprite.transform.localScale = Vector3.one;
 		sprite.renderer.enabled = true;
 		questionMarkSprite.renderer.enabled = false;

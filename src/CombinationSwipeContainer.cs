@@ -71,7 +71,7 @@ public class CombinationSwipeContainer : MonoBehaviour {
 		pages = new List<CombinationPage>();
 
 		// For example, 30 matches give 3 pages, and the last page holds 6.
-		int pageCount = Mathf.CeilToInt((float)matches.Count / (float)CombinationPage.CardsPerPage);
+		int pageCount = Mathf.CeilToInt((float)matches.Count / CombinationPage.CardsPerPage);
 
 		pages.Add(firstPage);
 		for (int i = 1; i < pageCount; i++) {
@@ -95,7 +95,7 @@ public class CombinationSwipeContainer : MonoBehaviour {
 		// The extents are half sizes, covering every full page plus the shown part of the last
 		// page, with a small margin. For example, 3 pages of height 4 with a half-filled last page
 		// give 4 + 0.011 + 1 = 5.011.
-		newExtents.y = ((float)pageCount - 1f) * firstPage.GetHeight() * 0.5f + 0.011f;
+		newExtents.y = (pageCount - 1f) * firstPage.GetHeight() * 0.5f + 0.011f;
 					   
 		newExtents.y += pages[pages.Count-1].GetHeight() * 0.5f;
 		Debug.LogWarning("first page height " + firstPage.GetHeight());
@@ -183,7 +183,6 @@ public class CombinationSwipeContainer : MonoBehaviour {
 	}
 
 	public void SetToTop () {
-		bool allow = interactive;
 		// The jump to the top is made with interaction on. Interaction then goes back to what
 		// ToggleInteractive last set.
 		swipeContainer.AllowInteraction(true);

@@ -24,7 +24,7 @@ public class EditorAnimalEntryForce : MonoBehaviour {
 		if (Application.isEditor && Input.GetMouseButtonDown(1)) 
 		{
 			Vector2 gridPos;
-			raycaster.GetMapPositionUnderScreenPosition((Vector2)Input.mousePosition, out gridPos);
+			raycaster.GetMapPositionUnderScreenPosition(Input.mousePosition, out gridPos);
 			
 			if (gridPos.y >= 0 && gridPos.y < MapData.GetInstance().GetHeight())
 			{

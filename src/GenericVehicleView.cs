@@ -174,7 +174,7 @@ public class GenericVehicleView : MonoBehaviour
             return false;
         }
 
-        if (MapCellHelper.FindValidCellAround(cell, CheckFunction, false) == null)
+        if (MapCellHelper.FindValidCellAround(cell, IsSameTrafficType, false) == null)
         {
             return false;
         }
@@ -182,7 +182,7 @@ public class GenericVehicleView : MonoBehaviour
         return true;
     }
 
-    private bool CheckFunction ( MapCell cell ) {
+    private bool IsSameTrafficType ( MapCell cell ) {
 
         if ( cell.trafficType != trafficType ) {
             return false;
