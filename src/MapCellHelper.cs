@@ -294,14 +294,14 @@ public class MapCellHelper
 
 		// For straight-only cells, buildingSubID holds the axis: Horizontal means east-west and Vertical
 		// means north-south. Any other value rejects the exit.
-		TrafficConnectionType tct = (TrafficConnectionType) a.buildingSubID;
+		TrafficConnectionType connectionType = (TrafficConnectionType) a.buildingSubID;
 
 		if ( a.straightTrafficConnectionOnly ) {
 			if ( !crossing ) {
-				if ( tct == TrafficConnectionType.Horizontal ) {
+				if ( connectionType == TrafficConnectionType.Horizontal ) {
 					return ( direction == Direction.E || direction == Direction.W );
 				}
-				else if ( tct == TrafficConnectionType.Vertical ) {
+				else if ( connectionType == TrafficConnectionType.Vertical ) {
 					return ( direction == Direction.S || direction == Direction.N );
 				}
 			}

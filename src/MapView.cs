@@ -284,13 +284,13 @@ public class MapView : MonoBehaviour
         Delegate[] handlers = onUpdate.GetInvocationList();
         foreach (Delegate del in handlers) {
             try {
-                object[] objectArray = new object[5];
-                objectArray[0] = screenStartColumn;
-                objectArray[1] = screenEndColumn;
-                objectArray[2] = changedStart;
-                objectArray[3] = changedEnd;
-                objectArray[4] = eventType;                 
-                del.DynamicInvoke(objectArray);                
+                object[] args = new object[5];
+                args[0] = screenStartColumn;
+                args[1] = screenEndColumn;
+                args[2] = changedStart;
+                args[3] = changedEnd;
+                args[4] = eventType;                 
+                del.DynamicInvoke(args);                
             }
             catch { 
             }
@@ -302,7 +302,7 @@ public class MapView : MonoBehaviour
     /// switched on inclusive, then cells are switched off eastward. Each off-walk stops at the
     /// first cell that has no building and is its own main cell.
     /// </summary>
-    void CheckToggles(int screenStartColumn,int startEndColumn)
+    void CheckToggles(int screenStartColumn,int endColumn)
     {
         startCell = mapData.data[screenStartColumn];
         int columnNo = screenStartColumn;

@@ -256,10 +256,9 @@ public class MatchSolver
 
 
     /// <summary>
-    /// Walks the grid row by row from map[0] through e links, moving up a row with n; here x counts
-    /// rows and y counts columns. Block rules report through blockCallback with initiallySolve
-    /// true. butOneFailedToSolve receives the painted cell when its plus-color rule matched
-    /// nowhere.
+    /// Walks the grid row by row from map[0] through e links, moving up a row with n. Block rules
+    /// report through blockCallback with initiallySolve true. butOneFailedToSolve receives the
+    /// painted cell when its plus-color rule matched nowhere.
     /// </summary>
     public void CrudeSolve(ref MapCell[] map, int width, int height, OnDetermineMapBlockUpdate blockCallback, out MapCell butOneFailedToSolve)
     {
@@ -278,8 +277,8 @@ public class MatchSolver
         bool succeeded = false;
 
         // Process
-        for (int x = 0; x < height; x++) {
-			for (int y = 0; y < width; y++) {
+        for (int y = 0; y < height; y++) {
+			for (int x = 0; x < width; x++) {
 
 				if(cell.processed)
 				{
@@ -369,7 +368,7 @@ public class MatchSolver
         }
 
         // Match
-        for (int x = 0; x < match.buildingData.height; x++)
+        for (int y = 0; y < match.buildingData.height; y++)
         {
 
             if(cell == null)
@@ -377,7 +376,7 @@ public class MatchSolver
                 return false;
             }
 
-            for (int y = 0; y < match.buildingData.width; y++) {
+            for (int x = 0; x < match.buildingData.width; x++) {
 
                 if (match.matchType == MatchType.AllSame)
                 {

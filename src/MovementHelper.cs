@@ -61,7 +61,7 @@ public class MovementHelper
         Vector3 localTgt = reference.inverse.MultiplyVector(forward);
         Vector3 localVec = reference.inverse.MultiplyVector(ownTransform.forward);
 
-        bool doneXZ = Mathf.Abs(localVec.y - localTgt.y) <= YChangeSpeed * Time.deltaTime;
+        bool doneY = Mathf.Abs(localVec.y - localTgt.y) <= YChangeSpeed * Time.deltaTime;
 
         localVec.y = Mathf.MoveTowards(localVec.y, localTgt.y, YChangeSpeed * Time.deltaTime);
 
@@ -69,6 +69,6 @@ public class MovementHelper
         
         Vector3 rotated = reference.MultiplyVector(localVec);
         ownTransform.LookAt(ownTransform.position + rotated, up);
-        return doneXZ;
+        return doneY;
     }
 }

@@ -74,11 +74,11 @@ public class MovingCloud : MonoBehaviour {
 		float newX = transform.localPosition.x - delta;
 		transform.localPosition = Vector3Helper.ModifyX(this.transform.localPosition, newX);
 		
-		// topX and bottomX are the collider's right and left edges in camera space.
-		float topX = (ownCollider.center.x + ownCollider.size.x / 2) * transform.localScale.x + transform.localPosition.x;
-		float bottomX = (ownCollider.center.x - ownCollider.size.x / 2) * transform.localScale.x + transform.localPosition.x;
+		// The collider's right and left edges in camera space.
+		float rightX = (ownCollider.center.x + ownCollider.size.x / 2) * transform.localScale.x + transform.localPosition.x;
+		float leftX = (ownCollider.center.x - ownCollider.size.x / 2) * transform.localScale.x + transform.localPosition.x;
 		
-		if (topX < camBounds.min.x)
+		if (rightX < camBounds.min.x)
 		{
 			// Fully off the left edge: place it just beyond the right edge so it re-enters from
 			// there.
@@ -89,7 +89,7 @@ public class MovingCloud : MonoBehaviour {
 			return;
 		}
 		
-		if (bottomX > camBounds.max.x)
+		if (leftX > camBounds.max.x)
 		{
 			// Past the right edge, which only camera rotation can cause: place it just beyond the
 			// left edge.

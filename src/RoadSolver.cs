@@ -55,7 +55,7 @@ public class RoadSolver
         }
 
         // No traffic type? Don't bother
-        if(cell == null || cell.trafficType == 0 || cell.trafficType == MapCell.TrafficType.Boat)
+        if(cell == null || cell.trafficType == MapCell.TrafficType.None || cell.trafficType == MapCell.TrafficType.Boat)
         {
             return;
         }
@@ -85,7 +85,7 @@ public class RoadSolver
         }
 
         // No traffic type? Don't bother
-        if(cell == null || cell.trafficType == 0 || cell.trafficType == MapCell.TrafficType.Boat)
+        if(cell == null || cell.trafficType == MapCell.TrafficType.None || cell.trafficType == MapCell.TrafficType.Boat)
         {
             return;
         }
@@ -305,7 +305,7 @@ public class RoadSolver
     private void SolveLoop(MapCell cell, bool solveNeighbours, OnDetermineMapSingleIDUpdate callback)
     {
         // No traffic type? Don't bother
-        if(cell == null || cell.trafficType == 0 || cell.trafficType == MapCell.TrafficType.Boat)
+        if(cell == null || cell.trafficType == MapCell.TrafficType.None || cell.trafficType == MapCell.TrafficType.Boat)
         {
             return;
         }

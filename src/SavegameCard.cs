@@ -233,15 +233,15 @@ public class SavegameCard : MonoBehaviour {
 		movingCards.Remove(this);
 	}
 
-	public void ToggleDeleteMode(bool p) {
-		if(inDeleteMode != p) {
+	public void ToggleDeleteMode(bool on) {
+		if(inDeleteMode != on) {
 			// New-save cards never enter delete mode.
 			if(savegameID == -1) {
 				return;
 			}
-			inDeleteMode = p;
-			deleteButton.Toggle(p);
-			ToggleWiggle(p);
+			inDeleteMode = on;
+			deleteButton.Toggle(on);
+			ToggleWiggle(on);
 			ToggleBaseColor();
 		}
 	}

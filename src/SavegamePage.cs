@@ -42,10 +42,10 @@ public class SavegamePage : MonoBehaviour {
 
 	private void Update() {
 		float distX = transform.position.x - screenCenter.x;
-		float leftEdgeToHere = distX / width;
+		float offsetInPages = distX / width;
 		// Parallax: content shifts by maxOffset times the page's offset in page widths, minus the
 		// page's own shift.
-		float contentOffset = maxOffset * leftEdgeToHere;
+		float contentOffset = maxOffset * offsetInPages;
 		Vector3 pos = content.transform.localPosition;
 		pos.x = contentOffset - distX;
 		content.transform.localPosition = pos;
@@ -194,10 +194,10 @@ public class SavegamePage : MonoBehaviour {
 
 	}
 
-	public void ToggleDeleteMode(bool p) {
-		inDeleteMode = p;
+	public void ToggleDeleteMode(bool on) {
+		inDeleteMode = on;
 		for(int i = 0; i < cards.Count; i++) {
-			cards[i].ToggleDeleteMode(p);
+			cards[i].ToggleDeleteMode(on);
 		}
 	}
 

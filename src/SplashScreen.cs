@@ -64,8 +64,7 @@ public class SplashScreen : MonoBehaviour
             {
                 List<int> allSavegames = SavegameManager.GetAllSavegames();
                 // With no save games, -1 is passed as the current save.
-                int savegame = ((allSavegames.Count == 0) ? (-1) : allSavegames[0]);
-                SavegameManager.SetCurrentSavegame(savegame);
+                SavegameManager.SetCurrentSavegame(allSavegames.Count == 0 ? -1 : allSavegames[0]);
                 CityBuilderLoader.LoadGame();
                 // Set after LoadGame, so every later play shows the save list.
                 DiskData.SetGameEnteredBefore(was: true);

@@ -117,8 +117,8 @@ public class WaterSolver
         MapCell cell = row;
 
         // Reset everything
-        for (int x = 0; x < height; x++) {
-            for (int y = 0; y < width; y++) {
+        for (int y = 0; y < height; y++) {
+            for (int x = 0; x < width; x++) {
 
                 prevSubIDs[cell.index] = cell.buildingSubID;
                 prevWaterTypes[cell.index] = cell.waterType;
@@ -147,7 +147,7 @@ public class WaterSolver
 
                     if (seaCell == null) {
                         cell.isBeach = false;
-                        cell.buildingSubID = mapData.GrassIdAt(y, x);
+                        cell.buildingSubID = mapData.GrassIdAt(x, y);
                     }
                 } else if(cell.waterType != MapCell.WaterType.None)
                 {
@@ -169,8 +169,8 @@ public class WaterSolver
 
         // Process sea creation
         // Search for areas that match the search pattern for sea
-        for (int x = 0; x < height; x++) {
-            for (int y = 0; y < width; y++) {
+        for (int y = 0; y < height; y++) {
+            for (int x = 0; x < width; x++) {
 
                 if (cell.waterType == MapCell.WaterType.River && Match(cell))
                 {
@@ -187,8 +187,8 @@ public class WaterSolver
         row = map[0];
         cell = row;
         int prevSubID;
-        for (int x = 0; x < height; x++) {
-            for (int y = 0; y < width; y++) {
+        for (int y = 0; y < height; y++) {
+            for (int x = 0; x < width; x++) {
 
                 // If there is a changed subID on a sea, we need to take care of it
                 if(cell.buildingSubID != prevSubIDs[cell.index])
@@ -266,14 +266,14 @@ public class WaterSolver
         }
 
         // Match
-        for (int x = 0; x < SeaMatchHeight; x++)
+        for (int y = 0; y < SeaMatchHeight; y++)
         {
             if(cell == null)
             {
                 return false;
             }
 
-            for (int y = 0; y < SeaMatchWidth; y++) {
+            for (int x = 0; x < SeaMatchWidth; x++) {
 
                 if (cell.waterType == MapCell.WaterType.None)
                 {
