@@ -19,7 +19,7 @@ public partial class MapCell
     }
 
     /// <summary>
-    /// None is dry land. Sea must be 1: WaterSolver writes sub ID 1 for sea and (int)waterType elsewhere.
+    /// None is dry land. WaterSolver writes a water cell's type as its sub ID.
     /// </summary>
     public enum WaterType
     {

@@ -309,7 +309,7 @@ public class SwipeContainer2 : MonoBehaviour
 				inputWorldPoint = GetWorldMouse();
 				offset = inputWorldPoint+dragOffset-lastWorldMouse;
 
-				Vector3 spareCorrection = offset;// keep this without speed taken into account.. for flicking
+				Vector3 unmodifiedOffset = offset;// keep this without speed taken into account.. for flicking
 				
 				float correction = 0;
 				if(IsOutOfBounds(out correction) && endZoneDistance>0){
@@ -333,7 +333,7 @@ public class SwipeContainer2 : MonoBehaviour
 				
 				if(offset.magnitude>0){
 					// Stricly while moving, for flicking purposes
-					lastMovement = spareCorrection;
+					lastMovement = unmodifiedOffset;
 					draggedDistance+=offset.magnitude;
 				}
 				
@@ -367,8 +367,7 @@ public class SwipeContainer2 : MonoBehaviour
 	}
 
 	void SetCurrentPage(){
-		Vector3 min = transform.position;
-		currentPage = GetPageForContainerItem(min, false);
+		currentPage = GetPageForContainerItem(transform.position, false);
 
 
 	}
@@ -588,9 +587,7 @@ public class SwipeContainer2 : MonoBehaviour
 		}
 		// Truncation toward zero picks the page that contains the position; rounding picks the
 		// nearest page boundary.
-		int c = round?Mathf.RoundToInt(val):(int)val;
-		
-		return c;
+		return round?Mathf.RoundToInt(val):(int)val;
 	}
 	bool IsOutOfBounds(){
 		float f = 0;
@@ -633,8 +630,8 @@ public class SwipeContainer2 : MonoBehaviour
 		UnityInputDetectorBehaviour.OnTouchReleaseAnywhere -= OnTouchReleaseAnywhere;
 	}
 
-	public void AllowSwiping(bool p)
+	public void AllowSwiping(bool on)
 	{
-		allowSwiping = p;
+		allowSwiping = on;
 	}
 }

@@ -138,10 +138,10 @@ public class Train : MonoBehaviour
     /// Returns false and changes nothing when the station cell has no rail neighbour along its
     /// direction.
     /// </summary>
-    public bool AppearAt(TrainStationLogic _busStop)
+    public bool AppearAt(TrainStationLogic _station)
     {
 
-        MapCell onCell = _busStop.GetCurrentCell();
+        MapCell onCell = _station.GetCurrentCell();
 
         MapCell appearAt = GetAppearanceCell(onCell);
 
@@ -181,8 +181,7 @@ public class Train : MonoBehaviour
     {
         if (available.Count > 0)
         {
-            Train t = available[0];
-            return t;
+            return available[0];
         }
 
         return null;

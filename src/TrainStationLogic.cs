@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class TrainStationLogic : HouseLogic {
     bool present;
-    Train presentBus;
+    Train presentTrain;
 
     public event System.Action onDissappear;
 
@@ -18,7 +18,7 @@ public class TrainStationLogic : HouseLogic {
     public override void AttachAnimal( InHouseAnimalBehaviour animal ) {
         base.AttachAnimal( animal );
         animal.GetAnimal().GetAnimator().Play( GameAnimalAnimator.AnimationType.IdleSit );
-        if (this.presentBus == null &&
+        if (this.presentTrain == null &&
             !IsInvoking("CallBus") && !IsInvoking("CallBusAgain")
             ) {
             Invoke( "CallBus" , Random.Range( 2f , 5f ) );
@@ -55,8 +55,8 @@ public class TrainStationLogic : HouseLogic {
         }
     }
 
-    public void NotifyArrived( Train bus ) {
-        presentBus = bus;
+    public void NotifyArrived( Train train ) {
+        presentTrain = train;
     }
 
     /// <summary>
@@ -64,7 +64,7 @@ public class TrainStationLogic : HouseLogic {
     /// </summary>
     public void NotifyLeave() {
         DetachAllAnimals( true );
-        presentBus = null;
+        presentTrain = null;
     }
 
     public void OnDissappear( House.AppearanceEvent e ) {
@@ -75,7 +75,7 @@ public class TrainStationLogic : HouseLogic {
             // Drops any pending CallBus or CallBusAgain so no train is called for a removed
             // station.
             CancelInvoke();
-            presentBus = null;
+            presentTrain = null;
             if (onDissappear != null) onDissappear();
             break;
         }

@@ -21,9 +21,7 @@ public class URLEncodedData
 
     public bool TryGetValue(string key, out string val)
     {
-        bool result = dictionary.TryGetValue(key, out val);
-        
-        return result;
+        return dictionary.TryGetValue(key, out val);
     }
 
     public bool Load(string data)

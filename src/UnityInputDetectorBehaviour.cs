@@ -245,7 +245,7 @@ public class UnityInputDetectorBehaviour : MonoBehaviour
 		return false;
 	}
 
-	private void processTouchAt(Vector2 position, TouchPhase phase, int index)
+	private void processTouchAt(Vector2 position, TouchPhase phase, int fingerId)
 	{
 		if (!handlingInput)
 		{
@@ -277,7 +277,6 @@ public class UnityInputDetectorBehaviour : MonoBehaviour
 		}
 
 		RaycastHit info;
-		info = new RaycastHit();
 
 		Camera hitCamera;
 		Ray ray;
@@ -286,18 +285,16 @@ public class UnityInputDetectorBehaviour : MonoBehaviour
 		UnityInputDetectorBehaviour detector = null;
 		if (didHit)
 		{
-			Collider usedCollider = info.collider;
-			GameObject go = usedCollider.gameObject;
-			detector = go.GetComponent<UnityInputDetectorBehaviour>();
+			detector = info.collider.gameObject.GetComponent<UnityInputDetectorBehaviour>();
 		}
 
 		// Each finger remembers the detector its press hit; any press or release of that finger ends
 		// its last gesture, on a detector or not.
 		UnityInputDetectorBehaviour pressedDetector;
-		lastTouchedDetectors.TryGetValue(index, out pressedDetector);
+		lastTouchedDetectors.TryGetValue(fingerId, out pressedDetector);
 		if (mouseDown || mouseUp)
 		{
-			lastTouchedDetectors.Remove(index);
+			lastTouchedDetectors.Remove(fingerId);
 		}
 
 		UnityInputDetectorTouch touch = new UnityInputDetectorTouch();
@@ -312,7 +309,7 @@ public class UnityInputDetectorBehaviour : MonoBehaviour
 			{
 				if (detector && detector.enabled)
 				{
-					touch.fingerId = index;
+					touch.fingerId = fingerId;
 					touch.position = position;
 					touch.source = detector;
 					touch.worldPosition = info.point;
@@ -324,7 +321,7 @@ public class UnityInputDetectorBehaviour : MonoBehaviour
 					{
 						// Remembers the pressed detector so a release of the same finger on the same
 						// one also fires OnTouchAndRelease.
-						lastTouchedDetectors[index] = detector;
+						lastTouchedDetectors[fingerId] = detector;
 						if (detector.OnTouch != null)
 						{
 							detector.OnTouch(touch);
@@ -359,7 +356,7 @@ public class UnityInputDetectorBehaviour : MonoBehaviour
 		// and ray are filled only when an enabled detector was hit.
 		if (mouseDown || mouseUp)
 		{
-			touch.fingerId = index;
+			touch.fingerId = fingerId;
 			touch.position = position;
 			if (mouseDown)
 			{
@@ -378,7 +375,7 @@ public class UnityInputDetectorBehaviour : MonoBehaviour
 		}
 		else
 		{
-			touch.fingerId = index;
+			touch.fingerId = fingerId;
 			touch.position = position;
 			if (OnTouchMoveAnywhere != null)
 			{

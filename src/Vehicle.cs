@@ -116,9 +116,9 @@ public class Vehicle : MonoBehaviour
         // speed. Example: pivot x of -0.25 and speed 0.7 give a circumference of about 1.571, a
         // lap of about 2.244 s and 2.8 rad/s. Only the left pivot is measured, so the right pivot
         // gets the same rate. A pivot on the centre line makes the divisor zero.
-        float plineLength = 2 * Mathf.PI * Mathf.Abs(leftTurnPivot.localPosition.x);
+        float turnCircumference = 2 * Mathf.PI * Mathf.Abs(leftTurnPivot.localPosition.x);
 
-        horizontalRotSpeed = 2 * Mathf.PI / (plineLength / speed);
+        horizontalRotSpeed = 2 * Mathf.PI / (turnCircumference / speed);
 
         gridWidth = MapData.GetInstance().GetWidth();
     }
@@ -240,29 +240,29 @@ public class Vehicle : MonoBehaviour
         // Only consider cells that the vehicle might come from
         // Vehicles going N/S require half the turn radius, to left
         // Vehicles going E/W require half the turn radius, to top
-        float thing = -leftTurnPivot.localPosition.x;
+        float turnRadius = -leftTurnPivot.localPosition.x;
 
-        // thing is the turn radius and shifts the spawn point sideways from the edge midpoint.
+        // The turn radius shifts the spawn point sideways from the edge midpoint.
         // Example: pivot x of -0.25 puts an eastbound vehicle at local (1, 0, 0.25) and a
         // westbound one at (0, 0, 0.75), both to the vehicle's right.
         if (to == from.e) // Vehicle comes from west side
         {
-            position = new Vector3(1, 0, half - thing);
+            position = new Vector3(1, 0, half - turnRadius);
             forward = from.transformMatrix * Vector3.right;
         }
         else if (to == from.w) // Vehicle comes from east side
         {
-            position = new Vector3(0, 0, half + thing);
+            position = new Vector3(0, 0, half + turnRadius);
             forward = from.transformMatrix * Vector3.left;
         }
         else if (to == from.n) // Vehicle comes from south side
         {
-            position = new Vector3(half + thing, 0, 1);
+            position = new Vector3(half + turnRadius, 0, 1);
             forward = from.transformMatrix * Vector3.forward;
         }
         else if (to == from.s) // Vehicle comes from north side
         {
-            position = new Vector3(half - thing, 0, 0);
+            position = new Vector3(half - turnRadius, 0, 0);
             forward = from.transformMatrix * Vector3.back;
         }
         else
@@ -463,9 +463,9 @@ public class Vehicle : MonoBehaviour
         
         // A waypoint behind the arrival point along forward counts as reached. Both distances
         // become 0, so nothing moves and the transition below fires this tick.
-        Vector3 checkPos = ownTransform.InverseTransformPoint(nextWaypoint);
-        Vector3 check2 = ownTransform.InverseTransformPoint(nextWaypointTransform.position);
-        if (checkPos.z < check2.z) // working out if it's in front of the transform
+        Vector3 localWaypoint = ownTransform.InverseTransformPoint(nextWaypoint);
+        Vector3 localArrivalPoint = ownTransform.InverseTransformPoint(nextWaypointTransform.position);
+        if (localWaypoint.z < localArrivalPoint.z) // working out if it's in front of the transform
         {
             distanceToWaypoint = 0;
             moveDist = 0;

@@ -96,23 +96,21 @@ public class VehicleGraphic : MonoBehaviour
         // 0 - 0.25 goes from 1.0 to 0.1
         // 0.25 - 1.0 goes from 0.1 to 0.5
         percentage = Mathf.Clamp(percentage, 0.0f, 1.0f);
-        float midScale, endScale;
+        float fromScale, toScale;
         if (percentage < 0.25f)
         {
             percentage /= 0.25f;
-            midScale = 0.1f;
-            endScale = 1.0f;
+            toScale = 0.1f;
+            fromScale = 1.0f;
         }
         else
         {
             percentage = (percentage - 0.25f) / 0.75f;
-            midScale = 0.5f;
-            endScale = 0.1f;
+            toScale = 0.5f;
+            fromScale = 0.1f;
         }
 
         // Worked values: 0 gives 1.0, 0.125 gives 0.55, 0.25 gives 0.1 and 1 gives 0.5.
-        float scale = endScale + percentage * (midScale - endScale);
-
-        return scale;
+        return fromScale + percentage * (toScale - fromScale);
     }
 }

@@ -17,11 +17,11 @@ public class VehiclePathPlanner : GenericPathPlanner
     private bool isOccupied;
     private bool ret;
 
-    public VehiclePathPlanner(Transform _transform, Vehicle _animal, MapCell.TrafficType _trafficType)
+    public VehiclePathPlanner(Transform _transform, Vehicle _vehicle, MapCell.TrafficType _trafficType)
         : base(_transform)
     {
         allowOffscreen = true;
-        vehicle = _animal;
+        vehicle = _vehicle;
         trafficType = _trafficType;
     }
     

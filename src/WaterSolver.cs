@@ -67,13 +67,12 @@ public class WaterSolver
 
     private void FillBeachOptions()
     {
-        // Only the member count of EmptyType is read: with 6 members, the beach sub IDs are 2, 3,
-        // 4 and 5.
+        // The beach sub IDs run from BeachA to the last member of EmptyType: 2, 3, 4 and 5.
         int optionCount = System.Enum.GetValues(typeof(MapCell.EmptyType)).Length;
-        int beachOptions = optionCount - 2;
+        int beachOptions = optionCount - (int)MapCell.EmptyType.BeachA;
 
         beaches = new int[beachOptions];
-        int val = 2;
+        int val = (int)MapCell.EmptyType.BeachA;
         for (int i = 0; i < beachOptions; i++) {
             beaches[i] = val;
             val++;
@@ -196,7 +195,7 @@ public class WaterSolver
                     prevSubID = cell.buildingSubID;
                     cell.buildingSubID = prevSubIDs[cell.index];
 
-                    singleCallback(cell, (BuildingType)cell.buildingID, prevSubID);
+                    singleCallback(cell, cell.buildingID, prevSubID);
                 }
                 else if(prevWaterTypes[cell.index] != cell.waterType)
                 {
@@ -312,7 +311,7 @@ public class WaterSolver
             currentCell.waterType = MapCell.WaterType.Sea;
             if (currentCell.buildingID == BuildingType.Water) // -_- only actual water can be sea
             {
-                currentCell.buildingSubID = 1;
+                currentCell.buildingSubID = (int)MapCell.WaterType.Sea;
             }
 
             // Process sides
