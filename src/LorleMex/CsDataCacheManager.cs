@@ -82,8 +82,8 @@ namespace LorleMex
             {
                 CsLogger.Log("CrossPromotion -> Reading a file from cache. File url: " + fileUrl);
 
-                // The task starts itself from its constructor, so the unused local is enough.
-                CsDataCacheReadTask readTask = new CsDataCacheReadTask(fileInfo, fileHandler);
+                // The task starts itself from its constructor.
+                new CsDataCacheReadTask(fileInfo, fileHandler);
             }
             else
             {

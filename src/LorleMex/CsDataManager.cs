@@ -196,8 +196,7 @@ namespace LorleMex
 		/// </summary>
 		public bool HasTrailerData()
 		{
-			bool hasTrailerData = (trailerData != null);
-			return hasTrailerData;
+			return trailerData != null;
 		}
 		
 		

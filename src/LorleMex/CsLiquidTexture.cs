@@ -21,9 +21,7 @@ namespace LorleMex
 		private float GetOffsetRange(Material material)
 		{
 			Vector2 mainTextureScale = material.mainTextureScale;
-			float offsetRange = Mathf.Max(mainTextureScale.x, mainTextureScale.y);
-			
-			return offsetRange;
+			return Mathf.Max(mainTextureScale.x, mainTextureScale.y);
 		}		
 			
 		private void LateUpdate()

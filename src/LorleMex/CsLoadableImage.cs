@@ -182,8 +182,7 @@ namespace LorleMex
 				
 				// OnImageLoaded fires only when a texture is set. When the retries run out,
 				// nothing is raised.
-				bool hasEventParameters = OnImageLoaded != null;
-				if (hasEventParameters)
+				if (OnImageLoaded != null)
 				{
 					OnImageLoaded(this);	
 				}
@@ -205,9 +204,7 @@ namespace LorleMex
 		public bool IsImageLoaded()
 		{
 			// Any main texture counts, including one already set on the material.
-			bool isImageLoaded = imageRenderer.material.mainTexture != null;
-			
-			return isImageLoaded;
+			return imageRenderer.material.mainTexture != null;
 		}
 	}
 }

@@ -212,10 +212,7 @@ namespace LorleMex
 		
 		public bool IsSwiping()
 		{
-			bool isSwiping = state == State.Dragging;
-
-			
-			return isSwiping;
+			return state == State.Dragging;
 		}
 
 		
@@ -245,7 +242,7 @@ namespace LorleMex
 		
 		private void OnTouchAnywhere(CsUnityInputDetectorTouch touch)
 		{
-			bool isTouchOverContainer = AssertTouchOverContainer();
+			bool isTouchOverContainer = IsTouchOverContainer();
 			if (isTouchOverContainer)
 			{
 				Vector3 mouse = GetWorldMouse();
@@ -260,7 +257,7 @@ namespace LorleMex
 			}		
 		}
 		
-		private bool AssertTouchOverContainer()
+		private bool IsTouchOverContainer()
 		{
 			bool isTouchOverContainer = false;
 
@@ -288,8 +285,7 @@ namespace LorleMex
 			{
 				state = State.RollingOut;
 				
-				bool hasEventParameters = OnSwipeEnd != null;
-				if (hasEventParameters)
+				if (OnSwipeEnd != null)
 				{
 					OnSwipeEnd(this);
 				}
@@ -300,8 +296,7 @@ namespace LorleMex
 				// pulled back.
 				state = State.RollingOut;
 				
-				bool hasEventParameters = OnSwipeCancel != null;
-				if (hasEventParameters)
+				if (OnSwipeCancel != null)
 				{
 					OnSwipeCancel(this);
 				}
@@ -331,8 +326,7 @@ namespace LorleMex
 			Bounds limitBounds = this.collider.bounds;
 			Bounds containerBounds = contentContainer.collider.bounds;
 			
-			bool isOutOfBounds = CalculatePositionCorrection(limitBounds, containerBounds, isVertical, out correction);
-			return isOutOfBounds;
+			return CalculatePositionCorrection(limitBounds, containerBounds, isVertical, out correction);
 		}
 
 		private bool CalculatePositionCorrection(Bounds limitBounds, Bounds containerBounds, bool isVertical, out float correction)
@@ -380,15 +374,12 @@ namespace LorleMex
 			Vector3 positionDifference = contentContainer.position - lastPosition;
 			
 			// smoothDeltaTime damps frame-time spikes in the measured speed.
-			float speed = isVerticalMovement ? positionDifference.y / Time.smoothDeltaTime : positionDifference.x / Time.smoothDeltaTime;
-			return speed;
+			return isVerticalMovement ? positionDifference.y / Time.smoothDeltaTime : positionDifference.x / Time.smoothDeltaTime;
 		}
 		
 		private float LimitSpeed(float speed)
 		{
-			float limitedSpeed = Mathf.Clamp(speed, -maxSpeed, maxSpeed);
-
-			return limitedSpeed;
+			return Mathf.Clamp(speed, -maxSpeed, maxSpeed);
 		}
 		
 		private Vector3 GetWorldMouse()
@@ -406,8 +397,7 @@ namespace LorleMex
 		{
 			// On device this reads the first touch, so it must be called only while a touch
 			// exists. Otherwise Input.touches[0] throws.
-			Vector3 inputPosition = Application.isEditor ? Input.mousePosition : (Vector3)Input.touches[0].position;
-			return inputPosition;
+			return Application.isEditor ? Input.mousePosition : (Vector3)Input.touches[0].position;
 		}
 		
 		public bool IsSwipeLong()

@@ -178,8 +178,8 @@ namespace LorleMex
 			}
 			else
 			{
-				Camera[] FindObjectsArray = FindObjectsOfType(typeof(Camera)) as Camera[];
-				cameras = new List<Camera>(FindObjectsArray);
+				Camera[] sceneCameras = FindObjectsOfType(typeof(Camera)) as Camera[];
+				cameras = new List<Camera>(sceneCameras);
 			}
 			
 			// With exclusive cameras this sorts exclusiveCameras itself in place.
@@ -230,7 +230,7 @@ namespace LorleMex
 			return false;
 		}
 
-		void processTouchAt (Vector2 position, TouchPhase phase, int index)
+		void processTouchAt (Vector2 position, TouchPhase phase, int fingerId)
 		{
 			if (phase == TouchPhase.Stationary)
 				return;
@@ -253,7 +253,6 @@ namespace LorleMex
 				return;
 
 			RaycastHit info;
-			info = new RaycastHit();
 			Camera hitCamera;
 			Ray ray;
 
@@ -263,17 +262,15 @@ namespace LorleMex
 			
 			if(hit)
 			{
-				Collider c = info.collider;
-				GameObject go = c.gameObject;
-				tracker = go.GetComponent<CsUnityInputDetectorBehaviour> ();
+				tracker = info.collider.gameObject.GetComponent<CsUnityInputDetectorBehaviour> ();
 			}
 
 			// Each finger remembers the detector its press hit; any press or release of that finger
 			// ends its last gesture, on a detector or not.
 			CsUnityInputDetectorBehaviour pressedDetector;
-			lastTouchedDetectors.TryGetValue(index, out pressedDetector);
+			lastTouchedDetectors.TryGetValue(fingerId, out pressedDetector);
 			if (press || pressRelease)
-				lastTouchedDetectors.Remove(index);
+				lastTouchedDetectors.Remove(fingerId);
 
 			CsUnityInputDetectorTouch touch = new CsUnityInputDetectorTouch ();
 
@@ -281,7 +278,7 @@ namespace LorleMex
 			{
 				if (tracker && tracker.enabled)
 				{
-					touch.fingerId = index;
+					touch.fingerId = fingerId;
 					touch.position = position;
 					touch.source = tracker;
 					touch.worldPosition = info.point;
@@ -292,7 +289,7 @@ namespace LorleMex
 
 					if (press)
 					{
-						lastTouchedDetectors[index] = tracker;
+						lastTouchedDetectors[fingerId] = tracker;
 
 						if (tracker.OnTouch != null)
 						{
@@ -338,7 +335,7 @@ namespace LorleMex
 			// only when some detector has detectMove set, because of the early return above.
 			if (press || pressRelease)
 			{
-				touch.fingerId = index;
+				touch.fingerId = fingerId;
 				touch.position = position;
 				
 				if(press)
@@ -360,7 +357,7 @@ namespace LorleMex
 			}
 			else
 			{
-				touch.fingerId = index;
+				touch.fingerId = fingerId;
 				touch.position = position;
 			
 				if (OnTouchMoveAnywhere != null)

@@ -35,7 +35,7 @@ namespace LorleMex.Data
                 string filePath = "file:///" + fileInfo.FullName;
                 // The coroutine is handed to CsTask straight away, so creating this object is what
                 // starts the read.
-                CsTask task = new CsTask(this.ReadFileFromCache(filePath), true);
+                new CsTask(this.ReadFileFromCache(filePath), true);
             }
             else
             {

@@ -228,56 +228,47 @@ namespace LorleMex.Data
 		
 		private static CsDataGameFull ParseGameFullElement (XElement gameFullElement)
 		{
-			CsDataGameFull gameFullData = CreateDataObjectFromElement<CsDataGameFull>(gameFullElement);
-			return gameFullData;
+			return CreateDataObjectFromElement<CsDataGameFull>(gameFullElement);
 		}
 				
 		private static CsDataReview ParseReviewElement (XElement reviewElement)
 		{
-			CsDataReview reviewData = CreateDataObjectFromElement<CsDataReview>(reviewElement);
-			return reviewData;
+			return CreateDataObjectFromElement<CsDataReview>(reviewElement);
 		}
 	
 		private static CsDataMail ParseMailElement (XElement mailElement)
 		{
-			CsDataMail mailData = CreateDataObjectFromElement<CsDataMail>(mailElement);
-			return mailData;
+			return CreateDataObjectFromElement<CsDataMail>(mailElement);
 		}
 		
 		private static CsDataFacebook ParseFacebookElement (XElement facebookElement)
 		{
-			CsDataFacebook facebookData = CreateDataObjectFromElement<CsDataFacebook>(facebookElement);
-			return facebookData;
+			return CreateDataObjectFromElement<CsDataFacebook>(facebookElement);
 		}
 		
 		private static List<CsDataCustomString> ParseCustomStringElements (IEnumerable<XElement> customStringElements)
 		{
-			List<CsDataCustomString> customStringsData = CreateDataObjectFromElement<CsDataCustomString>(customStringElements);
-			return customStringsData;
+			return CreateDataObjectFromElement<CsDataCustomString>(customStringElements);
 		}
 
 		private static CsDataTrailer ParseTrailerElement (XElement trailerElement)
 		{
-			CsDataTrailer trailerData = CreateDataObjectFromElement<CsDataTrailer>(trailerElement);
-			return trailerData;
+			return CreateDataObjectFromElement<CsDataTrailer>(trailerElement);
 		}
 
 		private static CsDataSplash ParseSplashElement (XElement splashElement)
 		{
-			CsDataSplash splashData = CreateDataObjectFromElement<CsDataSplash>(splashElement);
-			return splashData;
+			return CreateDataObjectFromElement<CsDataSplash>(splashElement);
 		}
 		
 		private static CsDataBigTitle ParseBigTitleElement (XElement bigTitleElement)
 		{
-			CsDataBigTitle bigTitleData = CreateDataObjectFromElement<CsDataBigTitle>(bigTitleElement);
-			return bigTitleData;
+			return CreateDataObjectFromElement<CsDataBigTitle>(bigTitleElement);
 		}
 		
 		private static List<CsDataSmallTitle> ParseSmallTitleElements (IEnumerable<XElement> smallTitleElements)
 		{
-			List<CsDataSmallTitle> smallTitlesData = CreateDataObjectFromElement<CsDataSmallTitle>(smallTitleElements);
-			return smallTitlesData;
+			return CreateDataObjectFromElement<CsDataSmallTitle>(smallTitleElements);
 		}
 		
 		//*************************************************************************

@@ -71,9 +71,7 @@ namespace LorleMex.PromoPage
 		private Vector3 GetPointPosition(bool isInPromoPage)
 		{
 			Transform point = isInPromoPage ? pointCameraIn : pointCameraOut;
-			Vector3 localPosition = point.localPosition;
-			
-			return localPosition;
+			return point.localPosition;
 		}
 		
 		private IEnumerator EaseCubicMove(Transform transformToMove, Vector3 startPosition, Vector3 endPosition, float time, 

@@ -106,24 +106,24 @@ namespace LorleMex.PromoPage
 		// Adjust the position of the colliders so that the entire content container can be scrolled too
 		void AdjustContentContainerSize(List<CsPromoPageSmallTitle> smallTitles)
 		{
-			Transform startPosition = borderBar.transform;
-			Transform endPosition = borderBar.transform;
+			Transform startTransform = borderBar.transform;
+			Transform endTransform = borderBar.transform;
 			
 			// With no tiles, the length is just the border bar's width plus the spacing.
 			if (smallTitles.Count > 0) {
 				CsPromoPageSmallTitle lastSmallTitle = smallTitles[smallTitles.Count - 1];
 				
-				endPosition = lastSmallTitle.transform;
+				endTransform = lastSmallTitle.transform;
 			}
 			
-			float startPositionX = startPosition.position.x;
+			float startPositionX = startTransform.position.x;
 			
-			float endPositionX = endPosition.position.x;
+			float endPositionX = endTransform.position.x;
 			// The end is taken at the right edge of the last tile plus one gap.
-			endPositionX = endPositionX + endPosition.collider.bounds.size.x + horizontalDistance;
+			endPositionX = endPositionX + endTransform.collider.bounds.size.x + horizontalDistance;
 			
 			float contentLength = Mathf.Abs(endPositionX - startPositionX);
-			float contentMidPoint = contentLength / 2 + startPosition.localPosition.x;
+			float contentMidPoint = contentLength / 2 + startTransform.localPosition.x;
 			
 			AdjustContentColliderSize(contentLength, contentMidPoint);
 		}
