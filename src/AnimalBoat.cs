@@ -55,9 +55,7 @@ public class AnimalBoat : Vehicle {
 
 			int idx = Mathf2.BetterRandomInt(0, available.Count-1);
 
-			AnimalBoat claimed = available[idx];
-
-			return claimed;
+			return available[idx];
 		}
 
 		return null;
