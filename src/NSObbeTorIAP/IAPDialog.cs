@@ -504,7 +504,7 @@ namespace NSObbeTorIAP {
 			}
 
 			float totalSwipeContainerWidth = 0f;
-			float combinedItemWidth = 0f; //All items have the same w, some gymnastics to keep the method valid also if this assumption does not hold true.
+			float itemWidth = 0f; //All items have the same w, some gymnastics to keep the method valid also if this assumption does not hold true.
 			for (int i = 0; i < items.Count; i++) {
 				item = items[i];
 				if (isRePositionOnProgress)
@@ -515,8 +515,8 @@ namespace NSObbeTorIAP {
 				}
 				// Keeps only the last item's width, which is used below as one page width for the
 				// swipe collider.
-				combinedItemWidth = item.GetWidth();
-				totalSwipeContainerWidth += combinedItemWidth;
+				itemWidth = item.GetWidth();
+				totalSwipeContainerWidth += itemWidth;
 			}
 
 			BoxCollider collider = contentContainer.collider as BoxCollider;
@@ -531,7 +531,7 @@ namespace NSObbeTorIAP {
 
 			collider = swipeContainer.collider as BoxCollider;
 			size = collider.size;
-			size.x = combinedItemWidth;
+			size.x = itemWidth;
 			collider.size = size;
 
 			// Keeps the current page inside the list after the list shrinks.

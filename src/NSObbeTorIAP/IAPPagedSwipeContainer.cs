@@ -179,9 +179,9 @@ namespace NSObbeTorIAP
 				newCenter.x = rayPoint.x + (rayPoint2.x - rayPoint.x) / 2.0f; // halfway between the two points.
 				col.center = newCenter;
 				
-				Vector3 newSize = col.extents;
-				newSize.x = (rayPoint2.x - rayPoint.x) / 2.0f;
-				col.extents = newSize;				
+				Vector3 newExtents = col.extents;
+				newExtents.x = (rayPoint2.x - rayPoint.x) / 2.0f;
+				col.extents = newExtents;				
 			} else {
 				Debug.Log("Cannot fit, collider is rotated perpendicular to the camera");
 			}
@@ -293,8 +293,6 @@ namespace NSObbeTorIAP
 					StopSwiping(false);
 				}
 					
-				Vector3 screenPoint = collider.bounds.min + new Vector3(0.01f, 0.01f, 0);
-				
 				// Stops any tween so it doesn't fight the finger.
 				IAPiTween.Stop(container.gameObject);
 				
@@ -566,8 +564,6 @@ namespace NSObbeTorIAP
 		}
 	
 		void RollOut() {
-			Vector3 screenPoint = collider.bounds.min + new Vector3(0.01f, 0.01f, 0);
-			
 			switch(rolloutMode) {
 			case RolloutMode.Paged:
 				RollToPage(currentPage, false);
@@ -601,13 +597,12 @@ namespace NSObbeTorIAP
 				Vector3 statResult = dragStatistics.GetResult();
 				dragStatistics.Reset();
 				
-				// This local hides the field of the same name, which is set further down.
-				float coastCorrectionSign = isVertical ? Mathf.Sign(statResult.y) : Mathf.Sign(statResult.x);
+				float moveSign = isVertical ? Mathf.Sign(statResult.y) : Mathf.Sign(statResult.x);
 				float speed = Mathf.Abs(isVertical ? statResult.y : statResult.x);
 				if(speed > distanceBeforeDrag) {	
 					// Moving in the same direction as the correction means heading back toward
 					// bounds.
-					bool willContinueInBounds = coastCorrectionSign == Mathf.Sign(corr);
+					bool willContinueInBounds = moveSign == Mathf.Sign(corr);
 					
 					if(willContinueInBounds || corr == 0) {
 						if(willContinueInBounds) {
@@ -624,9 +619,9 @@ namespace NSObbeTorIAP
 						// Calculate the coast speed, divide the amount we've dragged by the time elapsed for the drag operation
 						
 						// Clamp the coast speed to the max
-						float maxCoastSpeed = Mathf.Clamp(coastSpeed.magnitude, 0, maxDragSpeed);
+						float clampedSpeed = Mathf.Clamp(coastSpeed.magnitude, 0, maxDragSpeed);
 						coastSpeed.Normalize();
-						coastSpeed *= maxCoastSpeed;
+						coastSpeed *= clampedSpeed;
 						
 						// Ignore changes in axis, this is a one directional coast. Calculated is the X axis even if we're within a vertical view
 						coastSpeed.x = isVertical ? 0 : coastSpeed.x;
@@ -664,26 +659,25 @@ namespace NSObbeTorIAP
 			// Exponential decay: speed shrinks by a fixed fraction per second.
 			coastSpeed = coastSpeed - (coastDecelPerc * coastSpeed) * Time.deltaTime;
 			
-			// This local hides the field of the same name.
-			Vector3 newPosition = container.transform.localPosition + coastSpeed * Time.deltaTime;
+			Vector3 newLocalPosition = container.transform.localPosition + coastSpeed * Time.deltaTime;
 			// update new position
-			container.transform.localPosition = newPosition;
+			container.transform.localPosition = newLocalPosition;
 			
 			// goign to be out of bounds, gently tween in whilst we have coast speed
 			float corr = 0;
 			if(IsOutOfBounds(out corr)) {
 				if(coastCorrectionSign == 0 || coastCorrectionSign == Mathf.Sign(corr)) {
 					if(isVertical) {
-						newPosition += new Vector3(0, corr, 0);
+						newLocalPosition += new Vector3(0, corr, 0);
 					} else {
 				
-						newPosition += new Vector3(corr , 0, 0);
+						newLocalPosition += new Vector3(corr , 0, 0);
 					}
 				}
 			}
 			
 			// update new position
-			container.transform.localPosition = newPosition;
+			container.transform.localPosition = newLocalPosition;
 			
 			// If out of bounds, coast proportinally to members out of bounds.
 			// If in bounds, decelerate until a frame moves less than RollToPage's in-place distance,
@@ -715,17 +709,17 @@ namespace NSObbeTorIAP
 			Bounds bounds = this.collider.bounds;
 			Bounds cBounds = container.collider.bounds;
 			
-			float cameraMax;
+			float pageSize;
 			float offscreenDistance;
 			int totalPages;
 			if(isVertical) {
 				offscreenDistance = cBounds.min.y - bounds.min.y;
-				cameraMax = bounds.size.y;
-				totalPages = (int)(cBounds.size.y / cameraMax);
+				pageSize = bounds.size.y;
+				totalPages = (int)(cBounds.size.y / pageSize);
 			} else {
 				offscreenDistance = cBounds.min.x - bounds.min.x;
-				cameraMax = bounds.size.x;
-				totalPages = (int)(cBounds.size.x / cameraMax);
+				pageSize = bounds.size.x;
+				totalPages = (int)(cBounds.size.x / pageSize);
 			}
 			
 			targetPage = Mathf.Min(totalPages-1, targetPage);
@@ -733,15 +727,15 @@ namespace NSObbeTorIAP
 			
 			// Page n puts the container's minimum edge n page-lengths past this collider's; e.g.
 			// page 2 of size 10 puts it 20 below.
-			float extraDistance = (-targetPage * cameraMax);
+			float extraDistance = (-targetPage * pageSize);
 			
 			float dist = extraDistance - offscreenDistance;
-			Vector3 screenDelta = isVertical ? new Vector3(0, dist, 0) : new Vector3(dist, 0, 0);
+			Vector3 offset = isVertical ? new Vector3(0, dist, 0) : new Vector3(dist, 0, 0);
 			
 			IAPiTweenParams prms = new IAPiTweenParams();
 			prms.time = rollOutTime;
 			prms.easeType = tweenInOut ? IAPiTween.EaseType.easeInOutExpo : IAPiTween.EaseType.easeOutExpo;
-			prms.position = container.transform.position + screenDelta;
+			prms.position = container.transform.position + offset;
 			// Converted to this object's local space because the container is its direct child and
 			// the tween runs in local space.
 			prms.position = transform.InverseTransformPoint(prms.position);
@@ -850,22 +844,22 @@ namespace NSObbeTorIAP
 		/// World position.
 		/// </param>
 		public int GetPageForContainerItem(Vector3 worldPosition, bool round) {
-			float cameraMax;
-			float offscreenDistance;
-			int pageAmount;
+			float pageSize;
+			float pagePosition;
+			int page;
 			if(isVertical) {
-				cameraMax = collider.bounds.size.y;
-				offscreenDistance = (worldPosition.y - container.collider.bounds.min.y) / cameraMax;
+				pageSize = collider.bounds.size.y;
+				pagePosition = (worldPosition.y - container.collider.bounds.min.y) / pageSize;
 				// round false truncates; e.g. 1.7 gives 1, with rounding 2.
-				pageAmount = round ? Mathf.RoundToInt(offscreenDistance) : (int) offscreenDistance;
+				page = round ? Mathf.RoundToInt(pagePosition) : (int) pagePosition;
 			} else {
 				// horizontal
-				cameraMax = collider.bounds.size.x;
-				offscreenDistance = (worldPosition.x - container.collider.bounds.min.x) / cameraMax;
-				pageAmount = round ? Mathf.RoundToInt(offscreenDistance) : (int) offscreenDistance;
+				pageSize = collider.bounds.size.x;
+				pagePosition = (worldPosition.x - container.collider.bounds.min.x) / pageSize;
+				page = round ? Mathf.RoundToInt(pagePosition) : (int) pagePosition;
 			}
 			
-			return pageAmount;
+			return page;
 		}
 		
 		bool IsOutOfBounds() {
@@ -917,9 +911,9 @@ namespace NSObbeTorIAP
 			IAPUnityInputDetectorBehaviour.OnTouchReleaseAnywhere -= OnTouchReleaseAnywhere;
 		}
 
-		public void AllowSwiping(bool p)
+		public void AllowSwiping(bool on)
 		{
-			allowSwiping = p;
+			allowSwiping = on;
 		}
 	}
 }

@@ -27,8 +27,7 @@ namespace NSObbeTorIAP
 
 		private Camera GetCamera ()
 		{
-			Camera camera = overrideCamera != null ? overrideCamera : Camera.main;
-			return camera;
+			return overrideCamera != null ? overrideCamera : Camera.main;
 		}
 
 		/// <summary>

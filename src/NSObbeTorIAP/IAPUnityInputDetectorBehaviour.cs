@@ -155,7 +155,7 @@ namespace NSObbeTorIAP
 
         private bool RayCastCameras(Vector3 position, out RaycastHit info, out Camera hitCamera, out Ray rayOut)
         {
-            RaycastHit c;
+            RaycastHit hitInfo;
             Ray r = new Ray(Vector3.zero, Vector3.one);
             List<Camera> toSearch;
             if (exclusiveCameras != null && exclusiveCameras.Count > 0)
@@ -175,24 +175,24 @@ namespace NSObbeTorIAP
                 {
                     r = camera.ScreenPointToRay(position);
                     Debug.DrawLine(r.origin, r.origin + r.direction * maxRayCastDistance);
-                    int maskl = mask == -1 ? camera.cullingMask : mask;
+                    int layerMask = mask == -1 ? camera.cullingMask : mask;
                     if (!considerOnlyColliderWithScriptAttached)
                     {
-                        if (Physics.Raycast(r, out c, maxRayCastDistance, maskl))
+                        if (Physics.Raycast(r, out hitInfo, maxRayCastDistance, layerMask))
                         {
-                            info = c;
+                            info = hitInfo;
                             hitCamera = camera;
                             rayOut = r;
                             return true;
                         }
                     }
                     else {
-                        RaycastHit[] full = Physics.RaycastAll(r, maxRayCastDistance, maskl);
-                        List<RaycastHit> fullL = new List<RaycastHit>(full);
+                        RaycastHit[] hits = Physics.RaycastAll(r, maxRayCastDistance, layerMask);
+                        List<RaycastHit> sortedHits = new List<RaycastHit>(hits);
                         // Hits are ordered nearest first, so the closest collider that has a
                         // detector wins.
-                        fullL.Sort(SortHits);
-                        foreach (RaycastHit hit in fullL)
+                        sortedHits.Sort(SortHits);
+                        foreach (RaycastHit hit in sortedHits)
                         {
                             if (hit.collider.GetComponent<IAPUnityInputDetectorBehaviour>() != null)
                             {
@@ -211,7 +211,7 @@ namespace NSObbeTorIAP
             return false;
         }
 
-        private void processTouchAt(Vector2 position, TouchPhase phase, int index)
+        private void processTouchAt(Vector2 position, TouchPhase phase, int fingerId)
         {
             // Stationary and canceled phases raise no events at all.
             if (phase == TouchPhase.Stationary) return;
@@ -229,60 +229,56 @@ namespace NSObbeTorIAP
             // Moves are raycast only while at least one detector has detectMove set; otherwise
             // OnTouchMoveAnywhere does not fire either.
             if (!isTouchRelease && !isTouchStart && !isMovement) return;
-            RaycastHit hit; hit = new RaycastHit();
+            RaycastHit hit;
             Camera cameraHit;
-            Ray rayOrigin;
-            bool checkHit = RayCastCameras(position, out hit, out cameraHit, out rayOrigin);
+            Ray ray;
+            bool checkHit = RayCastCameras(position, out hit, out cameraHit, out ray);
 
             IAPUnityInputDetectorBehaviour source = null;
             if (checkHit)
             {
-                Collider coll = hit.collider;
-
                 // Engage input on object
-                GameObject collObj;
-                collObj = coll.gameObject;
-                source = collObj.GetComponent<IAPUnityInputDetectorBehaviour>();
+                source = hit.collider.gameObject.GetComponent<IAPUnityInputDetectorBehaviour>();
             }
 
             // Each finger remembers the detector its press hit; any press or release of that finger
             // ends its last gesture, on a detector or not.
             IAPUnityInputDetectorBehaviour pressedDetector;
-            lastTouchedDetectors.TryGetValue(index, out pressedDetector);
-            if (isTouchStart || isTouchRelease) lastTouchedDetectors.Remove(index);
+            lastTouchedDetectors.TryGetValue(fingerId, out pressedDetector);
+            if (isTouchStart || isTouchRelease) lastTouchedDetectors.Remove(fingerId);
 
-            IAPUnityInputDetectorTouch mouseEvent = new IAPUnityInputDetectorTouch();
+            IAPUnityInputDetectorTouch touch = new IAPUnityInputDetectorTouch();
             if (source != null)
             {
                 bool handleSource = source.detectMove || isTouchRelease || isTouchStart;
                 // The implicit bool check also rejects a detector whose object has been destroyed.
                 if (handleSource && source && source.enabled)
                 {
-                    mouseEvent.fingerId = index;
-                    mouseEvent.position = position;
-                    mouseEvent.source = source;
-                    mouseEvent.worldPosition = hit.point;
-                    mouseEvent.camera = cameraHit;
-                    mouseEvent.ray = rayOrigin;
-                    bool sameUnit = false;
+                    touch.fingerId = fingerId;
+                    touch.position = position;
+                    touch.source = source;
+                    touch.worldPosition = hit.point;
+                    touch.camera = cameraHit;
+                    touch.ray = ray;
+                    bool releasedOnPressedDetector = false;
 
                     if (isTouchStart)
                     {
-                        lastTouchedDetectors[index] = source;
-                        if (source.OnTouch != null) source.OnTouch.Invoke(mouseEvent);
+                        lastTouchedDetectors[fingerId] = source;
+                        if (source.OnTouch != null) source.OnTouch.Invoke(touch);
                     }
                     else if (isTouchRelease)
                     {
-                        if (pressedDetector == source) sameUnit = true;
-                        if (source.OnTouchRelease != null) source.OnTouchRelease.Invoke(mouseEvent);
+                        if (pressedDetector == source) releasedOnPressedDetector = true;
+                        if (source.OnTouchRelease != null) source.OnTouchRelease.Invoke(touch);
                     }
                     else
                     {
-                        if (source.OnTouchMove != null) source.OnTouchMove.Invoke(mouseEvent);
+                        if (source.OnTouchMove != null) source.OnTouchMove.Invoke(touch);
                     }
                     // Fires only when the release lands on the detector that took the same finger's
                     // press, e.g. a press on A and a release on B gives no tap.
-                    if (sameUnit && source.OnTouchAndRelease != null) source.OnTouchAndRelease.Invoke(mouseEvent);
+                    if (releasedOnPressedDetector && source.OnTouchAndRelease != null) source.OnTouchAndRelease.Invoke(touch);
                 }
             }
 
@@ -290,21 +286,21 @@ namespace NSObbeTorIAP
             {
                 // The same event object is reused, so source, camera and world position are filled
                 // in only when a detector took the event.
-                mouseEvent.fingerId = index;
-                mouseEvent.position = position;
+                touch.fingerId = fingerId;
+                touch.position = position;
                 if (isTouchStart)
                 {
-                    if (OnTouchAnywhere != null) OnTouchAnywhere.Invoke(mouseEvent);
+                    if (OnTouchAnywhere != null) OnTouchAnywhere.Invoke(touch);
                 }
                 else {
-                    if (OnTouchReleaseAnywhere != null) OnTouchReleaseAnywhere.Invoke(mouseEvent);
+                    if (OnTouchReleaseAnywhere != null) OnTouchReleaseAnywhere.Invoke(touch);
                 }
             }
             else
             {
-                mouseEvent.fingerId = index;
-                mouseEvent.position = position;
-                if (OnTouchMoveAnywhere != null) OnTouchMoveAnywhere.Invoke(mouseEvent);
+                touch.fingerId = fingerId;
+                touch.position = position;
+                if (OnTouchMoveAnywhere != null) OnTouchMoveAnywhere.Invoke(touch);
             }
         }
 
