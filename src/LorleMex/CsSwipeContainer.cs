@@ -242,8 +242,7 @@ namespace LorleMex
 		
 		private void OnTouchAnywhere(CsUnityInputDetectorTouch touch)
 		{
-			bool isTouchOverContainer = IsTouchOverContainer();
-			if (isTouchOverContainer)
+			if (IsTouchOverContainer())
 			{
 				Vector3 mouse = GetWorldMouse();
 				
